@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.Domain.DataStructs;
+using Galvetix.Welnotra.Domain.Repository.Models;
+using Galvetix.Welnotra.Domain.Repository.Models.Ids;
+using Galvetix.Welnotra.Domain.Repository.Values;
+using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
+using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Sequencer = Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Sequencer;
+using UnityEngine;
+
+namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequencer
+{
+    public class SequencerDeviationTarget : ContinuousTarget
+    {
+        public override SettingName HandlesSetting => SettingName.SequencerDeviation;
+        /// <summary>
+        /// The controller's range is remapped to 0 to 50 before the value is stored as Deviation.
+        /// </summary>
+        public override int Min => 0;
+
+        public override int Max => 50;
+
+        public override IEnumerable<Layer> HandlesLayers()
+        {
+            return new[] { Layer.Account, Layer.Palette };
+        }
+        /// <summary>
+        /// Does nothing when the mapping resolves to no account or palette setting.
+        /// </summary>
+        protected override void HandleUpdatedValue(Domain.Repository.Values.MidiMapping.MidiMapping mapping, int remappedSliderValue)
+        {
+            var settingId = mapping.GetAPSettingId();
+            if (settingId != null) {
+                DbUtils.UpdateDb(rep =>
+                {
+                    var seq = rep.APSettings[settingId].Sequencer;
+                    // Clearing Follow makes this layer's own sequencer values apply.
+                    seq.Follow = false;
+                    seq.Value.Deviation = remappedSliderValue;
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.App.Cells;
+using Galvetix.Welnotra.App.Logging;
+using Galvetix.Welnotra.Domain.Repository.Models;
+using Galvetix.Welnotra.Domain.Repository.Values;
+using Galvetix.Welnotra.Utils.Assertions;
+using UnityEngine;
+using UnityEngine.Animations;
+using UnityEngine.UI;
+using Cells = Galvetix.Welnotra.App.Cells;
+
+namespace Galvetix.Welnotra.Presentation.Components.Piano {
+    /// <summary>
+    /// Visible only in bank edit mode. Each press cycles the piano labels LETTERS → DEGREES →
+    /// SOLFEGE → NUMBERS → LETTERS.
+    /// </summary>
+    public class PianoDisplayToggle : MonoBehaviour {
+        [SerializeField]
+        private Button button;
+
+        private void Start() {
+            button.onClick.AddListener(ToggleMode);
+            Cells.PDb.Cells.BankEditMode.Subscribe(BankEditModeChanged, true);
+        }
+
+        private void BankEditModeChanged() {
+            button.gameObject.SetActive(Cells.PDb.Cells.BankEditMode.Value);
+        }
+
+        private void ToggleMode() {
+            DbUtils.UpdatePDb(rep => {
+                rep.PianoDisplayType = rep.PianoDisplayType switch {
+                    PianoDisplayType.LETTERS => PianoDisplayType.DEGREES,
+                    PianoDisplayType.DEGREES => PianoDisplayType.SOLFEGE,
+                    PianoDisplayType.SOLFEGE => PianoDisplayType.NUMBERS,
+                    PianoDisplayType.NUMBERS => PianoDisplayType.LETTERS,
+                    _ => PianoDisplayType.DEGREES
+                };
+
+                CLogger.Instance.Log("Changed piano display type to " + rep.PianoDisplayType.Name());
+            });
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
+using Galvetix.Welnotra.Domain.Repository.Values;
+
+namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
+{
+    /// <summary>
+    /// Non-boolean option whose follow state is kept in the entry's inversion setting.
+    /// </summary>
+    public class InversionAvailable : AlwaysAvailableNotBool
+    {
+        public override void ToggleFollowing(SettingEntry entry) => entry.Setting.Inversion.ToggleFollow();
+
+        protected override IFollowValue GetFollowValue(SettingEntry entry) => entry.Setting.Inversion;
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Galvetix.Welnotra.Domain.Repository.Models;
+using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
+using Galvetix.Welnotra.Domain.Repository.Values;
+
+namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
+{
+    /// <summary>
+    /// Key follows only on a Palette entry, through its APSetting. Any other entry type throws.
+    /// </summary>
+    public class KeyAvailable : AlwaysAvailableNotBool
+    {
+        public override void ToggleFollowing(SettingEntry entry)
+        {
+            if (entry is Palette palette) palette.APSetting.Key.ToggleFollow();
+            else throw new InvalidOperationException("Key must have a Palette entry");
+        }
+
+        /// <summary>
+        /// Returning null means Following and Overwritten always report false for the key.
+        /// </summary>
+        protected override IFollowValue GetFollowValue(SettingEntry entry) => null;
+    }
+}

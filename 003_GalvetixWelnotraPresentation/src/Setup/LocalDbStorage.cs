@@ -1,0 +1,77 @@
+using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.Domain.Repository.Interface;
+
+namespace Galvetix.Welnotra.Presentation.Setup
+{
+  using DbTheThreading = System.Threading;
+
+  /// <summary>
+  /// Debounced persistence: each change restarts a one-shot 2000 ms timer, so a burst of edits
+  /// produces one commit 2 s after the last one.
+  /// </summary>
+  public static class LocalDbStorage
+  {
+    private const int CommitDelayMs = 2000;
+    
+    private static readonly DbTheThreading.Timer _accountTimer =
+      new DbTheThreading.Timer(CommitAccountTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+    
+    private static readonly DbTheThreading.Timer _proDbTimer =
+      new DbTheThreading.Timer(CommitProDbTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+    
+    private static readonly DbTheThreading.Timer _pdbTimer =
+      new DbTheThreading.Timer(CommitPDbTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+
+    public static void CleanUp()
+    {
+      // Only the pro and presentation timers are disposed here.
+      _proDbTimer.Dispose();
+      _pdbTimer.Dispose();
+    }
+    
+    public static void QueueAccountChange()
+    {
+      // Change reschedules the existing one-shot timer, so a pending commit is pushed back instead
+      // of a second one being queued.
+      _accountTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+    }
+
+    public static void QueuePdbChange()
+    {
+      _pdbTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+    }
+
+    public static void QueueProDbChange()
+    {
+      _proDbTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+    }
+
+    /// <summary>
+    /// Timer callbacks run on a thread-pool thread, not Unity's main thread. Commit failures are
+    /// logged as warnings, not rethrown.
+    /// </summary>
+    private static void CommitAccountTimer(object _)
+    {
+      DbUtils.AccountDb.Commit().Then(() =>
+      {
+        UnityEngine.Debug.Log("Account committed");
+      }).Catch(UnityEngine.Debug.LogWarning);
+    }
+
+    private static void CommitPDbTimer(object _)
+    {
+      DbUtils.PDb.Commit().Then(() =>
+      {
+        UnityEngine.Debug.Log("PDb committed");
+      }).Catch(UnityEngine.Debug.LogWarning);
+    }
+
+    private static void CommitProDbTimer(object _)
+    {
+      DbUtils.ProDb.Commit().Then(() =>
+      {
+        UnityEngine.Debug.Log("Pro Db committed");
+      }).Catch(UnityEngine.Debug.LogWarning);
+    }
+  }
+}
