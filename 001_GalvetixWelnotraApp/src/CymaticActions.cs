@@ -6,7 +6,6 @@ using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Domain.VoicingGenerator;
-using Galvetix.Welnotra.Domain.Voicings;
 using Galvetix.Welnotra.StateManagement.CellStructure;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using System;
@@ -14,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using AudioState = Galvetix.Welnotra.App.Stores.Audio.States.AudioState;
-using CymaticPlayMode = Galvetix.Welnotra.Domain.Repository.Models.Enums.CymaticPlayMode;
 using PlayAction = Galvetix.Welnotra.App.Stores.Audio.Actions.PlayAction;
 using StopAction = Galvetix.Welnotra.App.Stores.Audio.Actions.StopAction;
 
@@ -66,9 +64,9 @@ namespace Galvetix.Welnotra.App
 
             // A cymatic with no scale is a blank slot. It only marks the layer, and nothing is
             // played.
-            if (cymaticValue.Scale == Scale.None)
+            if (cymaticValue.Scale == Scale.blank)
             {
-                Cells.PDb.UpdateActiveLayer(layer => layer.SetLayer(Layer.Blank, cymaticValue.CymaticId));
+                Cells.PDb.UpdateActiveLayer(layer => layer.SetLayer(Layer.Cymatic, cymaticValue.CymaticId));
 
                 if (Cells.PDb.Cells.BankEditMode.Value)
                 {
@@ -91,7 +89,7 @@ namespace Galvetix.Welnotra.App
 
                 // Expressions rotate only when a sort order is set. Both the repository object and
                 // the cell copy get the same value so they stay in step.
-                if (cymatic.ExpressionData.SortOrder != SortOrder.None &&
+                if (cymatic.ExpressionData.SortOrder != SortOrder.Locked &&
                     CymaticNextExpressions.Value.TryGetValue(cymatic.CymaticId, out var nextExpression))
                 {
                     cymatic.SetActiveExpression(nextExpression);
@@ -120,7 +118,7 @@ namespace Galvetix.Welnotra.App
                 var filteredLIL = resultOptional is { FilteredLIL: true };
 
                 // A reversed result flips the voice-lead direction. A low-interval-limit result
-                // instead sets it from the mode: false for Descending or BottomUp, true otherwise.
+                // instead sets it from the mode: false for SimilarDown or ObliqueDown, true otherwise.
                 if (reversed)
                 {
                     Cells.PDb.Cells.VoiceLeadReversed.ToggleTransaction();
@@ -128,7 +126,7 @@ namespace Galvetix.Welnotra.App
                 else if (filteredLIL)
                 {
                     Cells.PDb.Cells.VoiceLeadReversed.UpdateTransaction(
-                        Cells.Db.Cells.VoiceLeadMode.Value is not (VoiceLeadMode.Descending or VoiceLeadMode.BottomUp));
+                        Cells.Db.Cells.VoiceLeadMode.Value is not (VoiceLeadMode.SimilarDown or VoiceLeadMode.ObliqueDown));
 
                     PianoAlert.Instance?.ShowAlert("Low Interval Limit Avoided");
                 }

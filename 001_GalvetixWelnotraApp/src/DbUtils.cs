@@ -1,15 +1,12 @@
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.App.Events;
-using Galvetix.Welnotra.App.Helpers.ExtensionMethods;
 using Galvetix.Welnotra.App.Stores.Audio;
-using Galvetix.Welnotra.App.Stores.Audio.Helpers;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models;
-using Galvetix.Welnotra.Domain.Repository.Models.Enums;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
-using Galvetix.Welnotra.Domain.Voicings;
+using Juce4Unity;
 using Galvetix.Welnotra.StateManagement.CellStructure;
 using MoreLinq;
 using System;
@@ -102,12 +99,12 @@ namespace Galvetix.Welnotra.App
         /// </summary>
         public static void UpdateDbMainThread(Action<Repository> update, bool transaction = false)
         {
-            Dispatcher.RunOnMainThread(() => { UpdateDb(update, transaction); });
+            ThreadManager.RunOnMainThread(() => { UpdateDb(update, transaction); });
         }
 
         public static void UpdatePDbMainThread(Action<PresentationRepository> update, bool transaction = false)
         {
-            Dispatcher.RunOnMainThread(() => { UpdatePDb(update, transaction); });
+            ThreadManager.RunOnMainThread(() => { UpdatePDb(update, transaction); });
         }
 
         public static void UpdateDbTransaction(Action<Repository> update)

@@ -1,28 +1,29 @@
 using System;
 using System.Threading.Tasks;
+using Juce4Unity;
 using RSG;
 
 namespace Galvetix.Welnotra.App
 {
     /// <summary>
-    /// Extensions that hop promise continuations onto the main thread through Dispatcher, so
+    /// Extensions that hop promise continuations onto the main thread through ThreadManager, so
     /// handlers can touch Unity objects.
     /// </summary>
     public static class PromiseExt
     {
         public static IPromise CatchOnMainThread(this IPromise p, Action<Exception> action)
         {
-            return p.Catch(e => Dispatcher.RunOnMainThread(() => action(e)));
+            return p.Catch(e => ThreadManager.RunOnMainThread(() => action(e)));
         }
 
         public static IPromise CatchOnMainThread<T>(this IPromise<T> p, Action<Exception> action)
         {
-            return p.Catch(e => Dispatcher.RunOnMainThread(() => action(e)));
+            return p.Catch(e => ThreadManager.RunOnMainThread(() => action(e)));
         }
 
         public static IPromise FinallyOnMainThread(this IPromise p, Action action)
         {
-            return p.Finally(() => Dispatcher.RunOnMainThread(action));
+            return p.Finally(() => ThreadManager.RunOnMainThread(action));
         }
 
         /// <summary>
@@ -34,7 +35,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(() =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -55,7 +56,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(_ =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -76,7 +77,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(t =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -101,7 +102,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(() =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -126,7 +127,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(a =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -151,7 +152,7 @@ namespace Galvetix.Welnotra.App
             return p.Then(t =>
             {
                 var promise = new Promise();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -176,7 +177,7 @@ namespace Galvetix.Welnotra.App
             return p.Then<T>(() =>
             {
                 var promise = new Promise<T>();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -200,7 +201,7 @@ namespace Galvetix.Welnotra.App
             return p.Then<T2>(_ =>
             {
                 var promise = new Promise<T2>();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -220,7 +221,7 @@ namespace Galvetix.Welnotra.App
             return p.Then<T2>(t =>
             {
                 var promise = new Promise<T2>();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {
@@ -243,7 +244,7 @@ namespace Galvetix.Welnotra.App
             return p.Then<T2>(t =>
             {
                 var promise = new Promise<T2>();
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                 {
                     try
                     {

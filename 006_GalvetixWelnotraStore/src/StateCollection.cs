@@ -47,6 +47,22 @@ namespace Galvetix.Welnotra.Store
             return States.SequenceEqual(other.States);
         }
 
+        /// <summary>
+        /// Every state reduced by the action, in the same order, so a collection whose states all
+        /// come back equal is Equals to this one.
+        /// </summary>
+        public StateCollection Reduce(IAction action)
+        {
+            var reduced = States.Values.Select(state => state.Reduce(action)).ToList();
+
+            if (!reduced.Select(state => state.GetType()).SequenceEqual(States.Keys))
+            {
+                throw new StateTypeModifiedException();
+            }
+
+            return new StateCollection(reduced);
+        }
+
         public T Get<T>() where T : IState
         {
             if (!States.ContainsKey(typeof(T)))

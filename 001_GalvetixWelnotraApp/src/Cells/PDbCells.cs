@@ -153,7 +153,7 @@ public class PDbCells : MyDisposable {
 			cellTree, 
 			new SelectedEntry(
 				true, 
-				Layer.Layer1,
+				Layer.Palette,
 				dbCells.ActivePalette.Value.PaletteId
 			),
 			(_, _) => false
@@ -186,14 +186,14 @@ public class PDbCells : MyDisposable {
                     return voiceLead.Value.Mode;
                 }
 
-                // Up and Down swap with each other, and so do UpAndDown and AttractedToPhase. For
-                // example, Down with both flags set gives Up. Any other mode passes through
+                // SimilarUp and SimilarDown swap with each other, and so do ObliqueUp and ObliqueDown. For
+                // example, SimilarDown with both flags set gives SimilarUp. Any other mode passes through
                 // unchanged.
                 return voiceLead.Value.Mode switch {
-                    VoiceLeadMode.Down => VoiceLeadMode.Up,
-                    VoiceLeadMode.Up => VoiceLeadMode.Down,
-                    VoiceLeadMode.UpAndDown => VoiceLeadMode.AttractedToPhase,
-                    VoiceLeadMode.AttractedToPhase => VoiceLeadMode.UpAndDown,
+                    VoiceLeadMode.SimilarDown => VoiceLeadMode.SimilarUp,
+                    VoiceLeadMode.SimilarUp => VoiceLeadMode.SimilarDown,
+                    VoiceLeadMode.ObliqueUp => VoiceLeadMode.ObliqueDown,
+                    VoiceLeadMode.ObliqueDown => VoiceLeadMode.ObliqueUp,
                     _ => voiceLead.Value.Mode
                 };
             }
@@ -206,13 +206,13 @@ public class PDbCells : MyDisposable {
                 // This lookup uses the store that dbCells.Repository points to. That is not
                 // necessarily the Repository cell of this class.
                 var entry = rep.Find<SettingEntry>(layer.SelectedEntryId);
-                // A selection falls back to Layer1 in two cases: its entry no longer exists, or
-                // the user is not pro and a layer other than Layer1 is selected. The fallback
+                // A selection falls back to the palette layer in two cases: its entry no longer exists, or
+                // the user is not pro and a layer other than Palette is selected. The fallback
                 // starts from the repository's active palette.
-                if (entry == null || (!pro && layer.Layer != Layer.Layer1)) {
+                if (entry == null || (!pro && layer.Layer != Layer.Palette)) {
                     var result = new SelectedEntry(
                         true, 
-                        Layer.Layer1,
+                        Layer.Palette,
                         rep.ActivePaletteId
                     );
 
@@ -237,13 +237,13 @@ public class PDbCells : MyDisposable {
 			ActiveLayer,
 			(exp, rep, _, layer) => {
 				// Expressions are only pushed when three things hold: the last attempted entry is
-				// a Cymatic, its sort order is not NoFilter, and the index is below
+				// a Cymatic, its sort order is not Locked, and the index is below
 				// Expressions.Count. An index equal to Count or higher is ignored, but it is still
 				// returned.
 				if (
 					rep.Find<SettingEntry>(layer.LastSetAttemptId) is
 					Cymatic cymatic &&
-                    cymatic.ExpressionData.SortOrder != SortOrder.NoFilter &&
+                    cymatic.ExpressionData.SortOrder != SortOrder.Locked &&
 					exp < cymatic.Expressions.Count
 				) {
 					// The expression is applied to the Cymatic found in dbCells.Repository. It is

@@ -1,5 +1,4 @@
 using System;
-using Galvetix.Welnotra.App.Db;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;

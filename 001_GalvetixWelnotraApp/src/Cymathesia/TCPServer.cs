@@ -7,11 +7,12 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Galvetix.Welnotra.App.Cells.Audio;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Audio;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Events;
 using Galvetix.Welnotra.App.Stores.Audio.Actions;
 using Galvetix.Welnotra.App.Stores.Audio.States;
+using Juce4Unity;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
@@ -169,12 +170,12 @@ namespace Galvetix.Welnotra.App.Cymathesia
                     
                     string acColorHex = c.Parent.Parent.APSetting.ActiveTheme[prefixIndex].ToColor().ToHex();
     
-                    bool cymaticWasBlank = c.Scale == Scale.Assigned;
+                    bool cymaticWasBlank = c.Scale == Scale.blank;
                     if (cymaticWasBlank || actualCymatic == null)
                     {
                         // We make the cymatic temporarily chromatic in order to retrieve avoid intervals since 
                         // this is easier than iterating the avoid intervals with an offset manually.
-                        c.Scale = Scale.Chromatic;
+                        c.Scale = Scale.chromatic;
                     }
                     
                     // Calculate scale options
@@ -227,13 +228,13 @@ namespace Galvetix.Welnotra.App.Cymathesia
         {
             AudioState audioState = new AudioState();
             bool bassDisabled = false;
-            BassMode prevBassMode = BassMode.Bass;
+            BassMode prevBassMode = BassMode.Normal;
             if (!c.Setting.Bass.Value.Enabled)
             {
                 bassDisabled = true;
                 c.Setting.Bass.Value.Enabled = true;
                 prevBassMode = c.Setting.Bass.Value.Mode;
-                c.Setting.Bass.Value.Mode = BassMode.Bass;
+                c.Setting.Bass.Value.Mode = BassMode.Normal;
             }
             VoiceCount prevVoiceCount = c.Setting.VoiceCount.Value;
             c.Setting.VoiceCount.Value = 12;
@@ -247,7 +248,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
             }
             if (isBlank)
             {
-                c.Scale = Scale.Assigned;
+                c.Scale = Scale.blank;
             }
             return result.Played.MidiValues.Select(m => m + 12).ToList();
         }
@@ -546,7 +547,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
         private void SetSongData(SongData data)
         {
-            Dispatcher.RunOnMainThread(() =>
+            ThreadManager.RunOnMainThread(() =>
             {
                 DbUtils.ProRepository.ActiveSong.Data = JsonConvert.SerializeObject(data);
                 DbUtils.ProDb.Commit();
@@ -588,7 +589,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
             bool updated = false;
             int modCymaticAtIndex = -1;
 
-            Dispatcher.RunOnMainThread(() =>
+            ThreadManager.RunOnMainThread(() =>
             {
                 if (_updateCymaticDurationRoutine != null)
                 {
@@ -713,7 +714,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
             if (modCymaticAtIndex > -1)
             {
-                Dispatcher.RunOnMainThread(() =>
+                ThreadManager.RunOnMainThread(() =>
                     _updateCymaticDurationRoutine = StartCoroutine(UpdateCymaticDuration(modCymaticAtIndex)));
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using Galvetix.Welnotra.Domain.Functional;
 using UnityEngine;
 
 namespace Galvetix.Welnotra.App.Logging

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galvetix.Welnotra.Domain.Functional;
 
 namespace Galvetix.Welnotra.App.Logging
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Galvetix.Welnotra.Domain.Functional;
+using Juce4Unity;
 using TMPro;
 using UnityEngine;
 
@@ -132,7 +132,7 @@ namespace Galvetix.Welnotra.App.Logging
         private void QueueLogMessage(LogType type, string s)
         {
             // Marshalled to the main thread, so the queue and counts are only touched from there.
-            Dispatcher.RunOnMainThread(() =>
+            ThreadManager.RunOnMainThread(() =>
             {
                 if (!TryIncrementCount(s))
                 {

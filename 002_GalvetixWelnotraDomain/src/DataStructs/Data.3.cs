@@ -1,5 +1,3 @@
-using Galvetix.Utils.Extensions;
-using Galvetix.Welnotra.Utils.Extensions;
 using Galvetix.Welnotra.Utils.ReadOnly;
 using System.Collections.Generic;
 using System.Linq;

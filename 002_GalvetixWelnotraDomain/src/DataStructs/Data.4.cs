@@ -147,63 +147,9 @@ namespace Galvetix.Welnotra.Domain.DataStructs
         }
 
         /// <summary>
-        /// This maps each chord quality to its display suffix. A major quality shows no suffix, so
-        /// a chord name is just the root letter. The m75b9 entry is displayed with parentheses.
+        /// This maps each chord quality to its display suffix. The static constructor fills it.
         /// </summary>
-        public static IReadOnlyDictionary<QualityType, string> KnownQualityNames { get; } = new Dictionary<QualityType, string>
-        {
-           { QualityType.maj, "" },
-           { QualityType.m, "m" },
-           { QualityType.sus2, "sus2" },
-           { QualityType.m7add9, "m7add9" },
-           { QualityType.maj6add2add9, "maj6add2add9" },
-           { QualityType.altered, "alt" },
-           { QualityType.m7b9, "m7b9" },
-           { QualityType.mb5, "mb5" },
-           { QualityType.sus4add9, "sus4add9" },
-           { QualityType.maj7, "maj7" },
-           { QualityType.m7, "m7" },
-           { QualityType.sus4add7, "sus4add7" },
-           { QualityType.sus4add7add9, "sus4add7add9" },
-           { QualityType.madd9addb5, "madd9addb5" },
-           { QualityType.mmaj7add11, "mmaj7add11" },
-           { QualityType.maj9, "maj9" },
-           { QualityType.maj7addb5, "maj7addb5" },
-           { QualityType.m9, "m9" },
-           { QualityType.m7add4, "m7add4" },
-           { QualityType.madd9, "madd9" },
-           { QualityType.sus4, "sus4" },
-           { QualityType.maj9add4, "maj9add4" },
-           { QualityType.maj7sharp11, "maj7sharp11" },
-           { QualityType.dim, "dim" },
-           { QualityType.maj13, "maj13" },
-           { QualityType.dimmaj7, "dimmaj7" },
-           { QualityType.m9b5, "m9b5" },
-           { QualityType.m6add9, "m6add9" },
-           { QualityType.majadd13, "majadd13" },
-           { QualityType.m7addb13, "m7addb13" },
-           { QualityType.mmaj7, "mmaj7" },
-           { QualityType.dim7, "dim7" },
-           { QualityType.maj7add13, "maj7add13" },
-           { QualityType.m11, "m11" },
-           { QualityType.maj7sharp9, "maj7sharp9" },
-           { QualityType.msus2, "msus2" },
-           { QualityType.maj7add9, "maj7add9" },
-           { QualityType.m7add11add13, "m7add11add13" },
-           { QualityType.m13, "m13" },
-           { QualityType.m75b9, "m7(b5,b9)" },
-           { QualityType.mmaj9, "mmaj9" },
-           { QualityType.maj11, "maj11" },
-           { QualityType.maj7add2add9, "maj7add2add9" },
-           { QualityType.mmaj9b5, "mmaj9b5" },
-           { QualityType.mmaj7add9, "mmaj7add9" },
-           { QualityType.m6, "m6" },
-           { QualityType.mmaj9add11, "mmaj9add11" },
-           { QualityType.maj6, "maj6" },
-           { QualityType.dim7add9, "dim7add9" },
-           { QualityType.altaug, "altaug" },
-           { QualityType.mmaj7b5, "mmaj7b5" }
-        };
+        public static IReadOnlyDictionary<QualityType, string> KnownQualityNames { get; }
 
         public static List<Interval> ResolveChordTones(this Voicing voicing, Quality quality, int offset)
         {

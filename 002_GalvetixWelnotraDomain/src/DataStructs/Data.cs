@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
-using Galvetix.Welnotra.Utils.Collection;
 using Galvetix.Welnotra.Utils.ReadOnly;
 
 namespace Galvetix.Welnotra.Domain.DataStructs {

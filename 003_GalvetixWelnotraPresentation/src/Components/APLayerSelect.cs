@@ -1,5 +1,5 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,7 @@
 using System.Collections;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain;
+using DataStructs = Galvetix.Welnotra.Domain.DataStructs;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

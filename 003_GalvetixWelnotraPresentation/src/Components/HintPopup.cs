@@ -1,5 +1,6 @@
 using System.Collections;
 using Galvetix.Welnotra.Domain;
+using DataStructs = Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Utils.MathE;
 using TMPro;
 using UnityEngine;

@@ -40,7 +40,7 @@ namespace Galvetix.Welnotra.Presentation.Components
         {
             var layer = s.LockedToLayer();
 
-            var mode = layer == Layer.None
+            var mode = layer == Layer.Any
                 ? PDb.Cells.ActiveLayer.Value.Layer
                 : layer;
             // Key settings override that choice: Melody when the active palette's key follows,
@@ -48,8 +48,8 @@ namespace Galvetix.Welnotra.Presentation.Components
             if (s is KeyAvailable)
             {
                 mode = Db.Cells.ActivePalette.Value.APSetting.Key.Follow
-                    ? Layer.Melody
-                    : Layer.Chords;
+                    ? Layer.Account
+                    : Layer.Palette;
             }
 
             return Show(Type.Dashboard,

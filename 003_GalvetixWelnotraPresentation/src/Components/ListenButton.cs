@@ -33,9 +33,9 @@ namespace Galvetix.Welnotra.Presentation.Components
             ReadOnlyList<Letter> highlighted)
         {
             // Stops transport playback first so the demo does not sound over it.
-            if (Audio.Cells.State.Value.Playing)
+            if (App.Cells.Audio.Cells.State.Value.Playing)
             {
-                Audio.Cells.ActionToDispatch.Update(new StopAction());
+                App.Cells.Audio.Cells.ActionToDispatch.Update(new StopAction());
             }
             
             StopIfPlaying();

@@ -50,7 +50,7 @@ namespace Galvetix.Welnotra.Presentation.Components
             if (lineRenderer != null)
             {
                 // Draw the sine wave
-                Draw(Audio.Cells.State.Value.Playing ? PersistentGameObjectSingleton<Metronome>.Instance.SecondsSinceStart : 0f);
+                Draw(App.Cells.Audio.Cells.State.Value.Playing ? PersistentGameObjectSingleton<Metronome>.Instance.SecondsSinceStart : 0f);
             }
         }
 

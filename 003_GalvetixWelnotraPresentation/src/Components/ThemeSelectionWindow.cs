@@ -37,7 +37,7 @@ namespace Galvetix.Welnotra.Presentation.Components
         {
             DbUtils.UpdatePDb(rep =>
             {
-                rep.InterfaceDisplayType = InterfaceDisplayType.Simplified;
+                rep.InterfaceDisplayType = InterfaceDisplayType.Square;
                 rep.ShowInitialThemeSelection = false;
             });
             

@@ -42,13 +42,13 @@ namespace Galvetix.Welnotra.Presentation.Components
         private void TrialStatusChanged()
         {
             // Only an unused trial can be started; active and expired both disable the button.
-            startTrial.interactable = Db.Cells.TrialStatus.Value == TrialStatus.UNUSED;
+            startTrial.interactable = Db.Cells.TrialStatus.Value == TrialStatus.NotStarted;
             var text = startTrial.GetComponentInChildren<TMP_Text>();
             // Any status other than ACTIVE or EXPIRED falls back to the start-trial label.
             text.text = Db.Cells.TrialStatus.Value switch
             {
-                TrialStatus.ACTIVE => "PRO Trial Active",
-                TrialStatus.EXPIRED => "PRO Trial Expired",
+                TrialStatus.Active => "PRO Trial Active",
+                TrialStatus.Expired => "PRO Trial Expired",
                 _ => "Start 14 day PRO trial"
             };
         }

@@ -75,7 +75,7 @@ namespace Galvetix.Welnotra.Presentation.IAP {
                 resRequest.completed += LoadCatalogOnCompleted;
             }
             catch (System.Exception e) {
-                Dispatcher.RunOnMainThread(() => LogBoth(e));
+                Juce4Unity.ThreadManager.RunOnMainThread(() => LogBoth(e));
             }
         }
 

@@ -1,6 +1,5 @@
 using Commons.Music.Midi;
 using Galvetix.Welnotra.App.Logging;
-using Galvetix.Utils;
 using Juce4Unity;
 using JetBrains.Annotations;
 using System;

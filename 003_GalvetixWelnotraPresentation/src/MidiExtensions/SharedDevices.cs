@@ -1,5 +1,5 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Logging;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Domain.Repository.Values;
@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Galvetix.Welnotra.App.Cells.Db.SettingsCells;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Object = UnityEngine.Object;
 

@@ -12,11 +12,13 @@ using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Galvetix.Welnotra.Domain.ServerDTOs;
 using Galvetix.Welnotra.Presentation.Setup;
 using Galvetix.Welnotra.Utils;
+using MathE = Galvetix.Welnotra.Utils.MathE;
 using Galvetix.Welnotra.Utils.Serialization;
 using UnityEngine;
 using UnityEngine.Networking;
 using RSG;
 using F = Galvetix.Welnotra.FunctionalExtensions.F;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 
 namespace Galvetix.Welnotra.Presentation.Server
@@ -399,7 +401,7 @@ namespace Galvetix.Welnotra.Presentation.Server
                         // trialStatus says. Any unknown trialStatus value also maps to Ended.
                         if (status.subscriptionStatus == "active")
                         {
-                            Cells.Db.Cells.TrialStatus.UpdateTransaction(Cells.TrialStatus.Ended);
+                            Cells.Db.Cells.TrialStatus.UpdateTransaction(Cells.TrialStatus.Expired);
                         }
                         else
                         {
@@ -407,7 +409,7 @@ namespace Galvetix.Welnotra.Presentation.Server
                             {
                                 "not-started" => Cells.TrialStatus.NotStarted,
                                 "active" => Cells.TrialStatus.Active,
-                                _ => Cells.TrialStatus.Ended
+                                _ => Cells.TrialStatus.Expired
                             });
                         }
 

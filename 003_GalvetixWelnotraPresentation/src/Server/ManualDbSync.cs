@@ -1,6 +1,5 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
-using Galvetix.Welnotra.App.Cells.Db.Cells;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Logging;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.ServerDTOs;

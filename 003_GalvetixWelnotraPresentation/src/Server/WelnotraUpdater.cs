@@ -60,7 +60,7 @@ namespace Galvetix.Welnotra.Presentation.Server {
         }
 
         private IPromise<bool> AskToUpdate(ManifestData manifest) {
-            Dispatcher.RunOnMainThread(() => {
+            Juce4Unity.ThreadManager.RunOnMainThread(() => {
                 loadingSpinner.gameObject.SetActive(false);
                 buttonContainer.SetActive(true);
                 from.text = Application.version;
@@ -243,8 +243,8 @@ namespace Galvetix.Welnotra.Presentation.Server {
                 StartCoroutine(HandleError(condition));
                 var messages = AllLogMessages.Instance.Combine();
                 
-                if (WelnotraServer.Instance != null) {
-                    WelnotraServer.Instance.ReportError(condition, stacktrace, type, messages ?? string.Empty);
+                if (CymasphereServer.Instance != null) {
+                    CymasphereServer.Instance.ReportError(condition, stacktrace, type, messages ?? string.Empty);
                 }
             }
         }

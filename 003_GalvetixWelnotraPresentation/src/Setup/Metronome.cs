@@ -4,7 +4,7 @@ using System.Threading;
 using Commons.Music.Midi;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Presentation.MidiExtensions;
 using Galvetix.Welnotra.Utils.Assertions;
 using Galvetix.Welnotra.Utils.Threading;
@@ -204,7 +204,7 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
   }
 
   private void InvokeBPMChange() {
-    Dispatcher.RunOnMainThread(() => { bpmChanged.Invoke(BPMInUse); });
+    Juce4Unity.ThreadManager.RunOnMainThread(() => { bpmChanged.Invoke(BPMInUse); });
   }
 
   private void OnMidiInput(IDevice input, byte[] data, int channel) {
@@ -215,7 +215,7 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
 
     switch (command) {
       // MIDI Clock pulse
-      case MidiTimingCommand.TimingClock: {
+      case MidiTimingCommand.MidiTimeClock: {
         // Reset our count if we haven't received one in a while
         if (!ReceivingClock) {
           CalculateMidiClockBPM.Reset();
@@ -261,7 +261,7 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
         break;
 
       // MIDI Clock Start
-      case MidiTimingCommand.TimingClockStart: {
+      case MidiTimingCommand.MidiStart: {
         // Start realigns the count and swing and fires the first beat straight away.
         StartedAtTick = Stopwatch.GetTimestamp();
         CalculateMidiClockBPM.Reset();

@@ -1,19 +1,12 @@
 using System.Collections;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Events;
 using Galvetix.Welnotra.Presentation.Animation;
 using Galvetix.Welnotra.Presentation.Components.Audio;
-using Galvetix.Welnotra.Presentation.Components.Menu;
-using Galvetix.Welnotra.Presentation.Components.Sequencer;
-using Galvetix.Welnotra.Presentation.DawPlugin;
-using Galvetix.Welnotra.Presentation.Midi;
 using Galvetix.Welnotra.Presentation.MidiExtensions;
-using Galvetix.Welnotra.Presentation.Purchasing;
-using Galvetix.Welnotra.Presentation.UserData;
 using Galvetix.Welnotra.Presentation.Window;
-using Galvetix.Welnotra.Presentation.Window.Upgrade;
 using Galvetix.Welnotra.StateManagement.CellStructure;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
@@ -41,7 +34,7 @@ public class Startup : Animated {
 
   private void EventManagerOnEventSent(IEventData eventData) {
     if (eventData is ProCoverClickedEvent)
-      CWindowManager.Instance.OpenWindow(upgradeProWindow, minSlideInTime: 0, minFadeInTime: 0.98f);
+      CWindowManager.Instance.OpenWindow(upgradeProWindow, normalizedPosX: 0, normalizedPosY: 0.98f);
   }
 
   private void OnProChanged() {

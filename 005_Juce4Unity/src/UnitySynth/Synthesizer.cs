@@ -11,7 +11,7 @@ namespace Juce4Unity.UnitySynth
     /// </summary>
     public class Synthesizer : MonoBehaviour
     {
-        public Instrument instrument;
+        public SynthInstruments.Instrument instrument;
         public bool synthEnabled;
         public bool keyboard = false;
 

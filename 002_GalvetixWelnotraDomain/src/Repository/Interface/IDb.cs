@@ -1,4 +1,4 @@
-using System; using CymasphereInternal.Models; using Galvetix.Welnotra.Utils.Threading;
+using System; using Galvetix.Welnotra.Utils.Threading;
 using RSG;
 
 namespace Galvetix.Welnotra.Domain.Repository.Interface

@@ -125,6 +125,13 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
         }
         
         /// <summary>
+        /// A plain copy: same id and same parent.
+        /// </summary>
+        public APSetting(APSetting other) : this(other, other.ParentId)
+        {
+        }
+
+        /// <summary>
         /// Same copy, but under a new id. Use this one when both settings must live in one
         /// repository.
         /// </summary>

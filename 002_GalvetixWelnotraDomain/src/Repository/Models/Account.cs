@@ -3,7 +3,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Models {
 	using DataStructs;
 	using EntryCollection;
 	using Galvetix.Welnotra.Utils.Serialization;
-	using Functional;
 	using Ids;
 	using System;
 	using System.Collections.Generic;

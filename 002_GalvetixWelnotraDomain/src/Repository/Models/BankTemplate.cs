@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Galvetix.Welnotra.Domain.Manager.Interface;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values;

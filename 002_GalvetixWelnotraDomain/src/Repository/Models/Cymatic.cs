@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galvetix.Welnotra.Domain.DataStructs;
-using Galvetix.Welnotra.Domain.Manager.Interface;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;

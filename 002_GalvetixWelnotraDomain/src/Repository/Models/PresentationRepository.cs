@@ -5,7 +5,6 @@ using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Utils.Serialization;
-using FunctionalExtensions.Result;
 
 namespace Galvetix.Welnotra.Domain.Repository.Models
 {

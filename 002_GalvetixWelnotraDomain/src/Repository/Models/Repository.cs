@@ -341,7 +341,8 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
                 (PaletteId)Guid.NewGuid(),
                 new ReorderableIdList<BankId>(),
                 name,
-                ""
+                "",
+                0
             )
             { Repository = this };
 
@@ -529,7 +530,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
         /// </summary>
         public T Find<T>(Id id) where T : class, IEntry
         {
-            switch (id)
+            switch ((object)id)
             {
                 case AccountId accountId:
                     // Only the one account can match; any other AccountId gives null.
@@ -578,7 +579,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
             Banks.Remove(bankId);
         }
 
-        public void RemoveExpression(Cymatic cymatic, Models.Expression expression)
+        public void RemoveExpression(Cymatic cymatic, Expression expression)
         {
             cymatic.Expressions.Remove(expression);
             // Keeps the active index in range after removal. With 3 expressions, active index 2,
@@ -597,7 +598,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
         /// </summary>
         public void RemoveSharedItem(ShareableId id)
         {
-            switch (id)
+            switch ((object)id)
             {
                 case SnapshotId snapshotId:
                     RemoveSnapshot(snapshotId);
@@ -666,7 +667,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
         {
             // The bank's setting is parented to the palette's setting. The bank is linked into the
             // palette before its 12 aeolian cymatics are built.
-            var bank = new Bank(BuildSetting(parent.SettingId).SettingId, (BankId)Guid.NewGuid(), parent.PaletteId, new ReorderableIdList<CymaticId>(), name)
+            var bank = new Bank(BuildSetting(parent.SettingId).SettingId, (BankId)Guid.NewGuid(), parent.PaletteId, new ReorderableIdList<CymaticId>(), name, 0)
             {
                 Repository = this
             };
@@ -714,7 +715,8 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
                 new List<Expression>
                 {
                     BuildExpression(bank, scale)
-                }
+                },
+                0
             )
             { Repository = this };
 

@@ -210,11 +210,11 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
                 new FollowValue<DataStructs.Chord>(follow, DataStructs.Data.FindDefaultChord(DataStructs.ChordType.Triad)),
                 new FollowValue<DataStructs.Inversion>(follow, DataStructs.Inversion.Root),
                 new FollowValue<int>(follow, 3),
-                new FollowValue<Bass>(follow, Bass.Default()),
-                new FollowValue<Spacing>(follow, Spacing.Default()),
-                new FollowValue<SmartChord>(follow, SmartChord.Default()),
+                new FollowValue<Bass>(follow, Values.Bass.Default()),
+                new FollowValue<Spacing>(follow, Values.Spacing.Default()),
+                new FollowValue<SmartChord>(follow, Values.SmartChord.Default()),
                 new FollowValue<Values.Immutable.VoiceCount>(follow, Values.Immutable.VoiceCount.AnyNumberOfVoices),
-                new FollowValue<ExpressionData>(follow, ExpressionData.Default()),
+                new FollowValue<ExpressionData>(follow, Values.ExpressionData.Default()),
                 new FollowValue<SustainCommonTones>(follow, new SustainCommonTones(false, true)),
                 new FollowValue<DataStructs.ChordPrefix>(follow, DataStructs.ChordPrefix.Letter)) {
                 Repository = repository
@@ -308,13 +308,13 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
 
         /// <summary>
         /// The follow state comes from the string-mode flag only. Third mode true maps to
-        /// ThirdOfChord and false to Default. Degree.I and 0 fill the two arguments version 2 did
+        /// VoiceLead (the bass is a led chord voice) and false to Normal. Degree.I and 0 fill the two arguments version 2 did
         /// not store.
         /// </summary>
         private static FollowValue<Bass> ReadV2Bass(IStreamReader reader) {
             var stringMode = reader.ReadSerializable<FollowValue<bool>>();
             var thirdMode = reader.ReadSerializable<FollowValue<bool>>();
-            return new FollowValue<Bass>(stringMode.Follow, new Bass(stringMode.Value, thirdMode.Value ? BassMode.ThirdOfChord : BassMode.Default, DataStructs.Degree.I, 0));
+            return new FollowValue<Bass>(stringMode.Follow, new Bass(stringMode.Value, thirdMode.Value ? BassMode.VoiceLead : BassMode.Normal, DataStructs.Degree.I, 0));
         }
     }
 }

@@ -1,4 +1,4 @@
-using System; using CymasphereInternal.Utils; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
+using System; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
 namespace Galvetix.Welnotra.Domain.Repository.Values
 {
 	/// <summary>

@@ -17,7 +17,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal {
 		public static Func<VoicingGeneratorResult, VoicingGeneratorResult> HandlePedal(Bass bass, Voice inversionBass, Letter key, int octave) {
 			return result => {
 				switch (bass.Mode) {
-					case BassMode.First:
+					case BassMode.Normal:
 						return InsertBass(inversionBass.ToBass().Shift(-1), result);
 					default:
 						ShiftedLetter shift = Data.ShiftByDegree(key, bass.Degree);

@@ -383,7 +383,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 		private static Voice TakeNearestVoice(IEnumerable<VoiceDistance> distances)
 		{
 			VoiceDistance closestVoiceDistance = FindMinDist(distances);
-			var to = Voice.FromMidi(closestVoiceDistance.LeadsTo());
+			var to = Voice.FromMidi(closestVoiceDistance.LeadsTo(), false);
 			closestVoiceDistance.TakeMin();
 			return to;
 		}

@@ -15,9 +15,9 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
         public static Func<VoicingGeneratorResult, VoicingGeneratorResult> Apply(Inversion inversion)
             => result =>
             {
-                // Inversion.None and inversions past the available voices return the input
+                // Inversion.Root and inversions past the available voices return the input
                 // unchanged rather than failing.
-                if(inversion == Inversion.None || !ValidateInversion(inversion, result.Voicing))
+                if(inversion == Inversion.Root || !ValidateInversion(inversion, result.Voicing))
                     return result;
 
                 // A voicing without the root counts the missing root as inversion zero, so its

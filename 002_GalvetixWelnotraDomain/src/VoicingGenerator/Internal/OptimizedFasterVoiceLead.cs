@@ -98,9 +98,9 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 
         private static List<int> CalculateVoiceLead(List<int> from, List<int> to, VoiceLeadRange range, VoiceCount fixedVoices)
         {
-            // VoiceCount.Default means one lead note per target pitch; a fixed count can double or
+            // VoiceCount.AnyNumberOfVoices means one lead note per target pitch; a fixed count can double or
             // drop notes.
-            int numToLead = fixedVoices == VoiceCount.Default ? to.Count : fixedVoices.Value;
+            int numToLead = fixedVoices == VoiceCount.AnyNumberOfVoices ? to.Count : fixedVoices.Value;
 
             List<List<VoiceDistance>> distances = GenerateDistances(from, to);
 

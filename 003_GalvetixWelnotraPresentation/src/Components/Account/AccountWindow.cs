@@ -2,7 +2,7 @@ using DG.Tweening;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Logging;
 using Galvetix.Welnotra.App.Stores.Audio.Actions;
-using FunctionalExtensions;
+using Galvetix.Welnotra.FunctionalExtensions;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
@@ -79,12 +79,12 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
 
             // The server singleton may not exist yet or may already be gone; without the check the
             // refresh calls would throw.
-            if (App.PersistentGameObjectSingleton<WelnotraServer>.Instance == null) {
+            if (App.PersistentGameObjectSingleton<CymasphereServer>.Instance == null) {
                 return;
             }
 
-            App.PersistentGameObjectSingleton<WelnotraServer>.Instance.UpdateUser();
-            App.PersistentGameObjectSingleton<WelnotraServer>.Instance.UpdateProStatus();
+            App.PersistentGameObjectSingleton<CymasphereServer>.Instance.UpdateUser();
+            App.PersistentGameObjectSingleton<CymasphereServer>.Instance.UpdateProStatus();
         }
 
         private void OnDisable() {
@@ -93,11 +93,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
                 return;
             }
 
-            if (App.PersistentGameObjectSingleton<WelnotraServer>.Instance == null) {
+            if (App.PersistentGameObjectSingleton<CymasphereServer>.Instance == null) {
                 return;
             }
 
-            App.PersistentGameObjectSingleton<WelnotraServer>.Instance.UpdateProStatus();
+            App.PersistentGameObjectSingleton<CymasphereServer>.Instance.UpdateProStatus();
         }
 
         private void OnDestroy() {
@@ -135,7 +135,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
                 return;
             }
 
-            Application.OpenURL(App.PersistentGameObjectSingleton<WelnotraServer>.Instance.GetPlansURL());
+            Application.OpenURL(App.PersistentGameObjectSingleton<CymasphereServer>.Instance.GetPlansURL());
         }
 
         /// <summary>
@@ -184,13 +184,13 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
             // The push-or-discard prompt appears only for pro users with unsynced local changes.
             // Everyone else logs out straight away.
             if (App.Cells.Db.Cells.Pro.Value && !manualDbSync.IsSynced) {
-                App.PersistentGameObjectSingleton<WelnotraServer>
+                App.PersistentGameObjectSingleton<CymasphereServer>
                     .Instance
                     .GetSyncStats(App.DbUtils.ProRepository.LastSynced)
                     .Then(stats => {
                         // Item1 of the sync stats drives the text that describes the unsynced
                         // changes.
-                        keepLocalWindowText.text = WelnotraServer.GetUnsyncedChangesText(stats.Item1);
+                        keepLocalWindowText.text = CymasphereServer.GetUnsyncedChangesText(stats.Item1);
                         return PresentationUtils.WaitForInput(keepLocalWindow);
                     })
                     .Then(keepLocal => {
@@ -200,7 +200,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
                             // The push is given a new repository built from the current one rather
                             // than the live instance.
                             var newRepo = new Repository(App.DbUtils.ProRepository);
-                            return App.PersistentGameObjectSingleton<WelnotraServer>.Instance.PushToRemote(newRepo);
+                            return App.PersistentGameObjectSingleton<CymasphereServer>.Instance.PushToRemote(newRepo);
                         }
                         // Cancel rejects with OperationCanceledException, so the Catch below skips
                         // the warning and the user stays logged in.
@@ -211,7 +211,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
                         // changes are dropped.
                         return RSG.Promise.Resolved();
                     })
-                    .Then(App.PersistentGameObjectSingleton<WelnotraServer>.Instance.Logout)
+                    .Then(App.PersistentGameObjectSingleton<CymasphereServer>.Instance.Logout)
                     .Then(CleanupAndQuit)
                     .Catch(e => {
                         if (!(e is OperationCanceledException)) {
@@ -226,7 +226,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Account {
                     });
             } else {
                 // Unlike the sync path, this branch hides the background only on failure.
-                App.PersistentGameObjectSingleton<WelnotraServer>.Instance.Logout()
+                App.PersistentGameObjectSingleton<CymasphereServer>.Instance.Logout()
                     .Then(CleanupAndQuit)
                     .Catch(_ => {
                         background.gameObject.SetActive(false);

@@ -94,7 +94,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 			// If the file never appears, the active instrument stays as it was and only the lock
 			// is released.
 			if (found != -1) {
-				App.Dispatcher.RunOnMainThread(() => {
+				Juce4Unity.ThreadManager.RunOnMainThread(() => {
 					App.DbUtils.UpdatePDb(rep => {
 						rep.ActiveInstrumentPath = instruments[found];
 					});

@@ -61,8 +61,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 		public async Task EnableInstrument() {
 			try {
 				_window.EnablingInstrument(true);
-				App.Dispatcher.RunOnMainThread(() => { loadingSpinner.SetActive(true); });
-				App.Dispatcher.RunOnMainThread(() => {
+				Juce4Unity.ThreadManager.RunOnMainThread(() => { loadingSpinner.SetActive(true); });
+				Juce4Unity.ThreadManager.RunOnMainThread(() => {
 					App.Cells.Audio
 						.Cells.ActionToDispatch.Update(new StopAction());
 				});
@@ -73,7 +73,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 				// The native load runs off the main thread so the UI and spinner stay responsive.
 				await Task.Run(() => { return Juce.SamplerLoadInstrument(InstrumentPath); });
 				PlayerPrefs.SetInt(SynthWindow.SamplerCrashedWhileLoadingInstrument, 0);
-				App.Dispatcher.RunOnMainThread(() => {
+				Juce4Unity.ThreadManager.RunOnMainThread(() => {
 					App.DbUtils.UpdatePDb(rep => {
 						rep.ActiveInstrumentPath = InstrumentPath;
 					});
@@ -86,7 +86,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 			}
 
 			// Runs after both success and failure, so the controls are always unlocked again.
-			App.Dispatcher.RunOnMainThread(() => {
+			Juce4Unity.ThreadManager.RunOnMainThread(() => {
 				_window.EnablingInstrument(false);
 				loadingSpinner.SetActive(false);
 			});

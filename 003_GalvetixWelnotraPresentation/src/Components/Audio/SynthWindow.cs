@@ -152,7 +152,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 		/// thread and outlives this window's coroutines.
 		/// </summary>
 		public void RefreshInstrumentList() {
-			App.Dispatcher.RunOnMainThread(() => {
+			Juce4Unity.ThreadManager.RunOnMainThread(() => {
 				PersistentGameObjectSingleton<DownloadManager>.Instance.StartCoroutine(RefreshInstruments());
 			});
 		}

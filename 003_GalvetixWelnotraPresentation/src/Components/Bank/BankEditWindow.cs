@@ -1,7 +1,7 @@
 using System.Linq;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Michsky.UI.ModernUIPack;
 using TMPro;
@@ -49,7 +49,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
                 if (firstBank == null)
                 {
                     // No more banks, so we assign the first layer
-                    PDb.UpdateActiveLayer(l => l.SetLayer(Domain.DataStructs.Layer.One));
+                    PDb.UpdateActiveLayer(l => l.SetLayer(Domain.DataStructs.Layer.Palette));
                 }
                 else
                 {

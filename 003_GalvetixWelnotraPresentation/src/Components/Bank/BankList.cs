@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using Galvetix.Welnotra.App.Cells;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Values;
@@ -88,8 +88,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
             // smaller heights.
             var addBankSize = PDb.Cells.InterfaceDisplayType.Value switch
             {
-                InterfaceDisplayType.Default => 148f,
-                InterfaceDisplayType.Medium => 120f,
+                InterfaceDisplayType.Cymatic => 148f,
+                InterfaceDisplayType.Square => 120f,
                 _ => 80f
             };
             var layoutElement = addBankArea.GetComponent<LayoutElement>();
@@ -100,14 +100,14 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
         {
             var bank = entry.ShouldBeA<Domain.Repository.Models.Bank>();
             var bankObj =  BankListItem.Create(
-                PDb.Cells.InterfaceDisplayType.Value == InterfaceDisplayType.Default ? bankPrefab : simpleBankPrefab, 
+                PDb.Cells.InterfaceDisplayType.Value == InterfaceDisplayType.Cymatic ? bankPrefab : simpleBankPrefab, 
                 list, 
                 bank, bankEditWindow);
             // Default density keeps the prefab's own height; the cast assumes the simple prefab's
             // cymatics are CymaticImageSimple.
             switch (PDb.Cells.InterfaceDisplayType.Value)
             {
-                case InterfaceDisplayType.Medium:
+                case InterfaceDisplayType.Square:
                     bankObj.GetComponent<LayoutElement>().preferredHeight = 108f;
                     foreach (var cymatic in bankObj.cymatics)
                     {
@@ -115,7 +115,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
                     }
 
                     break;
-                case InterfaceDisplayType.Small:
+                case InterfaceDisplayType.Rectangle:
                     bankObj.GetComponent<LayoutElement>().preferredHeight = 80f;
                     foreach (var cymatic in bankObj.cymatics)
                     {

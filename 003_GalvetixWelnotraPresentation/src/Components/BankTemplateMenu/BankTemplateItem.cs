@@ -1,6 +1,5 @@
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.DataStructs;
-using Galvetix.Welnotra.Domain.Repository.Defaults.Scripts;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Presentation.Components.Cymatics;
@@ -80,7 +79,7 @@ namespace Galvetix.Welnotra.Presentation.Components.BankTemplateMenu
                 var scale = bankTemplate.Scales[i];
                 // Empty scale slots are drawn grey instead of taking the theme colour for their
                 // position.
-                var scaleColor = scale == Domain.DataStructs.Scale.Empty ? 
+                var scaleColor = scale == Domain.DataStructs.Scale.blank ? 
                     Color.gray : 
                     theme[i].ToColor();
                 cymatics[i].image.color = scaleColor;

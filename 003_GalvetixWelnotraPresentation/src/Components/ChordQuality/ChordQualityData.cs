@@ -1,7 +1,6 @@
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain;
 using Galvetix.Welnotra.Domain.DataStructs;
-using Galvetix.Welnotra.Domain.Music;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Domain.VoicingGenerator;
@@ -14,13 +13,13 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
         {
             // Scale tiles other than Spectrum show a key-prefixed quality; all else falls back to
             // diatonic chord names.
-            if (entry is Cymatic cymatic && cymatic.Scale != Scale.Spectrum)
+            if (entry is Cymatic cymatic && cymatic.Scale != Scale.chromatic)
             {
                 var avoidType = entry.Setting.SmartChord.Value.Avoid;
                 // Forcing avoidance only upgrades None to ExcessChordTones; an explicit avoid
                 // setting is kept.
                 var avoidOverride = forceAvoid && avoidType == AvoidType.None
-                    ? AvoidType.ExcessChordTones
+                    ? AvoidType.Chord
                     : avoidType;
 
                 // The plain quality is computed with no avoidance so it can be compared against
@@ -34,9 +33,9 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
             }
             else
             {
-                var quality = VoicingConverter.ToChordQuality(Scale.Diatonic, chord, AvoidType.None);
+                var quality = VoicingConverter.ToChordQuality(Scale.ionian, chord, AvoidType.None);
                 // Chord tiles always compare against ExcessChordTones, whatever the setting.
-                var avoid = VoicingConverter.ToChordQuality(Scale.Diatonic, chord, AvoidType.ExcessChordTones);
+                var avoid = VoicingConverter.ToChordQuality(Scale.ionian, chord, AvoidType.Chord);
                 return ChordQuality.Chord(chord, quality, avoid);
             }
         }

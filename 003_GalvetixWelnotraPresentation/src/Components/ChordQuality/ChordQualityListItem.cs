@@ -22,7 +22,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
         [SerializeField] private Michsky.UI.Shift.UIManagerImage image;
         
         public ChordQualityData.ChordQuality ChordQuality { get; private set; }
-        public Chord Chord { get; private set; } = Data.FindDefaultChord(ChordType.Major7);
+        public Chord Chord { get; private set; } = Data.FindDefaultChord(ChordType.Seventh);
         public UnityEvent<Chord> clicked = new UnityEvent<Chord>();
         
         private bool _initialized = false;

@@ -37,7 +37,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
         [SerializeField] private SelectableButton[] voiceCountButtons;
         [SerializeField] private SelectableButton[] chordMemberButtons;
         
-        public Layer RestoreToLayerOnClose { get; set; } = Layer.Database;
+        public Layer RestoreToLayerOnClose { get; set; } = Layer.Any;
         private readonly List<ChordQualityListItem> _chordQualityListItems = new List<ChordQualityListItem>();
         private readonly List<ChordQualityListItem> _additionalChordQualityListItems = new List<ChordQualityListItem>();
         private readonly List<int> _selectedChordMembers = new List<int>();
@@ -124,10 +124,10 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
 
             // After a restore, _changeLayerOnClose is already true, so the early return leaves it
             // unchanged.
-            if (_changeLayerOnClose && RestoreToLayerOnClose is not Layer.Database)
+            if (_changeLayerOnClose && RestoreToLayerOnClose is not Layer.Any)
             {
                 App.Cells.PDb.UpdateActiveLayer(l => l.SetLayer(RestoreToLayerOnClose));
-                RestoreToLayerOnClose = Layer.Database;
+                RestoreToLayerOnClose = Layer.Any;
                 return;
             }
 
@@ -170,7 +170,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
                     }
 
                     listItem.gameObject.SetActive(listItem.Chord.Type is 
-                        ChordType.Major7Sharp11 or ChordType.Dominant7Sharp11 or ChordType.Ninth);
+                        ChordType.Eleventh or ChordType.Ninth);
                     continue;
                 }
                 
@@ -184,7 +184,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
                 
                 // With no scale, intervals are resolved in Major. An empty member selection
                 // matches every chord, because All is true on an empty set.
-                var scale = qualityCircle.scale == Scale.None ? Scale.Major : qualityCircle.scale ;
+                var scale = qualityCircle.scale == Scale.blank ? Scale.ionian : qualityCircle.scale ;
                 var intervals = VoicingConverter.ToChordQuality(scale, listItem.Chord, AvoidType.None).Value
                     .Select(x => Data.IntervalOffsets[x]).ToArray();
                 listItem.gameObject.SetActive(_selectedChordMembers
@@ -346,7 +346,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
             
             if (selectedEntry.Value is Cymatic cymatic)
             {
-                qualityCircleArea.SetActive(cymatic.Scale != Scale.None);
+                qualityCircleArea.SetActive(cymatic.Scale != Scale.blank);
                 qualityCircle.chord = cymatic.Setting.Chord.Value;
                 qualityCircle.scale = cymatic.Scale;
                 qualityCircle.avoid = cymatic.Setting.SmartChord.Value.Avoid;
@@ -383,7 +383,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
             var chordQuality =
                 ChordQualityData.CalculateChordQuality(
                     App.Cells.PDb.Cells.SelectedEntry.Value, 
-                    qualityCircle.chord ?? Data.FindDefaultChord(ChordType.Major7), 
+                    qualityCircle.chord ?? Data.FindDefaultChord(ChordType.Seventh), 
                     qualityCircle.key);
             
             selectedQuality.text = chordQuality.OriginalDisplayText;

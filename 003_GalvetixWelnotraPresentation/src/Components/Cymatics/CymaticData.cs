@@ -7,7 +7,6 @@ using Galvetix.Welnotra.App.Stores.Audio.Actions;
 using Galvetix.Welnotra.App.Stores.Audio.States;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository;
-using Galvetix.Welnotra.Domain.Repository.Actions;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values;
@@ -19,12 +18,12 @@ using Galvetix.Welnotra.StateManagement.CellStructure.Interface;
 using Galvetix.Welnotra.Utils;
 using Db = Galvetix.Welnotra.App.Cells.Db;
 using PDb = Galvetix.Welnotra.App.Cells.PDb;
-using Audio = Galvetix.Welnotra.App.Cells.Audio;
 using Quality = Galvetix.Welnotra.Domain.DataStructs.Quality;
 using Scale = Galvetix.Welnotra.Domain.DataStructs.Scale;
 
 namespace Galvetix.Welnotra.Presentation.Components.Cymatics
 {
+    using Audio = Galvetix.Welnotra.App.Cells.Audio;
     public class CymaticData : MyDisposable
     {
         public CymaticId CymaticId { get; }
@@ -209,7 +208,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
         {
             // A blank expression shows gray. Any other expression takes the theme colour at the
             // pad's slot index.
-            return _expression.Value?.Scale != Scale.Unknown ? theme[index].ToColor() : Color.gray;
+            return _expression.Value?.Scale != Scale.blank ? theme[index].ToColor() : Color.gray;
         }
 
         private static string MapPrefix(
@@ -224,7 +223,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
             return cymatic?.Setting.ChordPrefix.Value switch
             {
                 ChordPrefix.Letter => enharmonic.Name(),
-                ChordPrefix.Degree => degree.Name(),
+                ChordPrefix.Numeral => degree.Name(),
                 ChordPrefix.Solfege => solfege.Name(),
                 _ => string.Empty
             };
@@ -233,7 +232,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
         private static string MapTitle(string prefix, Expression? expression)
         {
             // A missing or blank expression gets an empty title, so no quality name is shown.
-            if (expression == null || expression.Scale == Scale.Unknown)
+            if (expression == null || expression.Scale == Scale.blank)
             {
                 return "";
             }
@@ -249,7 +248,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
         {
             AudioState audioState = Audio.Cells.State.Value;
             // A missing expression does not count as blank here.
-            bool blank = _expression.Value?.Scale == Scale.Unknown;
+            bool blank = _expression.Value?.Scale == Scale.blank;
             bool bankEditMode = PDb.Cells.BankEditMode.Value;
 
             ICymaticImage button = _cymaticImages[_buttonIndex.Value];

@@ -11,6 +11,7 @@ using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Presentation.Animation;
 using Galvetix.Welnotra.Presentation.Setup;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.Cymatics
 {
@@ -223,7 +224,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
             }
 
             // Dispatched for any pointer button, including those that raise no PointerDown.
-            Events.CymaticClickedEvent.Dispatch(CymaticId);
+            App.Events.CymaticClickedEvent.Dispatch(CymaticId);
         }
 
         private void OnPointerUp(PointerEventData e)

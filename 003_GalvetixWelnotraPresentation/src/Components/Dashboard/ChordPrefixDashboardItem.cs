@@ -1,4 +1,4 @@
-using Galvetix.Welnotra.App.Cells.PDb;
+using static Galvetix.Welnotra.App.Cells.PDb;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Presentation.Components.Dashboard.Abstract;
@@ -24,14 +24,14 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard
         protected override void HandleSelectedEntryChanged(SettingEntry entry)
         {
             // When no entry is selected, Root is shown.
-            var prefix = entry?.Setting.ChordPrefix.Value ?? ChordPrefix.Root;
+            var prefix = entry?.Setting.ChordPrefix.Value ?? ChordPrefix.Letter;
 
             value.text = prefix.Name();
         }
 
         private void ToggleChordPrefix()
         {
-            var chordPrefix = Cells.GetDbSelectedEntry()?.Setting.ChordPrefix;
+            var chordPrefix = GetDbSelectedEntry()?.Setting.ChordPrefix;
             if (chordPrefix != null)
             {
                 App.DbUtils.UpdateDb(_ =>
@@ -40,11 +40,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard
                     // different order from the degree label cycle.
                     chordPrefix.LocalValue = chordPrefix.Value switch
                     {
-                        ChordPrefix.Default => ChordPrefix.Root,
-                        ChordPrefix.Root    => ChordPrefix.Numeral,
+                        ChordPrefix.None => ChordPrefix.Letter,
+                        ChordPrefix.Letter    => ChordPrefix.Numeral,
                         ChordPrefix.Numeral => ChordPrefix.Solfege,
-                        ChordPrefix.Solfege => ChordPrefix.Default,
-                        _                   => ChordPrefix.Root
+                        ChordPrefix.Solfege => ChordPrefix.None,
+                        _                   => ChordPrefix.Letter
                     };
 
                     // Editing the value locally stops the entry from following its parent, so the

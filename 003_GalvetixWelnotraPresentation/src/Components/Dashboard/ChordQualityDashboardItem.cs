@@ -54,7 +54,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard {
         private void UpdateInversion (Galvetix.Welnotra.Domain.Repository.Models.Abstract.SettingEntry entry) {
             Galvetix.Welnotra.Domain.Repository.Models.Cymatic cymatic = entry as Galvetix.Welnotra.Domain.Repository.Models.Cymatic;
             // No cymatic, or a cymatic with no scale, always hides the inversion line.
-            if (cymatic != null && cymatic.Scale != Galvetix.Welnotra.Domain.DataStructs.Scale.None) {
+            if (cymatic != null && cymatic.Scale != Galvetix.Welnotra.Domain.DataStructs.Scale.blank) {
                 Galvetix.Welnotra.App.Stores.Audio.States.AudioState state = Galvetix.Welnotra.App.Cells.Audio.Cells.State.Value;
                 Galvetix.Welnotra.App.Stores.Audio.States.AudioState previousState = Galvetix.Welnotra.App.Cells.Audio.Cells.State.PrevValue;
                 Galvetix.Welnotra.Domain.Repository.Models.APSetting apSetting = Galvetix.Welnotra.App.Cells.Db.Cells.ActivePalette.Value.APSetting;

@@ -34,7 +34,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard {
             case Galvetix.Welnotra.Domain.DataStructs.ChordPrefix.Letter:
                 text = Galvetix.Welnotra.Domain.DataStructs.LetterExtensions.Name(cymatic.EnharmonicPrefix(key));
                 break;
-            case Galvetix.Welnotra.Domain.DataStructs.ChordPrefix.Degree:
+            case Galvetix.Welnotra.Domain.DataStructs.ChordPrefix.Numeral:
                 text = Galvetix.Welnotra.Domain.DataStructs.DegreeExtensions.Name(cymatic.EnharmonicDegree(key));
                 break;
             case Galvetix.Welnotra.Domain.DataStructs.ChordPrefix.Solfege:

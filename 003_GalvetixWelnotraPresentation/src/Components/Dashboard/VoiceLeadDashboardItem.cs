@@ -6,6 +6,7 @@ using Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks;
 using UnityEngine;
 using UnityEngine.UI;
 using Galvetix.Welnotra.Utils.Assertions;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.Dashboard {
     /// <summary>

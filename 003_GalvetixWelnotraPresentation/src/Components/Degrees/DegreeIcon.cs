@@ -1,4 +1,4 @@
-using Galvetix.Welnotra.App.Cells.PDb;
+using static Galvetix.Welnotra.App.Cells.PDb;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
@@ -41,8 +41,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Degrees
 
             // The outline is shown only with the simple sprite, meaning any display type other
             // than Default.
-            outline.gameObject.SetActive(displayType != InterfaceDisplayType.Default);
-            icon.sprite = displayType == InterfaceDisplayType.Default ? _cymaticSprite : simpleSprite;
+            outline.gameObject.SetActive(displayType != InterfaceDisplayType.Cymatic);
+            icon.sprite = displayType == InterfaceDisplayType.Cymatic ? _cymaticSprite : simpleSprite;
         }
     }
 }

@@ -1,4 +1,4 @@
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.VoicingGenerator;
@@ -6,6 +6,7 @@ using Galvetix.Welnotra.StateManagement.CellStructure;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using Galvetix.Welnotra.StateManagement.CellStructure.Interface;
 using Galvetix.Welnotra.Utils;
+using MathE = Galvetix.Welnotra.Utils.MathE;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.VoicingGenerator;
-using Galvetix.Welnotra.Presentation.Transitions.Enums;
 using Galvetix.Welnotra.Utils.Assertions;
 using TMPro;
 using UniRx;
@@ -52,7 +51,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Degrees {
 
             // Default prefix shows neither the numeral nor the text label.
             numeralImage.gameObject.SetActive(prefix == ChordPrefix.Numeral);
-            letterText.gameObject.SetActive(prefix == ChordPrefix.Root || prefix == ChordPrefix.Solfege);
+            letterText.gameObject.SetActive(prefix == ChordPrefix.Letter || prefix == ChordPrefix.Solfege);
 
             // Root and Solfège share letterText, so the text is recomputed whenever the prefix
             // changes.

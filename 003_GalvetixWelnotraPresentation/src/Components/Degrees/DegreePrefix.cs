@@ -1,4 +1,4 @@
-using Galvetix.Welnotra.App.Cells.PDb;
+using static Galvetix.Welnotra.App.Cells.PDb;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Presentation.Animation;
 using UnityEngine;
@@ -26,10 +26,10 @@ namespace Galvetix.Welnotra.Presentation.Components.Degrees {
                 // Order: Default, Numeral, Solfège, Root, then back to Default. Any unknown value
                 // restarts at Numeral.
                 account.DegreePrefix = rep.Account.DegreePrefix switch {
-                    ChordPrefix.Default => ChordPrefix.Numeral,
+                    ChordPrefix.None => ChordPrefix.Numeral,
                     ChordPrefix.Numeral => ChordPrefix.Solfege,
-                    ChordPrefix.Solfege => ChordPrefix.Root,
-                    ChordPrefix.Root => ChordPrefix.Default,
+                    ChordPrefix.Solfege => ChordPrefix.Letter,
+                    ChordPrefix.Letter => ChordPrefix.None,
                     _ => ChordPrefix.Numeral
                 };
             });

@@ -1,5 +1,5 @@
 using System.Collections;
-using Galvetix.Welnotra.App.Cells.PDb;
+using static Galvetix.Welnotra.App.Cells.PDb;
 using UnityEngine;
 using UnityEngine.UI;
 

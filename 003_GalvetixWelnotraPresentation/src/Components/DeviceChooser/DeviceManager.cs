@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Logging;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Presentation.MidiExtensions;

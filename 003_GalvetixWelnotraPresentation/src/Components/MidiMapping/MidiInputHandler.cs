@@ -40,7 +40,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
         {
             // Device events may arrive off the main thread; Unity objects and the targets are only
             // touched inside this dispatched block.
-            App.Dispatcher.RunOnMainThread(() =>
+            Juce4Unity.ThreadManager.RunOnMainThread(() =>
             {
                 var deviceName = input.Name;
 
@@ -71,9 +71,9 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
 
                 // Many devices send NoteOn with velocity 0 in place of NoteOff, so it is
                 // normalised here before matching and before subscribers see it.
-                if (command == MidiCommand.NoteOn && newVal == 0)
+                if (command == MidiCommand.MidiNoteOn && newVal == 0)
                 {
-                    command = MidiCommand.NoteOff;
+                    command = MidiCommand.MidiNoteOff;
                 }
 
                 // Captured before invoking subscribers, so a handler that changes Listening during
@@ -91,7 +91,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
                     if (!map.Enabled || map.DeviceName != deviceName) return false;
                     // A NoteOn mapping also matches NoteOff, since NoteOn with velocity 0 was
                     // rewritten to NoteOff above; this lets toggle targets see the release.
-                    if (!(map.Command == command || (map.Command == MidiCommand.NoteOn && command == MidiCommand.NoteOff))) return false;
+                    if (!(map.Command == command || (map.Command == MidiCommand.MidiNoteOn && command == MidiCommand.MidiNoteOff))) return false;
                     return map.ControlType == (byte) control;
                 });
 
@@ -100,13 +100,13 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
                     // Get components that handle a specific setting
                     var targets = _targets.Where(t => t.HandlesSetting == map.SettingName);
 
-                    var isNoteOn = command == MidiCommand.NoteOn;
-                    var isNoteOff = command == MidiCommand.NoteOff;
+                    var isNoteOn = command == MidiCommand.MidiNoteOn;
+                    var isNoteOff = command == MidiCommand.MidiNoteOff;
 
                     // For each component, get the handler function.
                     foreach (var target in targets) {
                         switch (map.ControlDirection) {
-                            case ControlDirection.Input:
+                            case ControlDirection.MomentarySwitch:
                                 if (target is IBooleanTarget || target is ISetterTarget)
                                 {
                                     // Fires only on the mapped command, so the NoteOff that also
@@ -117,8 +117,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
                                     }
                                 }
                                 break;
-                            case ControlDirection.InputOutput:
-                            case ControlDirection.Toggle:
+                            case ControlDirection.Momentary:
+                            case ControlDirection.Switch:
                                 if (target is IBooleanTarget)
                                 {
                                     // Notes become full on or off: NoteOn gives 127, NoteOff gives
@@ -126,7 +126,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
                                     target.Trigger(map, isNoteOn ? 127 : isNoteOff ? 0 : newVal);
                                 }
                                 break;
-                            case ControlDirection.Output:
+                            case ControlDirection.Continuous:
                                 if (target is IContinuousTarget)
                                 {
                                     // Values outside the mapping's inclusive range are ignored,
@@ -138,7 +138,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
                                     }
                                 }
                                 break;
-                            case ControlDirection.OutputOneShot:
+                            case ControlDirection.Trigger:
                                 if (target is IBooleanTarget)
                                 {
                                     if (command == map.Command)

@@ -16,6 +16,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
     /// <summary>
@@ -104,7 +105,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             commands.options.Clear();
             // NoteOff is left out of the choices. A stored NoteOff mapping will not find a
             // matching entry when UpdateCommands selects by name.
-            commands.AddOptions(MidiCommandExtensions.Names.Where(kv => kv.Key != MidiCommand.NoteOff)
+            commands.AddOptions(MidiCommandExtensions.Names.Where(kv => kv.Key != MidiCommand.MidiNoteOff)
                 .Select(kv => kv.Value).ToList());
             commands.RefreshShownValue();
 
@@ -311,9 +312,9 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
         /// Off and On.
         /// </summary>
         private void UpdateControlDirections(Domain.Repository.Values.MidiMapping.MidiMapping mapping) {
-            var useMinMax = mapping.ControlDirection == ControlDirection.Absolute ||
-                            mapping.ControlDirection == ControlDirection.Toggle ||
-                            mapping.ControlDirection == ControlDirection.Hold;
+            var useMinMax = mapping.ControlDirection == ControlDirection.Continuous ||
+                            mapping.ControlDirection == ControlDirection.Switch ||
+                            mapping.ControlDirection == ControlDirection.Momentary;
             controlMin.gameObject.SetActive(useMinMax);
             controlMax.gameObject.SetActive(useMinMax);
 
@@ -323,15 +324,15 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             var shouldUseBoolean = mapping.IsBooleanCommand() || mapping.IsBooleanControl();
             controlDirections.options.Clear();
             if (shouldUseBoolean) {
-                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Off.Name()));
-                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.On.Name()));
-                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Toggle.Name()));
-                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Hold.Name()));
+                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Trigger.Name()));
+                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.MomentarySwitch.Name()));
+                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Switch.Name()));
+                controlDirections.options.Add(new TMP_Dropdown.OptionData(ControlDirection.Momentary.Name()));
             } else {
                 controlDirections.AddOptions(new System.Collections.Generic.List<string> {
-                    ControlDirection.Absolute.Name(),
-                    ControlDirection.Toggle.Name(),
-                    ControlDirection.Hold.Name()
+                    ControlDirection.Continuous.Name(),
+                    ControlDirection.Switch.Name(),
+                    ControlDirection.Momentary.Name()
                 });
             }
 
@@ -351,16 +352,16 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             // number, or a controller index. ChannelPressure and PitchWheel have no control, so
             // the dropdown is hidden.
             switch (mapping.Command) {
-                case MidiCommand.NoteOff:
-                case MidiCommand.NoteOn:
+                case MidiCommand.MidiNoteOff:
+                case MidiCommand.MidiNoteOn:
                     controlTypes.gameObject.SetActive(true);
                     controlTypes.AddOptions(_voiceNames);
                     break;
-                case MidiCommand.ChannelPressure:
-                case MidiCommand.PitchWheel:
+                case MidiCommand.MidiAftertouch:
+                case MidiCommand.MidiPitchBend:
                     controlTypes.gameObject.SetActive(false);
                     break;
-                case MidiCommand.ProgramChange:
+                case MidiCommand.MidiProgramChange:
                     controlTypes.gameObject.SetActive(true);
                     controlTypes.AddOptions(_programNames);
                     break;
@@ -398,7 +399,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
         private void UpdateSettingMode(Domain.Repository.Values.MidiMapping.MidiMapping mapping) {
             // With no target setting, the modes dropdown keeps whatever state it had before.
             if (mapping.SettingName == SettingName.None) return;
-            if (mapping.MidiSettingType == MidiSettingType.Select) {
+            if (mapping.MidiSettingType == MidiSettingType.SelectLayer) {
                 settingModes.gameObject.SetActive(false);
                 return;
             }
@@ -425,8 +426,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             var options = new System.Collections.Generic.List<string>();
 
             // If the mapping type is select, then we should only use the cell selector.
-            if (mapping.MidiSettingType == MidiSettingType.Select) {
-                options.Add(SettingName.Cell.Name());
+            if (mapping.MidiSettingType == MidiSettingType.SelectLayer) {
+                options.Add(SettingName.Select.Name());
                 settingName.gameObject.SetActive(false);
             } else { 
                 settingName.gameObject.SetActive(true);
@@ -434,20 +435,20 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
                 foreach (var target in _targets) {
                     if (target.HandlesSetting == SettingName.None) continue;
                     // Cell targets are offered only for Individual and IncludeCymatic mappings.
-                    if (target.HandlesSetting == SettingName.Cell) {
+                    if (target.HandlesSetting == SettingName.Select) {
                         // If the setting name is cell, and the midi setting isn't individual or cymatic in bank, continue.
-                        if (mapping.MidiSettingType != MidiSettingType.Individual &&
-                            mapping.MidiSettingType != MidiSettingType.IncludeCymatic)
+                        if (mapping.MidiSettingType != MidiSettingType.Specific &&
+                            mapping.MidiSettingType != MidiSettingType.Index)
                             continue;
                     }
 
                     // Otherwise, we check if the target supports the current mode.
-                    var absoluteAndContinuous = mapping.ControlDirection == ControlDirection.Absolute &&
+                    var absoluteAndContinuous = mapping.ControlDirection == ControlDirection.Continuous &&
                                                 target is IContinuousTarget;
                     // Any direction other than Absolute counts as boolean, including Toggle and
                     // Hold.
-                    var isBoolean = mapping.ControlDirection != ControlDirection.Absolute && target is IBooleanTarget;
-                    var isSetter = mapping.ControlDirection == ControlDirection.On && target is ISetterTarget;
+                    var isBoolean = mapping.ControlDirection != ControlDirection.Continuous && target is IBooleanTarget;
+                    var isSetter = mapping.ControlDirection == ControlDirection.MomentarySwitch && target is ISetterTarget;
                     var handledLayers = target.HandlesLayers().ToList();
                     // A target that lists no layers is accepted on every layer.
                     var handlesLayer = !handledLayers.Any() || handledLayers.Contains(mapping.Layer);
@@ -470,37 +471,37 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             settingType.ClearOptions();
             _settingTypeOptions.Clear();
             switch (mapping.Layer) {
-                case Layer.Mode:
+                case Layer.Any:
                     AddSettingTypeOptions(new System.Collections.Generic.List<(string, MidiSettingType)> {
-                        ("Active Layer", MidiSettingType.Direct)
+                        ("Active Layer", MidiSettingType.ActiveLayer)
                     });
                     break;
-                case Layer.Global:
+                case Layer.Account:
                     AddSettingTypeOptions(new System.Collections.Generic.List<(string, MidiSettingType)> {
-                        ("Global", MidiSettingType.Direct),
-                        ("Select Global Layer", MidiSettingType.Select)
+                        ("Global", MidiSettingType.ActiveLayer),
+                        ("Select Global Layer", MidiSettingType.SelectLayer)
                     });
                     break;
                 case Layer.Palette:
                     AddSettingTypeOptions(new System.Collections.Generic.List<(string, MidiSettingType)> {
-                        ("Active Palette", MidiSettingType.Direct),
-                        ("Specific Palette", MidiSettingType.Individual),
-                        ("Select Palette Layer", MidiSettingType.Select)
+                        ("Active Palette", MidiSettingType.ActiveLayer),
+                        ("Specific Palette", MidiSettingType.Specific),
+                        ("Select Palette Layer", MidiSettingType.SelectLayer)
                     });
                     break;
                 case Layer.Bank:
                     AddSettingTypeOptions(new System.Collections.Generic.List<(string, MidiSettingType)> {
-                        ("Active Bank", MidiSettingType.Direct),
-                        ("Specific Bank", MidiSettingType.Individual),
-                        ("Select Bank Layer", MidiSettingType.Select)
+                        ("Active Bank", MidiSettingType.ActiveLayer),
+                        ("Specific Bank", MidiSettingType.Specific),
+                        ("Select Bank Layer", MidiSettingType.SelectLayer)
                     });
                     break;
                 case Layer.Cymatic:
                     AddSettingTypeOptions(new System.Collections.Generic.List<(string, MidiSettingType)> {
-                        ("Active Cymatic", MidiSettingType.Direct),
-                        ("Specific Cymatic", MidiSettingType.Individual),
-                        ("Cymatic in active Bank", MidiSettingType.IncludeCymatic),
-                        ("Select Cymatic Layer", MidiSettingType.Select)
+                        ("Active Cymatic", MidiSettingType.ActiveLayer),
+                        ("Specific Cymatic", MidiSettingType.Specific),
+                        ("Cymatic in active Bank", MidiSettingType.Index),
+                        ("Select Cymatic Layer", MidiSettingType.SelectLayer)
                     });
                     break;
             }
@@ -508,8 +509,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             // Select is offered only when the direction is On. Removing the option shifts the
             // dropdown indices but leaves _settingTypeOptions unchanged, so from then on the
             // indices of the two lists differ.
-            if (mapping.ControlDirection != ControlDirection.On) {
-                settingType.options.Remove(settingType.options.Find(o => o.text == MidiSettingType.Select.Name()));
+            if (mapping.ControlDirection != ControlDirection.MomentarySwitch) {
+                settingType.options.Remove(settingType.options.Find(o => o.text == MidiSettingType.SelectLayer.Name()));
             }
 
             // IndexOf returns -1 when the stored type is not listed for this layer.

@@ -8,6 +8,7 @@ using Michsky.UI.ModernUIPack;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping
 {

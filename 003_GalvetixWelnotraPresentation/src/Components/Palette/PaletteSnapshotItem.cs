@@ -10,7 +10,7 @@ using Galvetix.Welnotra.StateManagement.CellStructure;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using Galvetix.Welnotra.Utils;
 using Galvetix.Welnotra.Utils.Assertions;
-using FunctionalExtensions;
+using Galvetix.Welnotra.FunctionalExtensions;
 using JetBrains.Annotations;
 using TMPro;
 using UnityEngine;

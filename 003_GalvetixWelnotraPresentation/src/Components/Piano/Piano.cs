@@ -11,7 +11,7 @@ using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Galvetix.Welnotra.Presentation.MidiExtensions;
 using Galvetix.Welnotra.Presentation.Window;
 using Galvetix.Welnotra.Utils.MathE;
-using FunctionalExtensions;
+using Galvetix.Welnotra.FunctionalExtensions;
 using UnityEngine;
 using Cymatic = Galvetix.Welnotra.Domain.Repository.Models.Cymatic;
 using Cells = Galvetix.Welnotra.App.Cells;
@@ -146,17 +146,17 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
 
                 string displayText = string.Empty;
                 switch (Cells.PDb.Cells.PianoDisplayType.Value) {
-                    case PianoDisplayType.LETTERS:
+                    case PianoDisplayType.Pitch:
                         displayText = voice.Letter.DisplayName();
                         break;
-                    case PianoDisplayType.DEGREES:
+                    case PianoDisplayType.ChordTone:
                         // Relies on ChordTones being in the same order as Played, so voiceIdx
                         // indexes both.
                         displayText = audioState.GeneratedResult.Value.ChordTones[voiceIdx].ScaleName();
                         if (voice.Bass)
                             displayText = displayText == "R" ? "B" : $"{displayText} B";
                         break;
-                    case PianoDisplayType.SOLFEGE: {
+                    case PianoDisplayType.Solfege: {
                         var letterIndex = Data.LetterMidiValue[voice.Letter] - Data.LetterMidiValue[Cells.Db.Cells.Key.Value];
                         // Wraps the semitone distance from the key into 0 to 11. For example, key
                         // A (9) to C (0) gives -9, which wraps to 3.
@@ -165,7 +165,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
                             .EnharmonicSolfege(Cells.Db.Cells.Key.Value).Name();
                         break;
                     }
-                    case PianoDisplayType.NUMBERS:
+                    case PianoDisplayType.Voice:
                         displayText = voice.Bass
                             ? "B"
                             : (audioState.Played.Bass.Count > 0 ? voiceIdx : voiceIdx + 1).ToString();

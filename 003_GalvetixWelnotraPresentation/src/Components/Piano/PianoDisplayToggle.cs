@@ -31,11 +31,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
         private void ToggleMode() {
             DbUtils.UpdatePDb(rep => {
                 rep.PianoDisplayType = rep.PianoDisplayType switch {
-                    PianoDisplayType.LETTERS => PianoDisplayType.DEGREES,
-                    PianoDisplayType.DEGREES => PianoDisplayType.SOLFEGE,
-                    PianoDisplayType.SOLFEGE => PianoDisplayType.NUMBERS,
-                    PianoDisplayType.NUMBERS => PianoDisplayType.LETTERS,
-                    _ => PianoDisplayType.DEGREES
+                    PianoDisplayType.Pitch => PianoDisplayType.ChordTone,
+                    PianoDisplayType.ChordTone => PianoDisplayType.Solfege,
+                    PianoDisplayType.Solfege => PianoDisplayType.Voice,
+                    PianoDisplayType.Voice => PianoDisplayType.Pitch,
+                    _ => PianoDisplayType.ChordTone
                 };
 
                 CLogger.Instance.Log("Changed piano display type to " + rep.PianoDisplayType.Name());

@@ -117,7 +117,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
         private void UpdateColor() {
             // Cell and MIDI callbacks may arrive off the main thread, and material access must
             // happen on Unity's main thread.
-            App.Dispatcher.RunOnMainThread(() => {
+            Juce4Unity.ThreadManager.RunOnMainThread(() => {
                 // Enharmonic letters map to one theme slot, so C sharp and D flat share a colour.
                 var color = App.Cells.Db.Cells.ActiveTheme.Value[Data.Letters.IndexOf(letter.ToCommonEquivalent())].ToColor();
                 var sequencer = App.Cells.Db.Cells.Sequencer.Value.Value;

@@ -27,9 +27,9 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
         
         [SerializeField] private ScaleGroupItem[] scaleDegrees =
         {
-            new (Degree.I, Scale.ChrostianMinor),
-            new (Degree.IV, Scale.ChrostianMajor),
-            new (Degree.VII, Scale.ChurchWhiteKeys),
+            new (Degree.I, Scale.ionian),
+            new (Degree.IV, Scale.lydian),
+            new (Degree.VII, Scale.locrian),
         };
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
         /// Layer that was active before this window switched to SCALE; NONE means there is nothing
         /// to restore.
         /// </summary>
-        private Layer _restoreToLayerOnClose = Layer.NONE;
+        private Layer _restoreToLayerOnClose = Layer.Any;
         /// <summary>
         /// Cleared by OpenChordMenu so the next Close leaves the layer alone; Close sets it back to
         /// true afterwards.
@@ -140,17 +140,17 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
             var activeLayer = Cells.PDb.Cells.ActiveLayer.Value.Layer;
             // Only remember the previous layer when it differs from SCALE, so reopening while
             // already on SCALE keeps the earlier value.
-            if (activeLayer != Layer.SCALE) {
+            if (activeLayer != Layer.Cymatic) {
                 _restoreToLayerOnClose = activeLayer;
-                Cells.PDb.UpdateActiveLayer(l => l.SetLayer(Layer.SCALE));
+                Cells.PDb.UpdateActiveLayer(l => l.SetLayer(Layer.Cymatic));
             }
 
             // Select scale group button depending on active scale
             var item = Cells.PDb.Cells.LastSelectedCymatic.Value;
             // With no selection or no scale set, MAJOR is shown. First throws if no serialized
             // button has the chosen group.
-            ScaleGroup activeGroup = item is null || item.Scale == Scale.NONE
-                ? ScaleGroup.MAJOR
+            ScaleGroup activeGroup = item is null || item.Scale == Scale.blank
+                ? ScaleGroup.ModesOfMajor
                 : Data.ScaleGroupContaining(item.Scale);
             
             OnScaleGroupClicked(scaleGroups.First(x => x.ScaleGroup == activeGroup));
@@ -179,7 +179,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
                 return;
 
             DbUtils.UpdateDb(rep => {
-                rep.Cymatics[cymaticId].Scale = Scale.NONE;
+                rep.Cymatics[cymaticId].Scale = Scale.blank;
             }, flush: false);
         }
 
@@ -188,9 +188,9 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
 
             // Restores only once. If the chord window took over, the flag is just reset so a later
             // Close restores normally.
-            if (_changeLayerOnClose && _restoreToLayerOnClose != Layer.NONE) {
+            if (_changeLayerOnClose && _restoreToLayerOnClose != Layer.Any) {
                 Cells.PDb.UpdateActiveLayer(l => l.SetLayer(_restoreToLayerOnClose));
-                _restoreToLayerOnClose = Layer.NONE;
+                _restoreToLayerOnClose = Layer.Any;
             }
             else
                 _changeLayerOnClose = true;
@@ -234,12 +234,12 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
             // SPECIAL and PENTATONIC use a flat filtered list. Every other group is shown through
             // the scale family degree view.
             switch (clicked.ScaleGroup) {
-                case ScaleGroup.SPECIAL:
-                case ScaleGroup.PENTATONIC:
+                case ScaleGroup.Other:
+                case ScaleGroup.Symmetrical:
                     scaleListContainer.SetActive(true);
                     scaleFamilyContainer.gameObject.SetActive(false);
                     qualityCircleContainer.SetActive(Cells.PDb.Cells.LastSelectedCymatic.Value?.Scale !=
-                                                     Scale.NONE);
+                                                     Scale.blank);
 
                     // now filter list items
                     var valueGroup = Data.ScaleGroups[clicked.ScaleGroup];
@@ -253,7 +253,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
                     scaleListContainer.SetActive(false);
                     scaleFamilyContainer.gameObject.SetActive(true);
                     qualityCircleContainer.SetActive(Cells.PDb.Cells.LastSelectedCymatic.Value?.Scale !=
-                                                     Scale.NONE);
+                                                     Scale.blank);
                     var scaleFamilies =
                         scaleFamilyContainer.GetComponentInChildren<ScaleFamily>();
                     scaleFamilies.UpdateScaleDegrees(clicked.ScaleGroup);
@@ -274,7 +274,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
             qualityCircle.key = Cells.Db.Cells.Key.Value;
             qualityCircle.scale = cymatic.Scale;
             qualityCircle.Cymatic = cymatic;
-            qualityCircleContainer.SetActive(cymatic.Scale != Scale.NONE);
+            qualityCircleContainer.SetActive(cymatic.Scale != Scale.blank);
 
             // indicator text
             var usedChord =

@@ -2,7 +2,6 @@ using System;
 using Michsky.UI.Shift;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.DataStructs;
-using Galvetix.Welnotra.App.Stores.Plugins.States;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
@@ -42,16 +42,16 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             var arpDirection = Cells.SequencerDirection.Value;
             // The shuffle length control only applies to random order. The shuffle button appears
             // for both random and custom order.
-            shuffleLengthButton.SetActive(arpDirection == SortOrder.Rand);
-            shuffleButton.gameObject.SetActive(arpDirection is SortOrder.Rand or SortOrder.Custom);
+            shuffleLengthButton.SetActive(arpDirection == SortOrder.Shuffle);
+            shuffleButton.gameObject.SetActive(arpDirection is SortOrder.Shuffle or SortOrder.Sequence);
 
             // The shuffle area is shown for every listed direction except custom. Custom instead
             // gets the sequence editor below, so the two areas are mutually exclusive.
-            SetShuffleAreaEnabled(arpDirection is SortOrder.Up or SortOrder.Down
-                or SortOrder.TopDown or SortOrder.BottomUp
-                or SortOrder.Rand);
+            SetShuffleAreaEnabled(arpDirection is SortOrder.Ascending or SortOrder.Descending
+                or SortOrder.DescendingAscending or SortOrder.AscendingDescending
+                or SortOrder.Shuffle);
 
-            SetSequenceEnabled(arpDirection is SortOrder.Custom);
+            SetSequenceEnabled(arpDirection is SortOrder.Sequence);
         }
 
         /// <summary>

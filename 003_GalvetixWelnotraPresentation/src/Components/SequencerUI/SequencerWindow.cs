@@ -87,7 +87,7 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             // affects the display.
             this.directionDropdown.ClearOptions();
             this.directionDropdown.AddOptions(SortOrderExtensions.Names
-                                                                 .Where(kv => kv.Key != SortOrder.AsPlayed)
+                                                                 .Where(kv => kv.Key != SortOrder.Locked)
                                                                  .OrderBy(kv => kv.Key)
                                                                  .Select(kv => kv.Value)
                                                                  .ToList());
@@ -270,12 +270,12 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             this.tupletDropdown.SetValueWithoutNotify(
                 sequence.Tuplet switch
                 {
-                    Tuplet.Triplet => 1,
-                    Tuplet.Quintuplet => 2,
-                    Tuplet.Sextuplet => 3,
-                    Tuplet.Septuplet => 4,
-                    Tuplet.Nonuplet => 5,
-                    Tuplet.MaxNoteCount => 6,
+                    Tuplet.Third => 1,
+                    Tuplet.Fifth => 2,
+                    Tuplet.Sixth => 3,
+                    Tuplet.Seventh => 4,
+                    Tuplet.Ninth => 5,
+                    Tuplet.Eleventh => 6,
                     Tuplet.None => 0,
                     _ => 0
                 });
@@ -352,12 +352,12 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
         private void TupletDropdownChanged(int index) =>
             this.UpdateSequencer(s => s.Tuplet = index switch
                                                  {
-                                                     1 => Tuplet.Triplet,
-                                                     2 => Tuplet.Quintuplet,
-                                                     3 => Tuplet.Sextuplet,
-                                                     4 => Tuplet.Septuplet,
-                                                     5 => Tuplet.Nonuplet,
-                                                     6 => Tuplet.MaxNoteCount,
+                                                     1 => Tuplet.Third,
+                                                     2 => Tuplet.Fifth,
+                                                     3 => Tuplet.Sixth,
+                                                     4 => Tuplet.Seventh,
+                                                     5 => Tuplet.Ninth,
+                                                     6 => Tuplet.Eleventh,
                                                      _ => Tuplet.None
                                                  });
 

@@ -1,5 +1,5 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.Domain.Repository.Values.Sequencer;
 using Galvetix.Welnotra.Presentation.Components.ValueScroller;
 using JetBrains.Annotations;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.App.Cells.Audio;
-using Galvetix.Welnotra.App.Cells.Db;
+using static Galvetix.Welnotra.App.Cells.Audio;
+using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Stores.Audio.States;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Values.Sequencer;
@@ -53,9 +53,9 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI {
 
             // These directions use no shuffle, so every item is hidden and nothing is generated.
             switch (seq.Direction) {
-                case SortOrder.Thumb:
-                case SortOrder.Index:
-                case SortOrder.Pinky:
+                case SortOrder.Locked:
+                case SortOrder.Random:
+                case SortOrder.OrderedChaos:
 
                     foreach (var item in _shuffleItems) {
                         item.gameObject.SetActive(false);

@@ -1,7 +1,6 @@
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Presentation.Components.Sidebar.Abstract;
 using Galvetix.Welnotra.Presentation.Window;
-using Galvetix.Welnotra.Presentation.Window.WindowContents;
 using Galvetix.Welnotra.StateManagement.CellStructure;
 using UnityEngine;
 using UnityEngine.UI;

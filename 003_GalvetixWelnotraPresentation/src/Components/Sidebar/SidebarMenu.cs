@@ -1,6 +1,5 @@
 using Galvetix.Welnotra.Presentation.Components.Sidebar.Abstract;
 using Galvetix.Welnotra.Presentation.Window;
-using Galvetix.Welnotra.Presentation.Window.WindowContents;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +29,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Sidebar
 
         protected override void OnClick()
         {
-            CWindowManager.Instance.OpenWindow(window, normalizedposX: 0f, normalizedPosY: .98f);
+            CWindowManager.Instance.OpenWindow(window, normalizedPosX: 0f, normalizedPosY: .98f);
         }
     }
 }

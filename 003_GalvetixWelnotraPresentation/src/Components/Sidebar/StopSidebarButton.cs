@@ -1,8 +1,6 @@
 using Galvetix.Welnotra.App;
-using Galvetix.Welnotra.Domain.CymaticRecords;
 using Galvetix.Welnotra.Presentation.Components.Sidebar.Abstract;
 using Galvetix.Welnotra.Utils;
-using Galvetix.Welnotra.Utils.Logging;
 using UnityEngine;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models;

@@ -1,6 +1,7 @@
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.App;
 using UnityEngine;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.SpacingMenu
 {

@@ -2,7 +2,6 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Michsky.UI.Shift;
 using Galvetix.Welnotra.Presentation.Window;
-using Galvetix.Welnotra.Presentation.Window.WindowContents;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

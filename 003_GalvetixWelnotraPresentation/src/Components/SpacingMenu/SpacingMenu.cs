@@ -10,7 +10,7 @@ using Michsky.UI.Shift;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using FunctionalExtensions;
+using Galvetix.Welnotra.FunctionalExtensions;
 
 namespace Galvetix.Welnotra.Presentation.Components.SpacingMenu
 {

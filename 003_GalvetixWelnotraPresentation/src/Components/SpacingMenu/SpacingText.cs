@@ -1,8 +1,7 @@
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Presentation.Window;
-using Galvetix.Welnotra.Presentation.Window.WindowContents;
-using FunctionalExtensions;
+using Galvetix.Welnotra.FunctionalExtensions;
 using System;
 using TMPro;
 using UnityEngine;

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Galvetix.Welnotra.App.Cells;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {
@@ -95,18 +96,18 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
         {
             switch (Cells.PDb.Cells.InterfaceDisplayType.Value)
             {
-                case InterfaceDisplayType.CYMATIC:
+                case InterfaceDisplayType.Cymatic:
                     image.sprite = _cymaticImage;
                     image.preserveAspect = true;
                     glow.gameObject.SetActive(false);
                     break;
-                    case InterfaceDisplayType.SIMPLIFIED:
+                    case InterfaceDisplayType.Square:
                         image.sprite = simplified;
                         image.preserveAspect = true;
                         glow.gameObject.SetActive(true);
                         glow.preserveAspect = true;
                         break;
-                    case InterfaceDisplayType.COMPRESSED:
+                    case InterfaceDisplayType.Rectangle:
                         image.sprite = simplified;
                         image.preserveAspect = false;
                         glow.gameObject.SetActive(true);
@@ -138,7 +139,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
             var simplifiedColor = new Color(0.15f, 0.15f, 0.15f);
             image.color = Cells.PDb.Cells.InterfaceDisplayType.Value switch
             {
-                InterfaceDisplayType.CYMATIC => color,
+                InterfaceDisplayType.Cymatic => color,
                 _ => simplifiedColor,
             };
             glow.color = color;

@@ -5,6 +5,7 @@ using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using UnityEngine;
 using UnityEngine.UI;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {

@@ -4,6 +4,7 @@ using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
 using UnityEngine.UI;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {

@@ -4,6 +4,7 @@ using Galvetix.Welnotra.Domain.Repository.Values;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {
@@ -34,10 +35,10 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
             DbUtils.UpdatePDb(rep =>
                 rep.InterfaceDisplayType = rep.InterfaceDisplayType switch
                 {
-                    InterfaceDisplayType.CYMATIC => InterfaceDisplayType.SIMPLIFIED,
-                    InterfaceDisplayType.SIMPLIFIED => InterfaceDisplayType.COMPRESSED,
-                    InterfaceDisplayType.COMPRESSED => InterfaceDisplayType.CYMATIC,
-                    _ => InterfaceDisplayType.CYMATIC
+                    InterfaceDisplayType.Cymatic => InterfaceDisplayType.Square,
+                    InterfaceDisplayType.Square => InterfaceDisplayType.Rectangle,
+                    InterfaceDisplayType.Rectangle => InterfaceDisplayType.Cymatic,
+                    _ => InterfaceDisplayType.Cymatic
                 });
         }
         
@@ -46,9 +47,9 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
             // "???" appears only for a value outside the three known styles.
             text.text = Cells.PDb.Cells.InterfaceDisplayType.Value switch
             {
-                InterfaceDisplayType.CYMATIC => "Cymatic",
-                InterfaceDisplayType.SIMPLIFIED => "Simplified",
-                InterfaceDisplayType.COMPRESSED => "Compressed",
+                InterfaceDisplayType.Cymatic => "Cymatic",
+                InterfaceDisplayType.Square => "Simplified",
+                InterfaceDisplayType.Rectangle => "Compressed",
                 _ => "???"
             };
         }

@@ -8,6 +8,7 @@ using Galvetix.Welnotra.Presentation.Window;
 using Galvetix.Welnotra.Utils.Assertions;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using UnityEngine.UI;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {
@@ -70,13 +71,13 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
             
             switch (type)
             {
-                case InterfaceDisplayType.CYMATIC:
-                case InterfaceDisplayType.SIMPLIFIED:
+                case InterfaceDisplayType.Cymatic:
+                case InterfaceDisplayType.Square:
                     // CYMATIC and SIMPLIFIED share zero padding; only COMPRESSED adds 15 px top
                     // and bottom.
                     cymaticsArea.padding = new RectOffset();
                     break;
-                case InterfaceDisplayType.COMPRESSED:
+                case InterfaceDisplayType.Rectangle:
                     cymaticsArea.padding = new RectOffset(0, 0, 15, 15);
                     break;
             }

@@ -1,5 +1,4 @@
 using Galvetix.Welnotra.App.Cells;
-using Galvetix.Welnotra.App.Extensions;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
@@ -8,6 +7,7 @@ using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {

@@ -6,6 +6,7 @@ using Galvetix.Welnotra.Presentation.EntryGameObjectList;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using Galvetix.Welnotra.Utils.Assertions;
 using UnityEngine;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {

@@ -2,6 +2,7 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using UnityEngine;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using Galvetix.Welnotra.Utils;
 using Galvetix.Welnotra.Presentation.Server;
-using Galvetix.Welnotra.Presentation.Components.Util;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.ServerDTOs;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Galvetix.Welnotra.Presentation.Server;
-using Galvetix.Welnotra.Presentation.Components.Util;
 using System.Collections;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Presentation.Components.Universe.ArticleUI;
@@ -40,13 +39,13 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
         /// </summary>
         private bool _initialized;
 
-        private WelnotraServer _server;
+        private CymasphereServer _server;
 
         // MonoBehaviour
 
         private void Start()
         {
-            _server = PersistentGameObjectSingleton<WelnotraServer>.Instance.ShouldNotBeNull();
+            _server = PersistentGameObjectSingleton<CymasphereServer>.Instance.ShouldNotBeNull();
             currentUserButton.onClick.AddListener(CurrentUserClicked);
 
             // Starting value only; RefreshUsers overwrites it based on how many of the following

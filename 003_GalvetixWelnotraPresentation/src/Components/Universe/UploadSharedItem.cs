@@ -1,4 +1,3 @@
-using Galvetix.Welnotra.Presentation.Components.ObservableData;
 using Galvetix.Welnotra.Presentation.Server;
 using TMPro;
 using UnityEngine;
@@ -14,7 +13,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
         /// singleton.
         /// </summary>
         [SerializeField]
-        private WelnotraServer server;
+        private CymasphereServer server;
 
         [SerializeField]
         private TMP_InputField title;

@@ -10,7 +10,7 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.Tutorials {
       // starts on the open major chord.
       App.DbUtils.UpdateDb(rep => {
         foreach (var setting in rep.Settings) {
-          setting.Chord.LocalValue = Data.FindDefaultChord(ChordType.OpenMajor);
+          setting.Chord.LocalValue = Data.FindDefaultChord(ChordType.Triad);
         }
       });
     }

@@ -13,7 +13,7 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.Tutorials {
         rep.Account.SpacingTemplates.Clear();
         rep.Account.SpacingTemplates.Add(Spacing.Default());
         foreach (var setting in rep.Settings) {
-          setting.Chord.LocalValue = Data.FindDefaultChord(ChordType.OpenDom7);
+          setting.Chord.LocalValue = Data.FindDefaultChord(ChordType.Seventh);
         }
       });
     }

@@ -121,7 +121,7 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.Tutorials {
           App.Cells.Db.Cells.TutorialRepository.UpdateTransaction(new Repository(newDb));
           App.Cells.PDb.Cells.TutorialRepository.UpdateTransaction(new PresentationRepository(newPdb));
           App.Cells.PDb.Cells.BankEditModeSink.UpdateTransaction(false);
-          App.Cells.PDb.UpdateActiveLayerTransaction(l => l.SetLayer(Layer.First).SetLocked(true));
+          App.Cells.PDb.UpdateActiveLayerTransaction(l => l.SetLayer(Domain.DataStructs.Layer.Palette).SetLocked(true));
           App.Cells.Audio.Cells.ActionToDispatch.UpdateTransaction(new StopAndResetVoiceLeadAction());
         });
     }

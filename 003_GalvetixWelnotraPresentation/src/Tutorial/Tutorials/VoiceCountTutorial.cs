@@ -9,7 +9,7 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.Tutorials {
       App.DbUtils.UpdateDb(rep => {
         foreach (var setting in rep.Settings) {
           // Every setting in the fresh workspace uses four voices.
-          setting.VoiceCount.LocalValue = VoiceCount.Four;
+          setting.VoiceCount.LocalValue = 4;
         }
       });
     }

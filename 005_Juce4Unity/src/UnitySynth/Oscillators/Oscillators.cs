@@ -37,8 +37,8 @@ namespace Juce4Unity.UnitySynth.Oscillators {
         }
 
         public static double Triangle(double phase) {
-            // Asin of a sine is in [−π/2, π/2]; scaled by um_two_div_pi.
-            return Math.Asin(Math.Sin(phase)) * Constants.um_two_div_pi;
+            // Asin of a sine is in [−π/2, π/2]; scaled by TwoOverPi.
+            return Math.Asin(Math.Sin(phase)) * Constants.TwoOverPi;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Juce4Unity.UnitySynth.Oscillators {
             var val = 0d;
             for (double i = 1; i < iterations; ++i) val += Math.Sin(i * phase) / i;
 
-            return val * Constants.um_two_div_pi;
+            return val * Constants.TwoOverPi;
         }
 
         public static double ModulateFreq(double freq, double hertz, double amp, double time) {

@@ -18,7 +18,7 @@ namespace Galvetix.Welnotra.App.Stores.Audio.Actions
         public bool Sustain { get; }
         public bool ResetVoiceLead { get; }
 
-        public PlayAction(VoiceLeadSetting voiceLead, VoiceLeadMode mode, Cymatic cymatic, Letter key, bool sustain, bool resetVoiceLead)
+        public PlayAction(VoiceLeadSetting voiceLead, VoiceLeadMode mode, Cymatic cymatic, Letter key, bool sustain, bool resetVoiceLead = false)
         {
             VoiceLead = voiceLead;
             VoiceLeadMode = mode;

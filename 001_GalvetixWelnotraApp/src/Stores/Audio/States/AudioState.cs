@@ -1,7 +1,6 @@
 using System;
 using Galvetix.Welnotra.App.Stores.Audio.Actions;
 using Galvetix.Welnotra.Domain.Repository.Models;
-using Galvetix.Welnotra.Domain.Repository.Models.KeyboardKeys;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Galvetix.Welnotra.Domain.VoicingGenerator;
 using Galvetix.Welnotra.FunctionalExtensions;

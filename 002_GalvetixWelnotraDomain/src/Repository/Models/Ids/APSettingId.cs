@@ -6,12 +6,12 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static APSettingId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static APSettingId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Version 1 is the only accepted layout; other versions throw instead of reading
             // unknown data.
             if (version == 1) return new APSettingId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator APSettingId(System.Guid guid) => new APSettingId(guid.ToString());

@@ -6,12 +6,12 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static AccountId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static AccountId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Only format version 1 is readable; any other version throws
             // UnsupportedVersionException rather than guessing the layout.
             if (version == 1) return new AccountId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator AccountId(System.Guid guid) => new AccountId(guid.ToString());

@@ -6,12 +6,12 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static BankId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static BankId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Version 1 is the only supported layout; any other version throws
             // UnsupportedVersionException.
             if (version == 1) return new BankId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator BankId(System.Guid guid) => new BankId(guid.ToString());

@@ -9,11 +9,11 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static BankTemplateId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static BankTemplateId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Only version 1 is understood; other versions throw rather than misread the stream.
             if (version == 1) return new BankTemplateId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator BankTemplateId(System.Guid guid) => new BankTemplateId(guid.ToString());

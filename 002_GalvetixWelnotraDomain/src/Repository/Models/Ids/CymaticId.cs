@@ -6,11 +6,11 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static CymaticId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static CymaticId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Only format version 1 is readable; other versions throw UnsupportedVersionException.
             if (version == 1) return new CymaticId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator CymaticId(System.Guid guid) => new CymaticId(guid.ToString());

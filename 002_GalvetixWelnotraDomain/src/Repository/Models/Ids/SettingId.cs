@@ -6,11 +6,11 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static SettingId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static SettingId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Only format version 1 is readable; other versions throw rather than misread data.
             if (version == 1) return new SettingId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator SettingId(System.Guid guid) => new SettingId(guid.ToString());

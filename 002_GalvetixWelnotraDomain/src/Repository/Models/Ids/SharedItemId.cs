@@ -6,12 +6,12 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static SharedItemId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static SharedItemId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Version 1 is the only accepted layout; any other version throws
             // UnsupportedVersionException.
             if (version == 1) return new SharedItemId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator SharedItemId(System.Guid guid) => new SharedItemId(guid.ToString());

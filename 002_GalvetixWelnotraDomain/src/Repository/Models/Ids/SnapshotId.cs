@@ -10,11 +10,11 @@ namespace Galvetix.Welnotra.Domain.Repository.Models.Ids
         {
         }
 
-        public static SnapshotId Deserialize(Cymasphere.Utils.Serialization.IStreamReader reader, int version)
+        public static SnapshotId Deserialize(Galvetix.Welnotra.Utils.Serialization.IStreamReader reader, int version)
         {
             // Only version 1 is understood; other versions throw UnsupportedVersionException.
             if (version == 1) return new SnapshotId(Id.Deserialize(reader));
-            throw new Cymasphere.Utils.Serialization.UnsupportedVersionException();
+            throw new Galvetix.Welnotra.Utils.Serialization.UnsupportedVersionException();
         }
 
         public static implicit operator SnapshotId(System.Guid guid) => new SnapshotId(guid.ToString());

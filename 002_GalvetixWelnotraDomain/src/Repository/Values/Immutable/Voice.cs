@@ -1,4 +1,5 @@
 namespace Galvetix.Welnotra.Domain.Repository.Values.Immutable {
+	using Galvetix.Welnotra.Domain.DataStructs;
 	using Galvetix.Welnotra.Utils.Serialization;
 	using System;
 	using System.Text.RegularExpressions;

@@ -96,6 +96,12 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Immutable
         /// </summary>
         public Voicing RemoveAt(int index) => new Voicing(Value.Where((_, i) => i != index), Root, RootedChord);
 
+        /// <summary>
+        /// Every ordering of the voices.
+        /// </summary>
+        public Voice[][] GeneratePermutations()
+            => MoreLinq.Extensions.PermutationsExtension.Permutations(Value).Select(p => p.ToArray()).ToArray();
+
         public override string ToString() => Value.Display();
 
         private void Validate()

@@ -13,7 +13,7 @@ public static class ControlDirectionExtensions
     /// Note on and off carry a pressed or released state, so these commands act as switches.
     /// </summary>
     public static readonly MidiCommand[] BoolCommands = {
-        CommandNoteOn, CommandNoteOff
+        MidiNoteOn, MidiNoteOff
     };
 
     /// <summary>
@@ -21,13 +21,13 @@ public static class ControlDirectionExtensions
     /// values.
     /// </summary>
     public static readonly MidiControl[] BoolControls = {
-        ControlSustain, ControlSostenuto, ControlSoftPedal, ControlPortamento
+        DamperPedal, Sostenuto, SoftPedal, Portamento
     };
 
     public static readonly IReadOnlyDictionary<ControlDirection, string> Names = new Dictionary<ControlDirection, string>()
     {
-        [ControlOnPress] = "Control On Press",
-        [ControlOnRelease] = "Control On Release",
+        [Trigger] = "Control On Press",
+        [MomentarySwitch] = "Control On Release",
     };
 
     /// <summary>

@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using CymasphereInternal.Domain.Repository.Values; using CymasphereInternal.Utils; using Galvetix.Welnotra.Domain.DataStructs; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
+using System; using System.Collections.Generic; using Galvetix.Welnotra.Domain.DataStructs; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
 namespace Galvetix.Welnotra.Domain.Repository.Values.MidiMapping
 {
 	/// <summary>

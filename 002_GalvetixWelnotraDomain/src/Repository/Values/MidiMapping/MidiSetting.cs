@@ -1,4 +1,4 @@
-using System; using CymasphereInternal.Utils; using Galvetix.Welnotra.Domain.DataStructs; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
+using System; using Galvetix.Welnotra.Domain.DataStructs; using Galvetix.Welnotra.Domain.Repository.Models.Ids; using Galvetix.Welnotra.Utils.Serialization;
 namespace Galvetix.Welnotra.Domain.Repository.Values.MidiMapping
 
 { // works on top level layer and is used primarily for select
@@ -59,6 +59,8 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.MidiMapping
 		BassMode,
 		BassPedal,
 		ConfigMode,
-		BassSustain
+		BassSustain,
+		// No setting: a mapping or target that names none. Last, so the stored numbers above stay.
+		None
 	}
 }

@@ -8,6 +8,7 @@ using Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks;
 using TMPro;
 using UnityEngine;
 using Galvetix.Welnotra.Utils.Assertions;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.Dashboard.Abstract {
     /// <summary>

@@ -6,6 +6,7 @@ using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets
 {
@@ -20,7 +21,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets
         {
             SettingEntryId settingEntryId = null;
             var activeRepository = DbUtils.ActiveRepository;
-            if (mapping.MidiSettingType == MidiSettingType.Layer) {
+            if (mapping.MidiSettingType == MidiSettingType.ActiveLayer) {
                 switch (mapping.Layer)
                 {
                     case Layer.Account:
@@ -36,7 +37,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets
                     case Layer.Cymatic:
                         settingEntryId = Cells.PDb.Cells.LastSelectedCymatic.Value?.CymaticId;
                         break;
-                    case Layer.Action:
+                    case Layer.Any:
                         settingEntryId = Cells.PDb.Cells.SelectedEntry.Value?.SettingEntryId;
                         break;
                     default:
@@ -47,7 +48,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets
                 if (settingId != null) {
                     settingEntryId = (SettingEntryId)activeRepository.Find<SettingEntry>(settingId)?.Id;
                 }
-            } else if (mapping.MidiSettingType == MidiSettingType.SubLayer) {
+            } else if (mapping.MidiSettingType == MidiSettingType.Index) {
                 if (mapping.Layer == Layer.Cymatic) {
                     // SettingIndex must be within the bank's CymaticIds. A SubLayer on any other
                     // layer gives null.

@@ -24,7 +24,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
         /// </summary>
         public bool Following(SettingEntry entry) => GetFollowValue(entry)?.Follow ?? false;
 
-        public virtual Layer LockedToLayer() => Layer.None;
+        public virtual Layer LockedToLayer() => Layer.Any;
 
         /// <summary>
         /// Reports whether an option viewed at the given layer is overridden further down the
@@ -37,14 +37,14 @@ namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
             if (value is not null)
                 switch (layer)
                 {
-                    case Layer.Root:
+                    case Layer.Account:
                         // Root sees an override when any of the three levels has stopped
                         // following. A missing parent counts as no override.
                         return !value.Follow || value.Parent?.Follow == false ||
                                value.Parent?.Parent?.Follow == false;
-                    case Layer.Account:
-                        return !value.Follow || value.Parent?.Follow == false;
                     case Layer.Palette:
+                        return !value.Follow || value.Parent?.Follow == false;
+                    case Layer.Bank:
                         return value.Follow == false;
                 }
 

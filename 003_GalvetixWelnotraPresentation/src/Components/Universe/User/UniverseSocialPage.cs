@@ -1,14 +1,13 @@
 using Galvetix.Welnotra.Presentation.Server;
 using System;
 using System.Linq;
-using Galvetix.Welnotra.Presentation.Components.ObservableData;
 using UnityEngine;
 using UnityEngine.UI;
 using Galvetix.Welnotra.Domain.ServerDTOs;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
-using Galvetix.Welnotra.Presentation.Components.Util;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Logging;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.Universe.User
 {
@@ -63,8 +62,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User
             close.interactable = false;
             // Joined in input order, matching the split in UniverseUserChanged.
             var input = string.Join(',', inputs.Select(s => s.input.text));
-            PersistentGameObjectSingleton<WelnotraServer>.Instance.PostSocials(input)
-                .Then(PersistentGameObjectSingleton<WelnotraServer>.Instance.UpdateCurrentUniverseUser)
+            PersistentGameObjectSingleton<CymasphereServer>.Instance.PostSocials(input)
+                .Then(PersistentGameObjectSingleton<CymasphereServer>.Instance.UpdateCurrentUniverseUser)
                 .ThenOnMainThread(() =>
                 {
                     userPage.SetActive(true); 

@@ -5,7 +5,6 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
-using Galvetix.Welnotra.Domain.Repository.Transactions;
 using Galvetix.Welnotra.Domain.ServerDTOs;
 using Galvetix.Welnotra.Presentation.Server;
 using Galvetix.Welnotra.StateManagement.CellStructure;

@@ -54,7 +54,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Algorithms
             writer.Write(Indexes.ToArray());
         }
         
-        public void Add(int value) => Indexes.Add(value);
+        public void Add(int value = 0) => Indexes.Add(value);
         public static CustomSequence Default() => new CustomSequence(Enumerable.Range(0, 12).ToList());
         public static CustomSequence Deserialize(IStreamReader reader, int version)
         {

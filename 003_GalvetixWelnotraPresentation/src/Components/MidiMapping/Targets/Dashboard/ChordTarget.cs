@@ -14,7 +14,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class ChordTarget : SetterTarget
     {
-        public override SettingName HandlesSetting => SettingName.DashboardChordHold;
+        public override SettingName HandlesSetting => SettingName.Chord;
 
         public override IEnumerable<string> Modes(MidiMapping mapping) =>
             Data.ChordNames.NamesByEnumValue();

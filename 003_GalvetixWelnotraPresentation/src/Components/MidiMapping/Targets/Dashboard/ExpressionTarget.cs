@@ -7,6 +7,7 @@ using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboard
 {
@@ -38,9 +39,9 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
         {
             var cymaticId = mapping.MidiSettingType switch
             {
-                MidiSettingType.Selected => Cells.PDb.Cells.LastSelectedCymatic.Value.Id,
+                MidiSettingType.ActiveLayer => Cells.PDb.Cells.LastSelectedCymatic.Value.Id,
                 MidiSettingType.Specific => mapping.SettingId,
-                MidiSettingType.Indexed => GetCymaticIndex(mapping),
+                MidiSettingType.Index => GetCymaticIndex(mapping),
                 _ => throw new ArgumentOutOfRangeException()
             };
 

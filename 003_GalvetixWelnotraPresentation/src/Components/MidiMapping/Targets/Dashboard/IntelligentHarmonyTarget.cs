@@ -19,13 +19,13 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     public class IntelligentHarmonyTarget : BooleanTarget, ISetterTarget
     {
         private const int ToggleMode = 0;
-        public override SettingName HandlesSetting => SettingName.SmartChord;
+        public override SettingName HandlesSetting => SettingName.IntelligentHarmony;
 
         public override IEnumerable<string> Modes(MidiMapping mapping)
         {
             // Skip(1) drops the first avoid type and "Toggle" takes position 0, so mode m maps to
             // avoid type m + 1.
-            return mapping.ControlDirection == ControlDirection.BiDirectional ? 
+            return mapping.ControlDirection == ControlDirection.MomentarySwitch ? 
                    AvoidTypeExtensions.Names.NamesByEnumValue().Skip(1).Prepend("Toggle")
                     : new List<string> { "Toggle" };
         }

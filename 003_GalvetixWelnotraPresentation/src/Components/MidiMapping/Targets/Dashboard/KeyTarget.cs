@@ -19,7 +19,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
         /// Degree-one pitch letters ordered by their MIDI value. Mode n is the nth entry in this
         /// list.
         /// </summary>
-        private readonly List<string> _letters = Data.Pitches[Degree.One].OrderBy(l => Data.LetterMidiValue[l]).Select(l => l.Name()).ToList();
+        private readonly List<string> _letters = Data.Pitches[Degree.I].OrderBy(l => Data.LetterMidiValue[l]).Select(l => l.Name()).ToList();
 
         public override SettingName HandlesSetting => SettingName.Key;
 

@@ -16,7 +16,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class ScaleDegreeTarget : SetterTarget
     {
-        public override SettingName HandlesSetting => SettingName.Scale;
+        public override SettingName HandlesSetting => SettingName.ScaleDegree;
 
         public override IEnumerable<Layer> HandlesLayers() => new[] { Layer.Account, Layer.Palette };
 

@@ -5,6 +5,7 @@ using Galvetix.Welnotra.Domain.Repository.Models.Abstract;
 using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboard
 {
@@ -16,7 +17,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class SelectLayerTarget : SetterTarget
     {
-        public override SettingName HandlesSetting => SettingName.SelectLayer;
+        public override SettingName HandlesSetting => SettingName.Select;
 
         public override void Trigger(MidiMapping mapping, int _)
         {
@@ -30,7 +31,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                 Domain.DataStructs.Layer.Palette => selectedEntry is Palette ? selectedEntry : repository.ActivePalette,
                 Domain.DataStructs.Layer.Bank => selectedEntry is Bank ? selectedEntry : repository.Find<SettingEntry>(Cells.PDb.Cells.LastSelectedBank.Value.Id),
                 Domain.DataStructs.Layer.Cymatic => selectedEntry is Cymatic ? selectedEntry : repository.Find<SettingEntry>(Cells.PDb.Cells.LastSelectedCymatic.Value.Id),
-                Domain.DataStructs.Layer.Custom => Cells.PDb.Cells.SelectedEntry.Value,
+                Domain.DataStructs.Layer.Any => Cells.PDb.Cells.SelectedEntry.Value,
                 _ => throw new ArgumentOutOfRangeException()
             };
 

@@ -12,7 +12,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class SustainCommonTonesIncludeBassTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.IncludeBass;
+        public override SettingName HandlesSetting => SettingName.SustainCommonTonesIncludeBass;
 
         protected override void HandleMessage(MidiMapping mapping, bool isOn)
         {

@@ -12,7 +12,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class SustainCommonTonesTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.EnableSC;
+        public override SettingName HandlesSetting => SettingName.SustainCommonTones;
 
         protected override void HandleMessage(MidiMapping mapping, bool isOn)
         {

@@ -13,7 +13,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class SustainTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.EnableSus;
+        public override SettingName HandlesSetting => SettingName.Sustain;
 
         public override IEnumerable<Layer> HandlesLayers() => new[] { Layer.Account };
 

@@ -3,6 +3,7 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dynamics
 {
@@ -13,7 +14,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dynamics
     /// </summary>
     public class DynamicsSwellEnabledTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.DynamicsSwell;
+        public override SettingName HandlesSetting => SettingName.DynamicsSwellsEnabled;
         public override IEnumerable<Layer> HandlesLayers() => new[] { Layer.Account, Layer.Palette };
         protected override void HandleMessage(MidiMapping mapping, bool isOn)
         {

@@ -24,12 +24,12 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interfac
             var isOn = IsOn(mapping);
 
             // toggle directly from external input
-            if (mapping.ControlDirection == ControlDirection.Toggle)
+            if (mapping.ControlDirection == ControlDirection.Switch)
             {
                 HandleMessage(mapping, !isOn);
             }
             // toggle based on input
-            else if (mapping.ControlDirection == ControlDirection.Inc)
+            else if (mapping.ControlDirection == ControlDirection.Momentary)
             {
                 var isAbove = IsAbove(mapping, value);
 
@@ -41,7 +41,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interfac
                 }
             }
             // toggle based on input
-            else if (mapping.ControlDirection == ControlDirection.On)
+            else if (mapping.ControlDirection == ControlDirection.MomentarySwitch)
             {
                 var isAbove = IsAbove(mapping, value);
 

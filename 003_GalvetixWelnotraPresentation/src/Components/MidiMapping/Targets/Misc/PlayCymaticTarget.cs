@@ -8,6 +8,7 @@ using Galvetix.Welnotra.Domain.Repository.Models.Ids;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
 using UnityEngine;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
 {
@@ -18,7 +19,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
     /// </summary>
     public class PlayCymaticTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.CymaticPlay;
+        public override SettingName HandlesSetting => SettingName.PlayCymatic;
 
         private readonly GameObject _gameObject;
 
@@ -74,17 +75,17 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
             Id cymaticId = null;
 
             // last selected cymatic
-            if (mapping.MidiSettingType == MidiSettingType.LastSelectedCymatic)
+            if (mapping.MidiSettingType == MidiSettingType.ActiveLayer)
             {
                 cymaticId = Cells.PDb.Cells.LastSelectedCymatic.Value?.CymaticId;
             }
             // specified cymatic
-            else if (mapping.MidiSettingType == MidiSettingType.Cymatic)
+            else if (mapping.MidiSettingType == MidiSettingType.Specific)
             {
                 cymaticId = mapping.SettingId;
             }
             // selected bank index + 1
-            else if (mapping.MidiSettingType == MidiSettingType.SelectedBankIndex0Plus1)
+            else if (mapping.MidiSettingType == MidiSettingType.Index)
             {
                 // SettingIndex must fall inside the bank's cymatic list or the indexer throws.
                 cymaticId = DbUtils.ActiveRepository.Find<Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.Id)

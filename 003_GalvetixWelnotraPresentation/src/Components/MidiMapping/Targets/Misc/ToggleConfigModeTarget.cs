@@ -1,6 +1,7 @@
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
 {

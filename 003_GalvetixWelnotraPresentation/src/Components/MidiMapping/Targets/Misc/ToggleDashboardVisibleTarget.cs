@@ -3,6 +3,7 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Interface;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
 {
@@ -13,7 +14,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
     /// </summary>
     public class ToggleDashboardVisibleTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.ShowDashboard;
+        public override SettingName HandlesSetting => SettingName.ToggleDashboardVisible;
         public override IEnumerable<Layer> HandlesLayers() => new[] { Layer.Account };
 
         protected override void HandleMessage(MidiMapping mapping, bool isOn)

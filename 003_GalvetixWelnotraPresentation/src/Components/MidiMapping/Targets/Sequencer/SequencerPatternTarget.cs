@@ -19,7 +19,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequence
         /// Modular is left out, and the names are sorted by enum value. SettingMode indexes this
         /// list, so changing the filter or the order changes what saved mappings select.
         /// </summary>
-        private readonly List<string> _directions = SortOrderExtensions.Names.Where(kv => kv.Key != SortOrder.Modular)
+        private readonly List<string> _directions = SortOrderExtensions.Names.Where(kv => kv.Key != SortOrder.Locked)
             .OrderBy(kv => kv.Key).Select(kv => kv.Value).ToList();
         public override IEnumerable<Layer> HandlesLayers()
         {

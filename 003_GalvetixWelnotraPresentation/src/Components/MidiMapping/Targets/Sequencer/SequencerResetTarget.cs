@@ -16,7 +16,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequence
     /// </summary>
     public class SequencerResetTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.SequencerLatch;
+        public override SettingName HandlesSetting => SettingName.SequencerReset;
 
         public override IEnumerable<Layer> HandlesLayers()
         {

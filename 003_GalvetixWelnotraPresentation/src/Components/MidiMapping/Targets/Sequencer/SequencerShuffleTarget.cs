@@ -13,7 +13,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequence
 {
     public class SequencerShuffleTarget : BooleanTarget
     {
-        public override SettingName HandlesSetting => SettingName.Shuffle;
+        public override SettingName HandlesSetting => SettingName.SequencerShuffle;
 
         public override IEnumerable<Layer> HandlesLayers()
         {

@@ -14,7 +14,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequence
     /// </summary>
     public class SequencerSustainTarget : ContinuousTarget
     {
-        public override SettingName HandlesSetting => SettingName.Sustain;
+        public override SettingName HandlesSetting => SettingName.SequencerSustain;
 
         public override int Min => 1;
         public override int Max => 90;

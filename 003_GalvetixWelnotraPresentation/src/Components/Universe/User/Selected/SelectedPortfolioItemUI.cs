@@ -12,6 +12,7 @@ using Galvetix.Welnotra.Presentation.Components.Universe.User.Portfolio;
 using Galvetix.Welnotra.StateManagement.CellStructure.Abstract;
 using UnityEngine;
 using UnityEngine.UI;
+using Cells = Galvetix.Welnotra.App.Cells;
 
 namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
 {
@@ -34,11 +35,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
         private readonly List<Tag> _tags = new List<Tag>();
         private bool _readOnly;
         private SharedItemWithLocal _selectedItem;
-        private WelnotraServer _server;
+        private CymasphereServer _server;
         
         private void Start()
         {
-            _server = PersistentGameObjectSingleton<WelnotraServer>.Instance;
+            _server = PersistentGameObjectSingleton<CymasphereServer>.Instance;
             _server.ShouldNotBeNull();
             
             // Cloud button sets up base functionality for all Portfolio item types that need DownloadOrShare functionality
@@ -84,7 +85,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
                     _selectedItem.Description,
                     new List<string>(),
                     true,
-                    index: 0,
+                    dataType: 0,
                     _selectedItem.LocalData
                     ).Catch(e =>
                 {
@@ -100,7 +101,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
                 _server.PostVibe(
                         _selectedItem.RemoteData, 
                         (Vibe) (-1),
-                        more: true
+                        subscribed: true
                     ).Then(_ => _server.UpdateSubscriptions()).Catch(Debug.LogWarning);
             }
         }
@@ -210,7 +211,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
             // All vibe buttons are locked while the request is pending; they are unlocked only on
             // failure, and on success the user refresh redraws the panel.
             SetVibesInteractable(false);
-            var server = PersistentGameObjectSingleton<WelnotraServer>.Instance;
+            var server = PersistentGameObjectSingleton<CymasphereServer>.Instance;
             server
                 .PostVibe(_selectedItem.RemoteData, vibe.Vibe)
                 .Then(_ => server.UpdateUniverseUser(Cells.PDb.Cells.UniverseSelectedUserSharedItems.Value.user._id))

@@ -1,0 +1,118 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DG.Tweening;
+using Michsky.UI.ModernUIPack;
+using RSG;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Galvetix.Welnotra.Presentation {
+    /// <summary>
+    /// Scene changes, file clean-up, waiting for a user's answer, and helpers for dropdowns and
+    /// scroll views that the windows share.
+    /// </summary>
+    public static class PresentationUtils {
+        public static AsyncOperation LoadGameEntryAsync() => SceneManager.LoadSceneAsync("GameEntry");
+
+        public static AsyncOperation LoadLoginAsync() => SceneManager.LoadSceneAsync("Login");
+
+        public static AsyncOperation LoadCymasphereAsync() => SceneManager.LoadSceneAsync("Main");
+
+        public static AsyncOperation LoadPurchaseProAsync() => SceneManager.LoadSceneAsync("PurchasePro");
+
+        public static void DeleteIfExists(string path) {
+            if (File.Exists(path)) {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>
+        /// Opens the modal and resolves with Confirm or Cancel from its buttons, or with Optional
+        /// when it is closed another way, such as by a third button that only closes it.
+        /// </summary>
+        public static IPromise<WindowInputResult> WaitForInput(ModalWindowManager modal) {
+            modal.OpenWindow();
+            var promise = new Promise<WindowInputResult>();
+            modal.StartCoroutine(WaitForAnswer(promise, modal.onConfirm, modal.onCancel, () => !modal.isOn));
+            return promise;
+        }
+
+        /// <summary>
+        /// Resolves with Confirm or Cancel, whichever event is raised first; the wait runs on the
+        /// given behaviour and ends with it.
+        /// </summary>
+        public static IPromise<WindowInputResult> YieldForInput(this MonoBehaviour host, UnityEvent confirm,
+            UnityEvent cancel) {
+            var promise = new Promise<WindowInputResult>();
+            host.StartCoroutine(WaitForAnswer(promise, confirm, cancel, () => false));
+            return promise;
+        }
+
+        /// <summary>
+        /// Reads the selected option back as the enum value whose name it shows.
+        /// </summary>
+        public static TEnum DropdownValue<TEnum>(this TMP_Dropdown dropdown, IReadOnlyDictionary<TEnum, string> names) {
+            var text = dropdown.options[dropdown.value].text;
+            return names.First(kv => kv.Value == text).Key;
+        }
+
+        /// <summary>
+        /// Selects the option with this text without raising onValueChanged, so showing a stored
+        /// value does not write it back. A text that no option has leaves the selection as it is.
+        /// </summary>
+        public static void UpdateDropdownIndex(this TMP_Dropdown dropdown, string text) {
+            var index = dropdown.options.FindIndex(option => option.text == text);
+            if (index < 0) return;
+            dropdown.SetValueWithoutNotify(index);
+            dropdown.RefreshShownValue();
+        }
+
+        /// <summary>
+        /// Scrolls, over the given seconds, until the child is as near the middle of the view as the
+        /// content allows.
+        /// </summary>
+        public static void BringChildIntoView(ScrollRect scrollRect, RectTransform child, float duration) {
+            var content = scrollRect.content;
+            var viewSize = scrollRect.viewport != null ? scrollRect.viewport.rect.size : ((RectTransform)scrollRect.transform).rect.size;
+            var contentSize = content.rect.size;
+            // The child's centre measured from the bottom left of the content.
+            Vector2 childCentre = content.InverseTransformPoint(child.TransformPoint(child.rect.center));
+            childCentre -= content.rect.min;
+
+            var start = scrollRect.normalizedPosition;
+            var target = start;
+            if (scrollRect.horizontal && contentSize.x > viewSize.x) {
+                target.x = Mathf.Clamp01((childCentre.x - viewSize.x / 2) / (contentSize.x - viewSize.x));
+            }
+
+            if (scrollRect.vertical && contentSize.y > viewSize.y) {
+                target.y = Mathf.Clamp01((childCentre.y - viewSize.y / 2) / (contentSize.y - viewSize.y));
+            }
+
+            DOTween.To(() => 0f, t => scrollRect.normalizedPosition = Vector2.Lerp(start, target, t), 1f, duration);
+        }
+
+        private static IEnumerator WaitForAnswer(Promise<WindowInputResult> promise, UnityEvent confirm,
+            UnityEvent cancel, Func<bool> closed) {
+            WindowInputResult? result = null;
+            UnityAction onConfirm = () => result ??= WindowInputResult.Confirm;
+            UnityAction onCancel = () => result ??= WindowInputResult.Cancel;
+            confirm.AddListener(onConfirm);
+            cancel.AddListener(onCancel);
+
+            // The answer is checked before the window state, since a button closes the window in
+            // the same click that raises its event.
+            yield return new WaitUntil(() => result.HasValue || closed());
+
+            confirm.RemoveListener(onConfirm);
+            cancel.RemoveListener(onCancel);
+            promise.Resolve(result ?? WindowInputResult.Optional);
+        }
+    }
+}

@@ -1,0 +1,182 @@
+// Stands in for the BMIDI virtual MIDI port driver (namespaces BMIDI2 and MidiPro): ports live in
+// memory. A connected port keeps what the app sends through it, and a test can feed it messages,
+// which reach the app's callback as the driver would deliver them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using MidiPro;
+
+namespace BMIDI2
+{
+    public static class BMIDI
+    {
+        public enum RESULT
+        {
+            OK,
+            PORT_IN_USE,
+            UNKNOWN_ERROR,
+            REQUIRES_LOCK
+        }
+
+        [Flags]
+        public enum PORT_DIR
+        {
+            IN = 1,
+            OUT = 2
+        }
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void CALLBACK_FUNC(IntPtr handle, IntPtr msg, int len, IntPtr userData);
+
+        public static bool isLibAvailable() => VirtualMidiPorts.Available;
+
+        public static int GetVersion() => 2;
+
+        public static int GetDriverVersion() => 2;
+
+        public static int GetPortIndexByName(string appId, string name) =>
+            VirtualMidiPorts.IndexOf(appId, name);
+
+        public static RESULT AddPort(string appId, string name, string description, ref int index)
+        {
+            index = VirtualMidiPorts.Add(appId, name);
+            return RESULT.OK;
+        }
+
+        public static void UNLOCK_release()
+        {
+        }
+
+        public static RESULT Connect(string appId, int portIndex, PORT_DIR dir, CALLBACK_FUNC callback,
+            IntPtr userData, ref IntPtr handle)
+        {
+            var port = VirtualMidiPorts.Get(portIndex);
+            if (port == null || port.AppId != appId) return RESULT.UNKNOWN_ERROR;
+            if (port.Connected) return RESULT.PORT_IN_USE;
+            port.Connected = true;
+            port.Direction = (int) dir;
+            port.Callback = callback;
+            port.UserData = userData;
+            handle = port.Handle;
+            return RESULT.OK;
+        }
+
+        public static RESULT Disconnect(IntPtr handle, PORT_DIR dir)
+        {
+            var port = VirtualMidiPorts.ByHandle(handle);
+            if (port == null) return RESULT.UNKNOWN_ERROR;
+            port.Connected = false;
+            port.Callback = null;
+            return RESULT.OK;
+        }
+
+        public static RESULT Send(IntPtr handle, byte[] data, int len)
+        {
+            var port = VirtualMidiPorts.ByHandle(handle);
+            if (port == null || !port.Connected || (port.Direction & (int) PORT_DIR.OUT) == 0)
+                return RESULT.UNKNOWN_ERROR;
+            port.Keep(data.Take(len).ToArray());
+            return RESULT.OK;
+        }
+    }
+}
+
+namespace MidiPro
+{
+    /// <summary>The driver's ports, held in memory.</summary>
+    public static class VirtualMidiPorts
+    {
+        private static readonly List<VirtualMidiPort> Ports = new List<VirtualMidiPort>();
+
+        /// <summary>Whether the driver is installed; a test may turn it off.</summary>
+        public static bool Available { get; set; } = true;
+
+        public static IReadOnlyList<VirtualMidiPort> All
+        {
+            get { lock (Ports) return Ports.ToList(); }
+        }
+
+        internal static int IndexOf(string appId, string name)
+        {
+            lock (Ports) return Ports.FindIndex(p => p.AppId == appId && p.Name == name);
+        }
+
+        internal static int Add(string appId, string name)
+        {
+            lock (Ports)
+            {
+                Ports.Add(new VirtualMidiPort(appId, name, new IntPtr(Ports.Count + 1)));
+                return Ports.Count - 1;
+            }
+        }
+
+        internal static VirtualMidiPort Get(int index)
+        {
+            lock (Ports) return index >= 0 && index < Ports.Count ? Ports[index] : null;
+        }
+
+        internal static VirtualMidiPort ByHandle(IntPtr handle)
+        {
+            lock (Ports) return Ports.FirstOrDefault(p => p.Handle == handle);
+        }
+
+        public static VirtualMidiPort Find(string name)
+        {
+            lock (Ports) return Ports.FirstOrDefault(p => p.Name == name);
+        }
+
+        public static void Reset()
+        {
+            lock (Ports) Ports.Clear();
+        }
+    }
+
+    public class VirtualMidiPort
+    {
+        private readonly List<byte[]> _sent = new List<byte[]>();
+
+        internal VirtualMidiPort(string appId, string name, IntPtr handle)
+        {
+            AppId = appId;
+            Name = name;
+            Handle = handle;
+        }
+
+        public string AppId { get; }
+        public string Name { get; }
+        public IntPtr Handle { get; }
+        public bool Connected { get; internal set; }
+        internal int Direction { get; set; }
+        internal BMIDI2.BMIDI.CALLBACK_FUNC Callback { get; set; }
+        internal IntPtr UserData { get; set; }
+
+        /// <summary>What the app sent through this port.</summary>
+        public IReadOnlyList<byte[]> Sent
+        {
+            get { lock (_sent) return _sent.ToList(); }
+        }
+
+        internal void Keep(byte[] data)
+        {
+            lock (_sent) _sent.Add(data);
+        }
+
+        /// <summary>Delivers a message to the connected app, as another program writing to the port.</summary>
+        public void Feed(params byte[] data)
+        {
+            var callback = Callback;
+            if (!Connected || callback == null || (Direction & (int) BMIDI2.BMIDI.PORT_DIR.IN) == 0) return;
+            var buffer = Marshal.AllocHGlobal(data.Length);
+            try
+            {
+                Marshal.Copy(data, 0, buffer, data.Length);
+                callback(Handle, buffer, data.Length, UserData);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
+        }
+    }
+}

@@ -1,0 +1,121 @@
+// Stands in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text): components
+// that keep what they draw (colour, sprite, texture, text). Nothing is drawn; Image reports its sprite's
+// size to layout as the engine does.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] protected Color m_Color = Color.white;
+        [SerializeField] protected Material m_Material;
+        public bool raycastTarget = true;
+
+        public virtual Color color
+        {
+            get => m_Color;
+            set => m_Color = value;
+        }
+
+        public virtual Material material
+        {
+            get => m_Material;
+            set => m_Material = value;
+        }
+
+        public RectTransform rectTransform => transform as RectTransform;
+
+        public Canvas canvas => GetComponentInParent<Canvas>();
+
+        public virtual void SetAllDirty()
+        {
+        }
+
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) =>
+            color = targetColor;
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable = true;
+    }
+
+    public class Image : MaskableGraphic, ILayoutElement
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private Type m_Type = Type.Simple;
+        [SerializeField] private bool m_PreserveAspect;
+        [SerializeField] private float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set => m_Sprite = value;
+        }
+
+        public Type type
+        {
+            get => m_Type;
+            set => m_Type = value;
+        }
+
+        public bool preserveAspect
+        {
+            get => m_PreserveAspect;
+            set => m_PreserveAspect = value;
+        }
+
+        public float fillAmount
+        {
+            get => m_FillAmount;
+            set => m_FillAmount = Mathf.Clamp01(value);
+        }
+
+        public void CalculateLayoutInputHorizontal()
+        {
+        }
+
+        public void CalculateLayoutInputVertical()
+        {
+        }
+
+        public float minWidth => 0;
+        public float preferredWidth => sprite == null ? 0 : sprite.rect.width;
+        public float flexibleWidth => -1;
+        public float minHeight => 0;
+        public float preferredHeight => sprite == null ? 0 : sprite.rect.height;
+        public float flexibleHeight => -1;
+        public int layoutPriority => 0;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+
+        public Texture texture
+        {
+            get => m_Texture;
+            set => m_Texture = value;
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [TextArea] [SerializeField] protected string m_Text = string.Empty;
+
+        public virtual string text
+        {
+            get => m_Text;
+            set => m_Text = value ?? string.Empty;
+        }
+    }
+}

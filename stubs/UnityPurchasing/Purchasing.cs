@@ -1,0 +1,269 @@
+// Stands in for Unity IAP (UnityEngine.Purchasing and .Extension): a billing stand-in that answers unpaid.
+// Initialization succeeds with the configured products and no receipts; every purchase fails as declined
+// and restores find nothing, unless a test's own call to StandInStore.ApproveNextPurchase says otherwise.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Purchasing.Extension;
+
+namespace UnityEngine.Purchasing
+{
+    public enum AppStore
+    {
+        NotSpecified,
+        GooglePlay,
+        AmazonAppStore,
+        MacAppStore,
+        AppleAppStore,
+        WinRT,
+        fake
+    }
+
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+
+    public enum PurchaseProcessingResult
+    {
+        Complete,
+        Pending
+    }
+
+    public enum InitializationFailureReason
+    {
+        PurchasingUnavailable,
+        NoProductsAvailable,
+        AppNotKnown
+    }
+
+    public enum PurchaseFailureReason
+    {
+        PurchasingUnavailable,
+        ExistingPurchasePending,
+        ProductUnavailable,
+        SignatureInvalid,
+        UserCancelled,
+        PaymentDeclined,
+        DuplicateTransaction,
+        Unknown
+    }
+
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            this.storeSpecificId = id;
+            this.type = type;
+        }
+
+        public string id { get; }
+        public string storeSpecificId { get; }
+        public ProductType type { get; }
+    }
+
+    public class Product
+    {
+        internal Product(ProductDefinition definition) => this.definition = definition;
+
+        public ProductDefinition definition { get; }
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
+    }
+
+    public class ProductCollection
+    {
+        private readonly Product[] _products;
+
+        internal ProductCollection(IEnumerable<Product> products) => _products = products.ToArray();
+
+        public Product[] all => _products;
+
+        public Product WithID(string id) => _products.FirstOrDefault(p => p.definition.id == id);
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product product) => purchasedProduct = product;
+
+        public Product purchasedProduct { get; }
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs purchaseEvent);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+    }
+
+    public interface IDetailedStoreListener : IStoreListener
+    {
+        void OnInitializeFailed(InitializationFailureReason error, string message);
+        void OnPurchaseFailed(Product product, PurchaseFailureDescription failureDescription);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(string productId);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool, string> callback);
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        private StandardPurchasingModule(AppStore store) => appStore = store;
+
+        public AppStore appStore { get; }
+
+        public static StandardPurchasingModule Instance() => Instance(AppStore.NotSpecified);
+
+        public static StandardPurchasingModule Instance(AppStore store) => new StandardPurchasingModule(store);
+    }
+
+    public class ConfigurationBuilder
+    {
+        private ConfigurationBuilder(IPurchasingModule module) => Module = module;
+
+        internal IPurchasingModule Module { get; }
+        public HashSet<ProductDefinition> products { get; } = new HashSet<ProductDefinition>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) =>
+            new ConfigurationBuilder(first);
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        public static void Initialize(IDetailedStoreListener listener, ConfigurationBuilder builder)
+        {
+            if (builder.products.Count == 0)
+            {
+                listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable, "No products configured");
+                return;
+            }
+
+            var store = new StandInStore(listener, builder.products);
+            listener.OnInitialized(store, store);
+        }
+    }
+
+    /// <summary>
+    /// The store behind UnityPurchasing. It answers unpaid: a purchase is declined unless a test has
+    /// called ApproveNextPurchase first.
+    /// </summary>
+    public class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
+    {
+        private static readonly Queue<string> Approved = new Queue<string>();
+        private readonly IDetailedStoreListener _listener;
+
+        internal StandInStore(IDetailedStoreListener listener, IEnumerable<ProductDefinition> definitions)
+        {
+            _listener = listener;
+            products = new ProductCollection(definitions.Select(d => new Product(d)));
+        }
+
+        public ProductCollection products { get; }
+
+        /// <summary>Test hook: the next purchase succeeds with this receipt.</summary>
+        public static void ApproveNextPurchase(string receipt)
+        {
+            lock (Approved) Approved.Enqueue(receipt);
+        }
+
+        public static void ClearApprovals()
+        {
+            lock (Approved) Approved.Clear();
+        }
+
+        public void InitiatePurchase(string productId)
+        {
+            var product = products.WithID(productId);
+            if (product == null)
+            {
+                _listener.OnPurchaseFailed(null, new PurchaseFailureDescription(productId,
+                    PurchaseFailureReason.ProductUnavailable, "Unknown product " + productId));
+                return;
+            }
+
+            string receipt = null;
+            lock (Approved)
+                if (Approved.Count > 0) receipt = Approved.Dequeue();
+
+            if (receipt == null)
+            {
+                _listener.OnPurchaseFailed(product, new PurchaseFailureDescription(productId,
+                    PurchaseFailureReason.PaymentDeclined, "Payment declined"));
+                return;
+            }
+
+            product.receipt = receipt;
+            product.transactionID = Guid.NewGuid().ToString();
+            _listener.ProcessPurchase(new PurchaseEventArgs(product));
+        }
+
+        public void ConfirmPendingPurchase(Product product)
+        {
+        }
+
+        public T GetExtension<T>() where T : IStoreExtension => (T) (IStoreExtension) this;
+
+        public void RestoreTransactions(Action<bool, string> callback)
+        {
+            var owned = products.all.Where(p => p.hasReceipt).ToList();
+            if (owned.Count == 0)
+            {
+                callback(false, "No purchases to restore");
+                return;
+            }
+
+            foreach (var product in owned)
+                _listener.ProcessPurchase(new PurchaseEventArgs(product));
+            callback(true, null);
+        }
+    }
+}
+
+namespace UnityEngine.Purchasing.Extension
+{
+    public interface IPurchasingModule
+    {
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    public interface IExtensionProvider
+    {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public class PurchaseFailureDescription
+    {
+        public PurchaseFailureDescription(string productId, PurchaseFailureReason reason, string message)
+        {
+            this.productId = productId;
+            this.reason = reason;
+            this.message = message;
+        }
+
+        public string productId { get; }
+        public PurchaseFailureReason reason { get; }
+        public string message { get; }
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Juce4Unity.GPTSynth;
+using Juce4Unity.GPTSynth.Envelopes;
+using Juce4Unity.GPTSynth.Oscillators;
+using Juce4Unity.GPTSynth.Prefabs;
+using Juce4Unity.UnitySynth.Envelope;
+using Juce4Unity.UnitySynth.Oscillators;
+using UnityEngine;
+using Xunit;
+using UnityInstrument = Juce4Unity.UnitySynth.SynthInstruments.Instrument;
+using UnityOscillator = Juce4Unity.UnitySynth.Oscillators.Oscillator;
+using UnitySynthesizer = Juce4Unity.UnitySynth.Synthesizer;
+
+namespace Welnotra.Tests.Juce4Unity
+{
+    public class SynthTests
+    {
+        private const int SampleRate = 48000;
+        private const double MiddleC = 261.63;
+
+        [Fact]
+        public void GptSynthPlaysTheKeyedNoteAndFadesOnRelease()
+        {
+            EngineLoop.Reset();
+            var scene = new GameObject("Scene");
+            scene.SetActive(false);
+            var instrumentObject = Child(scene, "Instrument");
+            var osc = instrumentObject.AddComponent<SineWaveOscillator>();
+            osc.amplitude = 1f;
+            osc.length = 1f;
+            var adsr = instrumentObject.AddComponent<ADSR>();
+            adsr.attack = 0.01f;
+            adsr.decay = 0.01f;
+            adsr.sustain = 0.5f;
+            adsr.release = 0.05f;
+            var instrument = instrumentObject.AddComponent<Instrument>();
+            instrument.adsr = adsr;
+            var synthObject = Child(scene, "Synth");
+            var ui = synthObject.AddComponent<SynthUI>();
+            Set(ui, "synthesizer", synthObject.AddComponent<Synthesizer>());
+            Set(ui, "instrument", instrument);
+            foreach (var key in new[] { "c", "d", "e", "f", "g" })
+                Set(ui, key, Child(scene, key).AddComponent<MyButton>());
+            scene.SetActive(true);
+            EngineLoop.RunFrame();
+
+            Input.SetKey(KeyCode.Z, true);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.05f);
+            AssertSounds(Render(synthObject, 0.2f), MiddleC);
+
+            Input.SetKey(KeyCode.Z, false);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.1f);
+            Assert.All(Render(synthObject, 0.02f), s => Assert.Equal(0f, s));
+        }
+
+        [Fact]
+        public void UnitySynthPlaysTheKeyedNoteAndFadesOnRelease()
+        {
+            EngineLoop.Reset();
+            var synthObject = new GameObject("Synth");
+            var envelope = synthObject.AddComponent<EnvelopeADSR>();
+            var instrument = synthObject.AddComponent<UnityInstrument>();
+            instrument.envelope = envelope;
+            instrument.oscillators = new UnityOscillator[] { synthObject.AddComponent<SinWaveOscillator>() };
+            var synth = synthObject.AddComponent<UnitySynthesizer>();
+            synth.instrument = instrument;
+            synth.synthEnabled = true;
+            synth.keyboard = true;
+            EngineLoop.RunFrame();
+
+            Input.SetKey(KeyCode.Z, true);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.2f);
+            AssertSounds(Render(synthObject, 0.2f), MiddleC);
+
+            Input.SetKey(KeyCode.Z, false);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.3f);
+            Assert.All(Render(synthObject, 0.02f), s => Assert.Equal(0f, s));
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            return go;
+        }
+
+        private static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+        // Runs the engine's audio callback in 10 ms stereo buffers; returns the left channel.
+        private static float[] Render(GameObject go, float seconds)
+        {
+            const int frames = SampleRate / 100;
+            var left = new List<float>();
+            for (var b = 0; b < seconds * 100; b++)
+            {
+                var data = new float[frames * 2];
+                EngineLoop.RunAudioFilters(go, data, 2);
+                for (var i = 0; i < frames; i++) left.Add(data[i * 2]);
+            }
+            return left.ToArray();
+        }
+
+        private static void AssertSounds(float[] samples, double hertz)
+        {
+            Assert.True(Math.Sqrt(samples.Average(s => s * s)) > 0.05, "silent");
+            var upCrossings = Enumerable.Range(1, samples.Length - 1).Count(i => samples[i - 1] < 0 && samples[i] >= 0);
+            Assert.InRange(upCrossings * (double)SampleRate / samples.Length, hertz * 0.97, hertz * 1.03);
+        }
+    }
+}
