@@ -109,7 +109,7 @@ namespace Galvetix.Welnotra.App.Cells
         if(!matchesLayer) return new SelectedEntry(Locked, Layer, SelectedEntryId, id);
       }
       
-      switch (id)
+      switch ((object) id)
       {
         case AccountId account :
           return new SelectedEntry(Locked, Layer.Account, id);

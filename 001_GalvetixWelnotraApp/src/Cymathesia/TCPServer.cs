@@ -138,7 +138,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
         private static List<IntervalData> CalculateChordOptions(Cymatic c, int prefixIndex)
         {
-            return Data.GetAvoidIntervals(c.Scale, c.Setting.Chord.Value)
+            return Data.GetAvoidIntervals(c.Scale, c.Setting.Chord.Value, true)
                 .Select(ai => new IntervalData(
                     Data.Intervals[ai.Interval],
                     IntervalExtensions.ScaleName(ai.Interval),
@@ -541,7 +541,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
             
             // Serialize data
             SetSongData(songData);
-            string payload = JsonConvert.SerializeObject(songData, Formatting.Indented);
+            string payload = JsonConvert.SerializeObject(songData, Newtonsoft.Json.Formatting.Indented);
             await SendData(payload, toOnlyThisConnection, optionsChanged ? null : excludeConnection);
         }
 

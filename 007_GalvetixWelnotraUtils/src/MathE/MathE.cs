@@ -24,7 +24,7 @@ namespace Galvetix.Welnotra.Utils.MathE
         /// <summary>
         /// Equal within float precision, relative to the larger of the two.
         /// </summary>
-        public static bool Approximately(float a, float b)
-            => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
+        public static bool Approximately(double a, double b)
+            => Math.Abs(b - a) < Math.Max(1E-06 * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
     }
 }

@@ -1,6 +1,8 @@
 // Stands in for UnityEngine.Networking (UnityWebRequest, its download and upload handlers, WWWForm):
 // requests go over HttpClient. SendWebRequest starts the request and returns an AsyncOperation that is
 // done when the reply has been read into the download handler (or the request failed or timed out).
+// The setting WELNOTRA_BACKEND_URL (or UnityWebRequest.BackendUrl) sends every request to the backend
+// stand-in on this machine, keeping the path: the code's host names stay as they are.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -220,9 +222,21 @@ namespace UnityEngine.Networking
             }
         }
 
+        /// <summary>
+        /// The network setting of this machine: when WELNOTRA_BACKEND_URL is set (the backend stand-in on
+        /// this machine), every request goes there with its path and query kept, whatever host it names.
+        /// </summary>
+        public static string BackendUrl = Environment.GetEnvironmentVariable("WELNOTRA_BACKEND_URL");
+
+        private static Uri Redirected(string url)
+        {
+            var uri = new Uri(url);
+            return string.IsNullOrEmpty(BackendUrl) || uri.IsFile ? uri : new Uri(new Uri(BackendUrl), uri.PathAndQuery);
+        }
+
         private HttpRequestMessage BuildMessage()
         {
-            var message = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), url);
+            var message = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), Redirected(url));
             var data = uploadHandler?.data;
             if (data != null)
             {

@@ -26,6 +26,9 @@ public static class ControlDirectionExtensions
 
     public static readonly IReadOnlyDictionary<ControlDirection, string> Names = new Dictionary<ControlDirection, string>()
     {
+        [Momentary] = "Momentary",
+        [Switch] = "Switch",
+        [Continuous] = "Continuous",
         [Trigger] = "Control On Press",
         [MomentarySwitch] = "Control On Release",
     };
