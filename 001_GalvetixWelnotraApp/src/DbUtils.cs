@@ -82,7 +82,7 @@ namespace Galvetix.Welnotra.App
             }
 
             ActiveRepository.SyncNow();
-            repo.SyncNow();
+            repo.LastSynced = ActiveRepository.LastSynced;
 
             if (transaction)
             {

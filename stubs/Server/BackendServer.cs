@@ -193,8 +193,9 @@ namespace Welnotra.Server
                         return Ok();
                     case "POST user/activate_trial": return Fail("Trial could not be started");
                     case "POST iap":
+                        // Kept, not verified: the account's status stays as it was.
                         me.Receipts.Add(req.BodyText);
-                        return Fail("Receipt could not be verified");
+                        return Ok();
                     case "GET customer-portal-url": return Fail("No billing account for this user");
                     case "POST v3/create-checkout-session": return CheckoutSession(me, (string)b["type"]);
                     case "GET user/db": return Ok(me.Db);

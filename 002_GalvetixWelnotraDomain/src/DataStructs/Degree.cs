@@ -21,6 +21,7 @@ namespace Galvetix.Welnotra.Domain.DataStructs
         VI,
         sVI,
         bVII,
-        VII
+        VII,
+        Maj
     }
 }

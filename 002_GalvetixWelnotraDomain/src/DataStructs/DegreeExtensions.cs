@@ -31,7 +31,8 @@ namespace Galvetix.Welnotra.Domain.DataStructs
             {Degree.VI, "VI"},
             {Degree.sVI, "#VI"},
             {Degree.bVII, "bVII"},
-            {Degree.VII, "VII"}
+            {Degree.VII, "VII"},
+            {Degree.Maj, "Maj"}
         };
     }
 }

@@ -55,10 +55,10 @@ namespace Galvetix.Welnotra.Presentation.Components
 
             var offsetVector = dir switch
             {
-                DataStructs.SnapDir.LEFT => new Vector3(-size.x - offsetScaled, 0, 0),
-                DataStructs.SnapDir.RIGHT => new Vector3(size.x + offsetScaled, 0, 0),
-                DataStructs.SnapDir.BELOW => new Vector3(0, size.y + offsetScaled, 0),
-                DataStructs.SnapDir.ABOVE => new Vector3(0, -size.y - offsetScaled, 0),
+                DataStructs.SnapDir.Left => new Vector3(-size.x - offsetScaled, 0, 0),
+                DataStructs.SnapDir.Right => new Vector3(size.x + offsetScaled, 0, 0),
+                DataStructs.SnapDir.Down => new Vector3(0, size.y + offsetScaled, 0),
+                DataStructs.SnapDir.Up => new Vector3(0, -size.y - offsetScaled, 0),
                 _ => Vector3.zero
             };
             var pos = position + offsetVector;

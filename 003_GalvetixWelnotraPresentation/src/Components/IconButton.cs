@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Galvetix.Welnotra.Utils.Assertions;
 
 namespace Galvetix.Welnotra.Presentation.Components
 {

@@ -30,7 +30,7 @@ namespace Galvetix.Welnotra.Presentation.Components
 
         public void Play(
             ReadOnlyList<Letter> letters, 
-            ReadOnlyList<Letter> highlighted)
+            ReadOnlyList<Letter> highlighted = null)
         {
             // Stops transport playback first so the demo does not sound over it.
             if (App.Cells.Audio.Cells.State.Value.Playing)

@@ -49,7 +49,7 @@ namespace Galvetix.Welnotra.Utils.Serialization
         /// </summary>
         public static string SerializeServer(ISerializable value) => Convert.ToBase64String(Serialize(value));
 
-        public static T DeserializeServer<T>(string data) => Deserialize<T>(Convert.FromBase64String(data));
+        public static T DeserializeServer<T>(string data) => string.IsNullOrEmpty(data) ? default : Deserialize<T>(Convert.FromBase64String(data));
 
         public static string WriteJson(this object value) => JsonConvert.SerializeObject(value);
 

@@ -24,6 +24,12 @@ namespace Galvetix.Welnotra.StateManagement.CellStructure
         internal long TransactionId { get; private set; }
 
         /// <summary>
+        /// The transaction whose subscribers are being called, which a subscriber's own
+        /// transaction does not end.
+        /// </summary>
+        internal long NotifyingId { get; private set; }
+
+        /// <summary>
         /// Nested calls join the transaction that is running.
         /// </summary>
         public void Transact(Action action)
@@ -78,12 +84,21 @@ namespace Galvetix.Welnotra.StateManagement.CellStructure
             var changed = _changed.OrderBy(s => s.Rank).ThenBy(s => s.Id).ToList();
             _changed.Clear();
             _changedSet.Clear();
-            foreach (var stream in changed)
+            var outer = NotifyingId;
+            NotifyingId = TransactionId;
+            try
             {
-                if (!stream.Disposed)
+                foreach (var stream in changed)
                 {
-                    stream.Notify();
+                    if (!stream.Disposed)
+                    {
+                        stream.Notify();
+                    }
                 }
+            }
+            finally
+            {
+                NotifyingId = outer;
             }
         }
     }

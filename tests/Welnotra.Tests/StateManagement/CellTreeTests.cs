@@ -14,6 +14,10 @@ namespace Welnotra.Tests.StateManagement
             var a = new CellSink<int>(tree, 1);
             var b = new CellSink<int>(tree, 10);
             var sum = a.Join(b, (x, y) => x + y);
+            // A subscriber's own update is a transaction of its own, after which the later
+            // subscribers of the first one still see what it changed from.
+            var other = new CellSink<int>(tree, 0);
+            a.Subscribe(() => other.Update(a.Value));
             var seen = new List<(int, int)>();
             sum.Subscribe(() => seen.Add((sum.Value, sum.PrevValue)));
             var readInside = 0;
@@ -29,8 +33,9 @@ namespace Welnotra.Tests.StateManagement
 
             Assert.Equal(23, readInside);
             Assert.Equal(new[] { (23, 11) }, seen);
+            Assert.Equal(3, other.Value);
             // A transaction that leaves sum alone makes its previous value its current one.
-            new CellSink<int>(tree, 0).Update(1);
+            other.Update(4);
             Assert.Equal(23, sum.PrevValue);
         }
 

@@ -180,7 +180,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Scales {
 
             DbUtils.UpdateDb(rep => {
                 rep.Cymatics[cymaticId].Scale = Scale.blank;
-            }, flush: false);
+            }, transaction: false);
         }
 
         public override void Close() {

@@ -377,7 +377,7 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
         /// set, and it always edits the active palette's sequencer value, so account and palette
         /// selection is applied by the store and not by this window.
         /// </summary>
-        private void UpdateSequencer(Action<Sequencer> update)
+        private void UpdateSequencer(Action<Domain.Repository.Values.Sequencer.Sequencer> update)
         {
             if (this._ignoreUpdate) return;
 

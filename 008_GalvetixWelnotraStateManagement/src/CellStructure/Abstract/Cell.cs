@@ -17,10 +17,11 @@ namespace Galvetix.Welnotra.StateManagement.CellStructure.Abstract
         public T Value => _value;
 
         /// <summary>
-        /// The value before the latest transaction, when this cell changed in it; otherwise the
-        /// current value.
+        /// The value before the latest transaction (or the one whose subscribers are being
+        /// called), when this cell changed in it; otherwise the current value.
         /// </summary>
-        public T PrevValue => _changedIn == Tree.TransactionId ? _prevValue : _value;
+        public T PrevValue =>
+            _changedIn == Tree.TransactionId || _changedIn == Tree.NotifyingId ? _prevValue : _value;
 
         protected Cell(CellTree tree, Func<T, T, bool> equals, params Stream[] sources)
             : base(tree, sources)

@@ -52,7 +52,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets
                 if (mapping.Layer == Layer.Cymatic) {
                     // SettingIndex must be within the bank's CymaticIds. A SubLayer on any other
                     // layer gives null.
-                    settingEntryId = activeRepository.Find<Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.BankId)
+                    settingEntryId = activeRepository.Find<Domain.Repository.Models.Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.BankId)
                         ?.CymaticIds[mapping.SettingIndex];
                 }
             }

@@ -12,7 +12,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
     {
         public override void ToggleFollowing(SettingEntry entry)
         {
-            if (entry is Palette palette) palette.APSetting.Key.ToggleFollow();
+            if (entry is Domain.Repository.Models.Palette palette) palette.APSetting.Key.ToggleFollow();
             else throw new InvalidOperationException("Key must have a Palette entry");
         }
 

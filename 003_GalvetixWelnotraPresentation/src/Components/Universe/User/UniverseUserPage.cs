@@ -166,9 +166,9 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User
 
             foreach (var pi in _portfolioItems) pi.SetSelected(pi == item);
 
-            var openPalette = item.Data.DataType == ShareArgs.dataTypes.snapshots;
-            var openBank = item.Data.DataType == ShareArgs.dataTypes.bankTemplates;
-            var openTheme = item.Data.DataType == ShareArgs.dataTypes.themes;
+            var openPalette = item.Data.DataType == ShareDTO.SnapshotType;
+            var openBank = item.Data.DataType == ShareDTO.BankType;
+            var openTheme = item.Data.DataType == ShareDTO.ThemeType;
             var openPattern = false;
 
             portfolio[0].SetOpen(openPalette);
@@ -237,7 +237,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User
 
                 switch (dataType)
                 {
-                    case ShareArgs.dataTypes.snapshots:
+                    case ShareDTO.SnapshotType:
                     {
                         var parent = portfolio[dataType].list;
 

@@ -74,7 +74,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
         /// </summary>
         private CymaticId GetCymaticIndex(MidiMapping mapping)
         {
-            var bank = DbUtils.ActiveRepository.Find<Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.Id);
+            var bank = DbUtils.ActiveRepository.Find<Domain.Repository.Models.Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.Id);
 
             if (bank == null)
             {

@@ -51,7 +51,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
 
                 // Undoes the Skip(1) in Modes: mode 1 sets avoid type 2.
                 followValue.SetAvoidType((AvoidType)(mapping.SettingMode + 1));
-            }, writeBackup: false);
+            }, transaction: false);
         }
 
         protected override bool IsOn(MidiMapping mapping)

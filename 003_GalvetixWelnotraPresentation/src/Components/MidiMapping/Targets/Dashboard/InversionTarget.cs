@@ -36,7 +36,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                 inversion.Follow = false;
                 inversion.Value = (Inversion)mapping.SettingMode;
             }, 
-            writeBackup: false);
+            transaction: false);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
 
             // The account key is written directly, with no Follow flag to clear.
             if (mapping.Layer == Layer.Account)
-                DbUtils.UpdateDb(rep => rep.Account.APSetting.Key.Value = letter, writeBackup: false);
+                DbUtils.UpdateDb(rep => rep.Account.APSetting.Key.Value = letter, transaction: false);
             else if (mapping.Layer == Layer.Palette)
                 DbUtils.UpdateDb(rep =>
                 {
@@ -44,7 +44,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                     // The palette key stops following so the chosen letter takes effect.
                     followValue.Follow = false;
                     followValue.Value = letter;
-                }, writeBackup: false);
+                }, transaction: false);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                 octv.Follow = false;
                 // Clamped again as a guard on the stored value.
                 octv.Value = Octave.Clamp(remappedSliderValue);
-            }, writeBackup: false);
+            }, transaction: false);
         }
     }
 }

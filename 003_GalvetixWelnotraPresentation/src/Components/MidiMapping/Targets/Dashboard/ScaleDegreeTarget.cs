@@ -41,7 +41,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                     // Converts the result to its common spelling so the stored key stays one of
                     // the standard letters.
                     keyValue.Value = Data.ToCommonEquivalent(VoicingConverter.GetVoicingPrefix(keyValue.Value, degree));
-                }, writeBackup: false);
+                }, transaction: false);
             }
             else if (mapping.Layer == Layer.Palette)
             {
@@ -53,7 +53,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                     // applied.
                     followValue.Follow = false;
                     followValue.Value = Data.ToCommonEquivalent(VoicingConverter.GetVoicingPrefix(followValue.Value, degree));
-                }, writeBackup: false);
+                }, transaction: false);
             }
         }
     }

@@ -10,6 +10,8 @@ using Cells = Galvetix.Welnotra.App.Cells;
 namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboard
 {
     using MidiMapping = Galvetix.Welnotra.Domain.Repository.Values.MidiMapping.MidiMapping;
+    using Bank = Galvetix.Welnotra.Domain.Repository.Models.Bank;
+    using Palette = Galvetix.Welnotra.Domain.Repository.Models.Palette;
 
     /// <summary>
     /// Makes the mapped entry the active layer. If the entry does not match the layer type, it
@@ -46,7 +48,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
             if (mapping.Layer == Domain.DataStructs.Layer.Palette)
             {
                 if (selectedEntry is Palette palette)
-                    DbUtils.UpdateDb(rep => rep.ActivePaletteId = palette.PaletteId, writeBackup: false);
+                    DbUtils.UpdateDb(rep => rep.ActivePaletteId = palette.PaletteId, transaction: false);
             }
         }
     }

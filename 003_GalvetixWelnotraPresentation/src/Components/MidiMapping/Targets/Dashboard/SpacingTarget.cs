@@ -32,7 +32,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                     spacing.Follow = false;
                     spacing.Value = spacingTemplates[mapping.SettingIndex];
                 }
-            }, writeBackup: false);
+            }, transaction: false);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
 
                     followValue.SetIncludeBass(isOn);
                 },
-                writeBackup: false);
+                transaction: false);
         }
         protected override bool IsOn(MidiMapping mapping)
         {

@@ -24,7 +24,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
             DbUtils.UpdateDb(rep =>
             {
                 rep.Sustain = !rep.Sustain;
-            }, writeBackup: false);
+            }, transaction: false);
         }
 
         protected override bool IsOn(MidiMapping mapping) => DbUtils.ActiveRepository.Sustain;

@@ -88,7 +88,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
             else if (mapping.MidiSettingType == MidiSettingType.Index)
             {
                 // SettingIndex must fall inside the bank's cymatic list or the indexer throws.
-                cymaticId = DbUtils.ActiveRepository.Find<Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.Id)
+                cymaticId = DbUtils.ActiveRepository.Find<Domain.Repository.Models.Bank>(Cells.PDb.Cells.LastSelectedBank.Value?.Id)
                     ?.CymaticIds[mapping.SettingIndex];
             }
 

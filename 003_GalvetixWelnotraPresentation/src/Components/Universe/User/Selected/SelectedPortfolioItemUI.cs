@@ -85,7 +85,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User.Selected
                     _selectedItem.Description,
                     new List<string>(),
                     true,
-                    dataType: 0,
+                    dataType: _selectedItem.DataType,
                     _selectedItem.LocalData
                     ).Catch(e =>
                 {
