@@ -94,8 +94,7 @@ namespace Galvetix.Welnotra.App
         }
 
         /// <summary>
-        /// The IPromise returned by the action is not awaited. The outer promise resolves as soon
-        /// as the action returns.
+        /// The outer promise settles when the promise returned by the action does.
         /// </summary>
         public static IPromise ThenOnMainThread(this IPromise p, Func<IPromise> action)
         {
@@ -106,8 +105,7 @@ namespace Galvetix.Welnotra.App
                 {
                     try
                     {
-                        action();
-                        promise.Resolve();
+                        action().Then(promise.Resolve, promise.Reject);
                     }
                     catch (Exception ex)
                     {
@@ -119,8 +117,8 @@ namespace Galvetix.Welnotra.App
         }
 
         /// <summary>
-        /// The IPromise returned by the action is not awaited here either, and the resolved value
-        /// of p is ignored.
+        /// The outer promise settles when the promise returned by the action does; the resolved
+        /// value of p is ignored.
         /// </summary>
         public static IPromise ThenOnMainThread<T>(this IPromise<T> p, Func<IPromise> action)
         {
@@ -131,8 +129,7 @@ namespace Galvetix.Welnotra.App
                 {
                     try
                     {
-                        action();
-                        promise.Resolve();
+                        action().Then(promise.Resolve, promise.Reject);
                     }
                     catch (Exception ex)
                     {
@@ -144,8 +141,7 @@ namespace Galvetix.Welnotra.App
         }
 
         /// <summary>
-        /// The outer promise resolves when action(t) returns, not when the promise it returns
-        /// settles.
+        /// The outer promise settles when the promise returned by action(t) does.
         /// </summary>
         public static IPromise ThenOnMainThread<T>(this IPromise<T> p, Func<T, IPromise> action)
         {
@@ -156,8 +152,7 @@ namespace Galvetix.Welnotra.App
                 {
                     try
                     {
-                        action(t);
-                        promise.Resolve();
+                        action(t).Then(promise.Resolve, promise.Reject);
                     }
                     catch (Exception ex)
                     {

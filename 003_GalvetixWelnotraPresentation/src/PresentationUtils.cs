@@ -1,9 +1,9 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DG.Tweening;
+using Juce4Unity;
 using Michsky.UI.ModernUIPack;
 using RSG;
 using TMPro;
@@ -39,7 +39,21 @@ namespace Galvetix.Welnotra.Presentation {
         public static IPromise<WindowInputResult> WaitForInput(ModalWindowManager modal) {
             modal.OpenWindow();
             var promise = new Promise<WindowInputResult>();
-            modal.StartCoroutine(WaitForAnswer(promise, modal.onConfirm, modal.onCancel, () => !modal.isOn));
+            var answer = new Answer(modal.onConfirm, modal.onCancel);
+
+            // Checked once a frame through the main-thread queue rather than a coroutine, since a
+            // closed modal may be inactive and run none. The answer is checked before the window
+            // state, as a button may close the window in the same click that raises its event.
+            void Check() {
+                if (answer.Given || !modal.isOn) {
+                    promise.Resolve(answer.Take(WindowInputResult.Optional));
+                }
+                else {
+                    ThreadManager.RunOnMainThread(Check);
+                }
+            }
+
+            ThreadManager.RunOnMainThread(Check);
             return promise;
         }
 
@@ -50,7 +64,7 @@ namespace Galvetix.Welnotra.Presentation {
         public static IPromise<WindowInputResult> YieldForInput(this MonoBehaviour host, UnityEvent confirm,
             UnityEvent cancel) {
             var promise = new Promise<WindowInputResult>();
-            host.StartCoroutine(WaitForAnswer(promise, confirm, cancel, () => false));
+            host.StartCoroutine(WaitForAnswer(promise, new Answer(confirm, cancel)));
             return promise;
         }
 
@@ -98,21 +112,40 @@ namespace Galvetix.Welnotra.Presentation {
             DOTween.To(() => 0f, t => scrollRect.normalizedPosition = Vector2.Lerp(start, target, t), 1f, duration);
         }
 
-        private static IEnumerator WaitForAnswer(Promise<WindowInputResult> promise, UnityEvent confirm,
-            UnityEvent cancel, Func<bool> closed) {
-            WindowInputResult? result = null;
-            UnityAction onConfirm = () => result ??= WindowInputResult.Confirm;
-            UnityAction onCancel = () => result ??= WindowInputResult.Cancel;
-            confirm.AddListener(onConfirm);
-            cancel.AddListener(onCancel);
+        private static IEnumerator WaitForAnswer(Promise<WindowInputResult> promise, Answer answer) {
+            yield return new WaitUntil(() => answer.Given);
+            promise.Resolve(answer.Take(WindowInputResult.Cancel));
+        }
 
-            // The answer is checked before the window state, since a button closes the window in
-            // the same click that raises its event.
-            yield return new WaitUntil(() => result.HasValue || closed());
+        /// <summary>
+        /// Keeps the first of the two events that is raised, until taken.
+        /// </summary>
+        private class Answer {
+            private readonly UnityEvent _confirm;
+            private readonly UnityEvent _cancel;
+            private WindowInputResult? _result;
 
-            confirm.RemoveListener(onConfirm);
-            cancel.RemoveListener(onCancel);
-            promise.Resolve(result ?? WindowInputResult.Optional);
+            public Answer(UnityEvent confirm, UnityEvent cancel) {
+                _confirm = confirm;
+                _cancel = cancel;
+                _confirm.AddListener(OnConfirm);
+                _cancel.AddListener(OnCancel);
+            }
+
+            public bool Given => _result.HasValue;
+
+            /// <summary>
+            /// Stops listening and returns the answer, or the fallback when none was given.
+            /// </summary>
+            public WindowInputResult Take(WindowInputResult fallback) {
+                _confirm.RemoveListener(OnConfirm);
+                _cancel.RemoveListener(OnCancel);
+                return _result ?? fallback;
+            }
+
+            private void OnConfirm() => _result ??= WindowInputResult.Confirm;
+
+            private void OnCancel() => _result ??= WindowInputResult.Cancel;
         }
     }
 }

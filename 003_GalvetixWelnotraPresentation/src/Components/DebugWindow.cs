@@ -10,7 +10,7 @@ namespace Galvetix.Welnotra.Presentation.Components
         [SerializeField]
         private RectTransform list;
 
-        private readonly int _index;
+        private int _index;
 
         private void Awake()
         {
@@ -75,6 +75,7 @@ namespace Galvetix.Welnotra.Presentation.Components
                 text.text = $"({Application.version}) {type}: {msg.Condition}\n{(msg.Type == LogType.Log ? "" : msg.Stacktrace)}\n\n";
             }
             
+            _index = allLogMessages.Messages.Count;
             LayoutRebuilder.MarkLayoutForRebuild(list);
         }
     }

@@ -285,7 +285,7 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
     if (!_running) return;
 
     _running = false;
-    _tickerThread?.Abort();
+    _tickerThread?.Interrupt();
     _tickerThread?.Join();
     _tickerThread = null;
   }
@@ -308,9 +308,8 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
           tick.Invoke();
         }
       }
-      catch (ThreadAbortException) {
-        // Cancels the abort so the loop can check the running flag and exit on its own.
-        Thread.ResetAbort();
+      catch (ThreadInterruptedException) {
+        // A stop wakes the sleep; the loop then checks the running flag and exits on its own.
       }
   }
 

@@ -5,6 +5,7 @@ using static Galvetix.Welnotra.App.Cells.Db;
 using Galvetix.Welnotra.App.Events;
 using Galvetix.Welnotra.Presentation.Animation;
 using Galvetix.Welnotra.Presentation.Components.Audio;
+using Galvetix.Welnotra.Presentation.Components.Sequencer;
 using Galvetix.Welnotra.Presentation.MidiExtensions;
 using Galvetix.Welnotra.Presentation.Window;
 using Galvetix.Welnotra.StateManagement.CellStructure;

@@ -231,7 +231,7 @@ namespace UnityEngine.Networking
         private static Uri Redirected(string url)
         {
             var uri = new Uri(url);
-            return string.IsNullOrEmpty(BackendUrl) || uri.IsFile ? uri : new Uri(new Uri(BackendUrl), uri.PathAndQuery);
+            return string.IsNullOrEmpty(BackendUrl) || uri.IsFile ? uri : new Uri(BackendUrl.TrimEnd('/') + uri.PathAndQuery);
         }
 
         private HttpRequestMessage BuildMessage()

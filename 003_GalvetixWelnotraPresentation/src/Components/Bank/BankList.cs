@@ -131,7 +131,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
         {
            
             Initialize(Factory);
-            Cells.ActiveBanks.Subscribe(ActiveBanksChanged);
+            Cells.ActiveBanks.Subscribe(ActiveBanksChanged, true);
             PDb.Cells.InterfaceDisplayType.Subscribe(OnInterfaceDisplayTypeChanged);
         }
 

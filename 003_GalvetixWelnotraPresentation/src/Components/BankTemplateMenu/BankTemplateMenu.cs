@@ -35,7 +35,7 @@ namespace Galvetix.Welnotra.Presentation.Components.BankTemplateMenu
         {
             bankTemplateItemPrefab.ShouldNotBeNull();
             list.ShouldNotBeNull();
-            Cells.BankTemplates.Subscribe(BankTemplatesChanged);
+            Cells.BankTemplates.Subscribe(BankTemplatesChanged, true);
         }
 
         private void OnDestroy()

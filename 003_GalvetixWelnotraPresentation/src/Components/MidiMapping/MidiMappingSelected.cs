@@ -86,6 +86,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
                 // replaced.
                 _midiListenSubscription?.Dispose();
                 _midiListenSubscription = _inputHandler.Listening.Subscribe(OnMidiListenChanged);
+                _inputHandler.MidiInputEvent -= OnMidiInput;
+                _inputHandler.MidiInputEvent += OnMidiInput;
             }
         }
 
@@ -266,6 +268,20 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
         private void OnDeviceNamesChanged(int index) {
             MidiMappingUtils.UpdateMapping(MidiMappingIndex.Value,
                 mapping => { mapping.DeviceName = deviceNames.options[index].text; });
+        }
+
+        /// <summary>
+        /// While listening, the next message learns its device, command and control into the
+        /// mapping and ends the listening; a released note is learnt as the note.
+        /// </summary>
+        private void OnMidiInput(string device, MidiCommand command, MidiControl control, byte value) {
+            if (!InputHandler.Listening.Value) return;
+            InputHandler.Listening.Value = false;
+            MidiMappingUtils.UpdateMapping(MidiMappingIndex.Value, mapping => {
+                mapping.DeviceName = device;
+                mapping.Command = command == MidiCommand.MidiNoteOff ? MidiCommand.MidiNoteOn : command;
+                mapping.ControlType = (byte) control;
+            });
         }
 
         /// <summary>

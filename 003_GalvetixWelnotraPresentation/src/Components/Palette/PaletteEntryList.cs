@@ -30,7 +30,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Palette {
             
             // The mapped cell is owned here and disposed in OnDestroy.
             _palettes = App.Cells.Db.Cells.Repository.Map(a => new ReadOnlyList<Palette>(a.Palettes));
-            _palettes.Subscribe(PalettesChanged);
+            _palettes.Subscribe(PalettesChanged, true);
         }
 
         protected void OnDestroy() {

@@ -69,6 +69,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Palette {
             // keeps the first text fill from writing back to the database.
             item.nameEdit.onValueChanged.AddListener(item.OnNameChanged);
             item.descriptionEdit.onValueChanged.AddListener(item.OnDescriptionChanged);
+            item.deleteButton.onClick.AddListener(item.Delete);
 
             item.Snapshot = cell;
             // Passing true runs SnapshotChanged right away, so the fields and icon are filled

@@ -1,0 +1,114 @@
+using System.Linq;
+using System.Reflection;
+using Galvetix.Welnotra.App.Cells;
+using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.Domain.DataStructs;
+using Galvetix.Welnotra.Domain.Repository.Values.MidiMapping;
+using Galvetix.Welnotra.Presentation.Components;
+using Galvetix.Welnotra.Presentation.Components.ButtonGroup;
+using Galvetix.Welnotra.Presentation.Components.DeviceChooser;
+using Galvetix.Welnotra.Presentation.Components.MidiMapping;
+using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequencer;
+using Galvetix.Welnotra.Presentation.MidiExtensions;
+using Juce4Unity;
+using Michsky.UI.Shift;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Welnotra.Tests.Sound.SoundScene;
+using MidiMapping = Galvetix.Welnotra.Domain.Repository.Values.MidiMapping.MidiMapping;
+using SettingDataList = Galvetix.Welnotra.Presentation.Components.MidiMapping.SettingDataList.SettingDataList;
+
+namespace Welnotra.Tests.Sound
+{
+    public class MidiDeviceTests
+    {
+        private static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+
+        private static APLayerSelect LayerSelect()
+        {
+            HighlightableIcon Icon() => Add<Button>(null).gameObject.AddComponent<HighlightableIcon>();
+            return Add<APLayerSelect>(null, "account", Icon(), "palette", Icon());
+        }
+
+        [Fact]
+        public void TheDeviceListShowsThePortsAndEnablingAPortStoresItInThePaletteAndUsesItUntilDisabled()
+        {
+            Begin();
+            var synth = Ports.AddOutput("Synth");
+            Ports.AddInput("Pads");
+            var row = Add<DeviceItem>(null);
+            foreach (var name in new[] { "input", "output" })
+                Set(row, name, Add<Button>(row.gameObject));
+            foreach (var name in new[] { "inputText", "outputText" })
+                Set(row, name, Add<TextMeshProUGUI>(row.gameObject));
+            foreach (var name in new[] { "inputManager", "outputManager" })
+                Set(row, name, Add<UIManagerImage>(row.gameObject));
+            foreach (var name in new[] { "inputTextManager", "outputTextManager" })
+                Set(row, name, Add<UIManagerText>(row.gameObject));
+            var list = new GameObject("List").transform;
+            Add<DeviceManager>(null, "apLayerSelect", LayerSelect(), "deviceListItemPrefab", row.gameObject,
+                "list", list, "demoDeviceItem", new GameObject("Demo"));
+
+            Assert.True(Until(() => list.childCount == 3));
+            var rows = list.GetComponentsInChildren<DeviceItem>();
+            // The program's own virtual port comes with the machine's ports, sorted by name.
+            Assert.Equal(new[] { "Cymasphere", "Pads", "Synth" }, rows.Select(r => r.Device.Name));
+            var synthRow = rows[2];
+            Assert.False(Field<Button>(synthRow, "input").gameObject.activeSelf);
+
+            Click(Field<Button>(synthRow, "output"));
+            Assert.Equal(new[] { "Synth" }, Db.Cells.MidiDevices.Value.Value.Outputs);
+            Midi.NoteOn(60, 90);
+            Assert.Equal(new byte[] { 0x90, 60, 90 }, synth.Sent.Single());
+
+            Click(Field<Button>(synthRow, "output"));
+            Assert.Empty(Db.Cells.MidiDevices.Value.Value.Outputs);
+            Assert.Equal(new byte[] { 0x80, 60, 0 }, synth.Sent.Last());
+            Midi.NoteOn(62, 90);
+            Assert.Equal(2, synth.Sent.Count);
+
+            Click(Field<Button>(rows[1], "input"));
+            Assert.Equal(new[] { "Pads" }, Db.Cells.MidiDevices.Value.Value.Inputs);
+        }
+
+        [Fact]
+        public void AMappingLearnsTheControlThatIsMovedAndThenTheControlDrivesItsTarget()
+        {
+            Begin();
+            // Pro only: the account data that the server sends for a subscriber, set by the test itself.
+            DbUtils.UpdateEncryptedAccountData(account => account.SetMinutesLeftOfPro(60));
+            var pads = Ports.AddInput("Pads");
+            Devices.Instance.SetInputEnabled(Device("Pads"), true);
+            DbUtils.UpdateDb(rep => rep.Account.MidiMappings.Add(new MidiMapping(true, "Arp", "", MidiCommand.MidiNoteOn, 0,
+                ControlDirection.Switch, Layer.Palette, MidiSettingType.ActiveLayer, SettingName.SequencerEnabled)));
+            var index = Db.Cells.MidiMappings.Value.Count - 1;
+            Add<SequencerEnabledTarget>(null);
+            var handler = Add<MidiInputHandler>(null);
+            TMP_Dropdown Dropdown() => Add<TMP_Dropdown>(null);
+            var selected = Add<MidiMappingSelected>(null, "listenButton", Add<Button>(null), "deviceNames", Dropdown(),
+                "commands", Dropdown(), "controlTypes", Dropdown(), "controlDirections", Dropdown(),
+                "controlMin", Add<TMP_InputField>(null), "controlMax", Add<TMP_InputField>(null), "layers", Add<ButtonGroup>(null),
+                "settingType", Dropdown(), "settingName", Dropdown(), "settingModes", Dropdown(),
+                "settingDataList", Add<SettingDataList>(null, "entries", Dropdown()));
+            // What the mapping menu does with its selection.
+            selected.InputHandler = handler;
+            selected.MidiMappingIndex.Value = index;
+            EngineLoop.RunFrames(2);
+
+            selected.ToggleListening();
+            pads.Feed(0x93, 48, 100);
+            EngineLoop.RunFrames(2);
+            var mapping = Db.Cells.MidiMappings.Value[index];
+            Assert.Equal(("Pads", MidiCommand.MidiNoteOn, (byte)48), (mapping.DeviceName, mapping.Command, mapping.ControlType));
+            Assert.False(handler.Listening.Value);
+            Assert.False(Db.Cells.SequencerEnabled.Value);
+
+            pads.Feed(0x93, 48, 100);
+            EngineLoop.RunFrames(2);
+            Assert.True(Db.Cells.SequencerEnabled.Value);
+        }
+    }
+}
