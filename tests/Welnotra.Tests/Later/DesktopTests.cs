@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using Galvetix.Welnotra.Presentation.Setup;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using static Welnotra.Tests.Later.Scene;
+
+namespace Welnotra.Tests.Later
+{
+    public class DesktopTests : IDisposable
+    {
+        private readonly string _data = Directory.CreateTempSubdirectory("welnotra-desktop").FullName;
+
+        public DesktopTests()
+        {
+            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", _data);
+            Begin();
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", null);
+            Directory.Delete(_data, true);
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrame();
+            Input.SetKey(key, false);
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void EscapeTogglesFullScreenAndTheWindowSizeIsKeptForTheNextStart()
+        {
+            Screen.SetResolution(800, 600, FullScreenMode.Windowed, 60);
+            Add<FullScreenManager>(null);
+            EngineLoop.RunFrame();
+            Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+
+            Press(KeyCode.Escape);
+            Assert.Equal((640, 360, false), (Screen.width, Screen.height, Screen.fullScreen));
+            Screen.SetResolution(1000, 600, FullScreenMode.Windowed, 60);
+            EngineLoop.RunFrame(1f);
+            EngineLoop.RunFrame(1.5f);
+            EngineLoop.RunFrame();
+            Assert.Equal((1000, 600, 0), (PlayerPrefs.GetInt("PreferredResolutionWidth"),
+                PlayerPrefs.GetInt("PreferredResolutionHeight"), PlayerPrefs.GetInt("PreferredResolutionFullscreen")));
+
+            Begin();
+            Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow, 60);
+            Add<FullScreenManager>(null);
+            EngineLoop.RunFrame();
+            Assert.Equal((1000, 600, false), (Screen.width, Screen.height, Screen.fullScreen));
+        }
+
+        [Fact]
+        public void TabMovesFocusToTheNextControlAndBackWhenAllWereVisited()
+        {
+            Add<TabUIControl>(null);
+            var controls = new Selectable[3];
+            for (var i = 0; i < 3; i++)
+            {
+                controls[i] = i == 1 ? Add<TMP_InputField>(null) : Button();
+                controls[i].transform.position = new Vector3(100 * i, 0, 0);
+            }
+            EngineLoop.RunFrame();
+            EventSystem.current.SetSelectedGameObject(controls[0].gameObject);
+
+            Press(KeyCode.Tab);
+            Assert.Same(controls[1].gameObject, EventSystem.current.currentSelectedGameObject);
+            Press(KeyCode.Tab);
+            Assert.Same(controls[2].gameObject, EventSystem.current.currentSelectedGameObject);
+            Press(KeyCode.Tab);
+            Assert.Same(controls[1].gameObject, EventSystem.current.currentSelectedGameObject);
+            Press(KeyCode.LeftArrow);
+            Assert.Same(controls[0].gameObject, EventSystem.current.currentSelectedGameObject);
+        }
+    }
+}

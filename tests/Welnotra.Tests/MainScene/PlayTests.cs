@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using System.Linq;
+using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.App.Cells;
+using Galvetix.Welnotra.Domain.DataStructs;
+using Galvetix.Welnotra.Domain.Repository.Values;
+using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
+using Galvetix.Welnotra.Presentation.Components;
+using Galvetix.Welnotra.Presentation.Components.Bank;
+using Galvetix.Welnotra.Presentation.Components.Piano;
+using Galvetix.Welnotra.Presentation.Components.Sidebar;
+using Galvetix.Welnotra.Presentation.MidiExtensions;
+using Galvetix.Welnotra.Utils.ReadOnly;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Welnotra.Tests.MainScene.Scene;
+
+namespace Welnotra.Tests.MainScene
+{
+    public class PlayTests
+    {
+        [Fact]
+        public void APadPlaysItsChordThePianoLabelsItAndStopSustainAndListenEndOrHoldIt()
+        {
+            Load();
+            var list = BankList(out _);
+            var piano = Obj("Piano");
+            var keys = new List<PianoKey>();
+            for (var octave = 0; octave < 9; octave++)
+                foreach (var letter in Data.Letters)
+                {
+                    var key = Obj($"{letter}{octave}", piano);
+                    Add<Animator>(key);
+                    Add<MeshRenderer>(key);
+                    keys.Add(Add<PianoKey>(key, "octave", octave, "letter", letter, "displayBackground", Obj("Background", key), "display", Text("Label", key)));
+                }
+            Add<Piano>(piano, "keyMat", new Material(Shader.Find("Keys")));
+            var listen = Add<ListenButton>(Obj("Listen"), "button", Button("ListenButton"));
+            var stop = Sidebar<StopSidebarButton>("Stop");
+            var sustain = Sidebar<SustainSidebarButton>("Sustain");
+            Activate();
+
+            Assert.True(EngineLoop.RunUntil(() => list.Entries.Any(), 120));
+            var row = (BankListItem)list.Entries.First();
+            var cymatic = Db.Cells.ActiveBanks.Value[0].Cymatics.First(c => c.Scale != Scale.blank);
+            var pad = row.cymatics.Single(p => cymatic.CymaticId.Equals(p.CymaticId));
+            var padButton = Get<Button>(pad, "cymaticButton");
+
+            Click(padButton, up: false);
+            var state = Audio.Cells.State.Value;
+            Assert.True(state.Playing && pad.Vibing);
+            Assert.Equal(cymatic.CymaticId, state.LastPlayedCymatic.CymaticId);
+            string[] Labels() => state.Played.Select(v => keys.Single(k => k.Midi == v.Midi)).Select(k => k.display.gameObject.activeSelf ? k.display.text : null).ToArray();
+            Assert.All(Labels(), Assert.NotEmpty);
+            DbUtils.UpdatePDb(r => r.PianoDisplayType = PianoDisplayType.Pitch);
+            Assert.Equal(state.Played.Select(v => v.Letter.DisplayName()), Labels());
+            DbUtils.UpdatePDb(r => r.PianoDisplayType = PianoDisplayType.Voice);
+            Assert.Equal(state.Played.Select((v, i) => v.Bass ? "B" : (state.Played.Bass.Count > 0 ? i : i + 1).ToString()), Labels());
+            DbUtils.UpdatePDb(r => r.PianoDisplayType = PianoDisplayType.Solfege);
+            Assert.All(Labels(), Assert.NotEmpty);
+
+            // Sustain (on by default) holds the chord after the pad is let go; stop ends it.
+            Click(padButton, down: false);
+            Assert.True(Audio.Cells.State.Value.Playing && pad.Vibing);
+            Click(stop.iconButton.button);
+            Assert.False(Audio.Cells.State.Value.Playing || pad.Vibing);
+            Assert.True(Audio.Cells.State.Value.ResetVoiceLead);
+            Assert.DoesNotContain(keys, k => k.display.gameObject.activeSelf);
+            Click(sustain.iconButton.button);
+            Assert.False(DbUtils.ActiveRepository.Sustain);
+            Click(padButton, up: false);
+            Assert.True(Audio.Cells.State.Value.Playing);
+            Click(padButton, down: false);
+            Assert.False(Audio.Cells.State.Value.Playing || pad.Vibing);
+
+            // Listening to a chord stops the one playing and plays bass, then the first voice.
+            Click(padButton, up: false);
+            Assert.True(Audio.Cells.State.Value.Playing);
+            var notes = new List<int>();
+            Midi.NoteOnEvent += notes.Add;
+            listen.Play(new ReadOnlyList<Letter>(new[] { Letter.C, Letter.E, Letter.G }));
+            EngineLoop.RunFrame();
+            Midi.NoteOnEvent -= notes.Add;
+            listen.StopIfPlaying();
+            Assert.False(Audio.Cells.State.Value.Playing);
+            var root = new Voice(Letter.C, 3);
+            Assert.Equal(new[] { root.Shift(-1).Midi, root.Midi }, notes.Take(2));
+            Done();
+        }
+    }
+}
