@@ -55,43 +55,12 @@ namespace Welnotra.Tests.Sound
 
         public static byte[][] NoteOffs(MemoryMidiOutputPort port) => port.Sent.Where(m => m[0] == 0x80).ToArray();
 
-        public static T Add<T>(GameObject parent, params object[] fields) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-            go.SetActive(false);
-            if (parent != null) go.transform.SetParent(parent.transform);
-            var c = go.GetComponent<T>() ?? go.AddComponent<T>();
-            for (var i = 0; i < fields.Length; i += 2) Set(c, (string)fields[i], fields[i + 1]);
-            go.SetActive(true);
-            return c;
-        }
+        public static T Add<T>(GameObject parent, params object[] fields) where T : Component => Later.Scene.Add<T>(parent, fields);
 
-        public static void Set(object target, string name, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f == null) continue;
-                f.SetValue(target, value);
-                return;
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
+        public static void Set(object target, string name, object value) => Later.Scene.Set(target, name, value);
 
-        public static void Click(Selectable s) =>
-            ((IPointerClickHandler)s).OnPointerClick(new PointerEventData());
+        public static void Click(Selectable s) => Later.Scene.Click(s);
 
-        /// <summary>Frames, with short sleeps for the work of other threads, until the condition holds.</summary>
-        public static bool Until(Func<bool> condition, int seconds = 10)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                EngineLoop.RunFrame();
-                Thread.Sleep(2);
-            }
-            return true;
-        }
+        public static bool Until(Func<bool> condition, int seconds = 10) => Later.Scene.Until(condition, seconds);
     }
 }
