@@ -4,6 +4,7 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Values;
+using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Galvetix.Welnotra.Presentation.Components;
 using Galvetix.Welnotra.Presentation.Components.Bank;
@@ -86,6 +87,31 @@ namespace Welnotra.Tests.MainScene
             Assert.False(Audio.Cells.State.Value.Playing);
             var root = new Voice(Letter.C, 3);
             Assert.Equal(new[] { root.Shift(-1).Midi, root.Midi }, notes.Take(2));
+            Done();
+        }
+
+        [Fact]
+        public void PressingAPadAgainStepsItsExpression()
+        {
+            Load();
+            var list = BankList(out _);
+            Activate();
+            Assert.True(EngineLoop.RunUntil(() => list.Entries.Any(), 120));
+            var id = Db.Cells.ActiveBanks.Value[0].Cymatics.First(c => c.Scale != Scale.blank).CymaticId;
+            Cymatic Stored() => DbUtils.ActiveRepository.Cymatics[id];
+            AddExpressions(id, Scale.lydian, Scale.locrian);
+            var padButton = Get<Button>(((BankListItem)list.Entries.First()).cymatics.Single(p => id.Equals(p.CymaticId)), "cymaticButton");
+
+            var scales = new List<Scale>();
+            for (var i = 0; i < 4; i++)
+            {
+                Click(padButton);
+                scales.Add(Audio.Cells.State.Value.LastPlayedCymatic.Scale);
+                Assert.Equal(Stored().Scale, scales[i]);
+            }
+            // Setting the order moved the pending expression past the one shown, so the first press plays the second.
+            var first = Stored().Expressions[0].Scale;
+            Assert.Equal(new[] { Scale.lydian, Scale.locrian, first, Scale.lydian }, scales);
             Done();
         }
     }

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Galvetix.Welnotra.App;
+using Galvetix.Welnotra.Domain.DataStructs;
+using Galvetix.Welnotra.Domain.Repository.Models.Ids;
+using Galvetix.Welnotra.Domain.Repository.Values;
 using Galvetix.Welnotra.Presentation.Animation;
 using Galvetix.Welnotra.Presentation.Components;
 using Galvetix.Welnotra.Presentation.Components.Bank;
@@ -61,6 +64,15 @@ namespace Welnotra.Tests.MainScene
 
         /// <summary>The account data that the server sends for an account with pro time left.</summary>
         public static void GrantPro() => DbUtils.UpdateEncryptedAccountData(d => d.SetMinutesLeftOfPro(60));
+
+        /// <summary>More expressions on the cymatic, played in ascending order.</summary>
+        public static void AddExpressions(CymaticId id, params Scale[] scales) => DbUtils.UpdateDb(r =>
+        {
+            var c = r.Cymatics[id];
+            c.Expressions.AddRange(scales.Select(s => r.BuildExpression(c.Parent, s)));
+            c.Expressions[0].Setting.ExpressionData.Follow = false;
+            c.Expressions[0].Setting.ExpressionData.Value = new ExpressionData(SortOrder.Ascending, false);
+        });
 
         public static GameObject Obj(string name, GameObject parent = null)
         {

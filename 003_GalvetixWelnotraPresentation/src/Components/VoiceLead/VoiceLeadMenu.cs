@@ -63,7 +63,7 @@ namespace Galvetix.Welnotra.Presentation.Components.VoiceLead
             // is made.
             if (!_initialized)
                 return;
-            Db.Cells.VoiceLead.Subscribe(OnVoiceLeadChanged);
+            Db.Cells.VoiceLead.Subscribe(OnVoiceLeadChanged, true);
         }
 
         private void OnDisable()
