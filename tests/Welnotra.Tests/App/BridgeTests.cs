@@ -1,12 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cymathesia;
-using Juce4Unity;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -21,13 +19,10 @@ namespace Welnotra.Tests.App
     {
         public void Dispose() => EngineLoop.Reset();
 
-        private static T Add<T>(params (string field, object value)[] fields) where T : MonoBehaviour
+        private static void Add<T>(params object[] fields) where T : MonoBehaviour
         {
-            var component = new GameObject(typeof(T).Name).AddComponent<T>();
-            foreach (var (field, value) in fields)
-                typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(component, value);
+            SceneHelpers.Add<T>(null, fields);
             EngineLoop.RunFrame();
-            return component;
         }
 
         private static T Await<T>(Task<T> task)
@@ -67,10 +62,9 @@ namespace Welnotra.Tests.App
         [Fact]
         public void SongBridgeSendsSongDataAndListAndPassesASelectionOn()
         {
-            AppServices.Register();
-            EngineLoop.RunRuntimeInitializeMethods(RuntimeInitializeLoadType.BeforeSceneLoad, typeof(ThreadManager).Assembly);
+            SceneHelpers.Begin();
             var port = FreePort(new Socket(SocketType.Stream, ProtocolType.Tcp));
-            Add<TCPServer>(("port", port));
+            Add<TCPServer>("port", port);
             using var watcher = new TcpClient();
             watcher.Connect(IPAddress.Loopback, port);
             var watching = watcher.GetStream();
@@ -104,7 +98,7 @@ namespace Welnotra.Tests.App
         {
             using var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             var broadcastPort = FreeUdpPort();
-            Add<UDPServer>(("broadcastPort", broadcastPort), ("responsePort", ((IPEndPoint)client.Client.LocalEndPoint).Port));
+            Add<UDPServer>("broadcastPort", broadcastPort, "responsePort", ((IPEndPoint)client.Client.LocalEndPoint).Port);
 
             Assert.Equal("CYMASPHERE", UdpAnswer(client, "CYMATHESIA", broadcastPort));
         }
@@ -114,7 +108,7 @@ namespace Welnotra.Tests.App
         {
             using var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             var port = FreeUdpPort();
-            Add<UDPServerResponder>(("udpPort", port));
+            Add<UDPServerResponder>("udpPort", port);
 
             Assert.Equal("CYMASPHERE_SERVER_LOCATION_RESPONSE", UdpAnswer(client, "CYMASPHERE_SERVER_LOCATION_REQUEST", port));
         }

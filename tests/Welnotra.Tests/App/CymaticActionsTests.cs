@@ -23,8 +23,7 @@ namespace Welnotra.Tests.App
             AppServices.Register();
             var actions = new List<IAction>();
             Audio.Cells.ActionToDispatch.Subscribe(() => actions.Add(Audio.Cells.ActionToDispatch.Value));
-            var cymatics = DbUtils.ActiveRepository.ActivePalette.Banks.First().Cymatics.Where(c => c.Scale != Scale.blank).ToList();
-            var (cymatic, next) = (cymatics[0], cymatics[3]);
+            var (cymatic, next) = (SceneHelpers.Chord(0), SceneHelpers.Chord(3));
             DbUtils.UpdateDb(r =>
             {
                 foreach (var c in new[] { cymatic, next })

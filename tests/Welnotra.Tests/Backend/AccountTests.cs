@@ -2,7 +2,6 @@ using System.Linq;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Presentation.Components;
 using Galvetix.Welnotra.Presentation.Components.Account;
-using Galvetix.Welnotra.Presentation.Tutorial.Tutorials;
 using Michsky.UI.ModernUIPack;
 using TMPro;
 using UnityEngine;
@@ -13,7 +12,7 @@ namespace Welnotra.Tests.Backend
 {
     public class AccountTests : BackendTest
     {
-        private AccountWindow OpenAccount(params (string, object)[] fields)
+        private AccountWindow OpenAccount(params object[] fields)
         {
             SignIn("dora");
             var account = Make<AccountWindow>(fields);
@@ -22,7 +21,7 @@ namespace Welnotra.Tests.Backend
         }
 
         [Fact]
-        public void NameAndCompletedTutorialArePostedAndReadBack()
+        public void NameIsPostedAndReadBack()
         {
             var account = OpenAccount();
             Click(Get<Button>(account, "editUsernameButton"));
@@ -30,11 +29,6 @@ namespace Welnotra.Tests.Backend
             Click(Get<Button>(account, "editUsernameButton"));
             RunUntil(() => DbUtils.AccountData.Name == "Dora Explorer");
             Assert.Equal("Dora Explorer\n@dora", Text(account, "username"));
-
-            var tutorial = Make<Tutorial>(("tutorialId", TutorialId.BuildPalette));
-            tutorial.BeginTutorial();
-            tutorial.NextStep();
-            RunUntil(() => DbUtils.AccountData.TutorialsCompleted.Contains((int)TutorialId.BuildPalette));
         }
 
         [Fact]
@@ -52,7 +46,7 @@ namespace Welnotra.Tests.Backend
         public void DeletingTheAccountAsksForTheStoredPassword()
         {
             var password = Make<EnterPasswordWindow>();
-            var account = OpenAccount(("enterPasswordWindow", password));
+            var account = OpenAccount("enterPasswordWindow", password);
             RunUntil(() => !password.gameObject.activeSelf);
 
             account.DeleteAccountClicked();

@@ -37,8 +37,8 @@ namespace Welnotra.Tests.Backend
             // The sampler switch is locked through the button on its own object.
             var samplerSwitch = Make<SwitchManager>();
             samplerSwitch.gameObject.AddComponent<Button>();
-            var synth = Make<SynthWindow>(("instrumentListItemPrefab", Prefab<SynthInstrument>()),
-                ("downloadInstrumentListItemPrefab", Prefab<SamplerDownloadInstrument>()), ("samplerEnabled", samplerSwitch));
+            var synth = Make<SynthWindow>("instrumentListItemPrefab", Prefab<SynthInstrument>(),
+                "downloadInstrumentListItemPrefab", Prefab<SamplerDownloadInstrument>(), "samplerEnabled", samplerSwitch);
 
             var installed = Path.Combine(Application.persistentDataPath, "SFZ_Instruments", "Felt Piano", "Felt Piano.sfz");
             var rows = Get<List<SynthInstrument>>(synth, "_instruments");

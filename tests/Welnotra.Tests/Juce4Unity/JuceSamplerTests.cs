@@ -12,9 +12,10 @@ namespace Welnotra.Tests.Juce4Unity
         private const string Lib = "AudioPlugin_Juce4Unity_Sampler";
         [DllImport(Lib)] private static extern int samplerQueryLoadedCount();
         [DllImport(Lib)] private static extern int samplerQueryActiveInstrument(byte[] buffer, int capacity);
-        [DllImport(Lib)] private static extern float samplerQueryNote(int channel, int midi);
+        [DllImport(Lib)] internal static extern float samplerQueryNote(int channel, int midi);
 
-        private static string ActiveInNative()
+        /// <summary>The instrument that the native sampler holds, as its query tells.</summary>
+        internal static string ActiveInNative()
         {
             var buffer = new byte[4096];
             var n = samplerQueryActiveInstrument(buffer, buffer.Length);

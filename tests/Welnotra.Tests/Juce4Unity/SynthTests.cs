@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Juce4Unity.GPTSynth;
 using Juce4Unity.GPTSynth.Envelopes;
 using Juce4Unity.GPTSynth.Oscillators;
@@ -9,6 +8,7 @@ using Juce4Unity.GPTSynth.Prefabs;
 using Juce4Unity.UnitySynth.Envelope;
 using Juce4Unity.UnitySynth.Oscillators;
 using UnityEngine;
+using static Welnotra.Tests.SceneHelpers;
 using Xunit;
 using UnityInstrument = Juce4Unity.UnitySynth.SynthInstruments.Instrument;
 using UnityOscillator = Juce4Unity.UnitySynth.Oscillators.Oscillator;
@@ -90,9 +90,6 @@ namespace Welnotra.Tests.Juce4Unity
             go.transform.SetParent(parent.transform);
             return go;
         }
-
-        private static void Set(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
         // Runs the engine's audio callback in 10 ms stereo buffers; returns the left channel.
         private static float[] Render(GameObject go, float seconds)

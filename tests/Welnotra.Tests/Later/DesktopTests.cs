@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Galvetix.Welnotra.Presentation.Setup;
 using TMPro;
 using UnityEngine;
@@ -7,25 +5,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {
-    public class DesktopTests : IDisposable
+    public class DesktopTests : DataFolderTest
     {
-        private readonly string _data = Directory.CreateTempSubdirectory("welnotra-desktop").FullName;
-
-        public DesktopTests()
-        {
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", _data);
-            Begin();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", null);
-            Directory.Delete(_data, true);
-        }
+        public DesktopTests() => Begin();
 
         private static void Press(KeyCode key)
         {

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Welnotra.Server;
 using Xunit;
 using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {
@@ -23,7 +24,7 @@ namespace Welnotra.Tests.Later
         public ProTests()
         {
             Begin();
-            _backend = SignIn(out _);
+            _backend = SignIn();
         }
 
         public void Dispose()

@@ -19,6 +19,7 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {
@@ -28,7 +29,7 @@ namespace Welnotra.Tests.Later
         public void TutorialRunsInTheTutorialStoresStepByStepOnTheUsersActionsAndPostsItsCompletion()
         {
             Begin();
-            using var backend = SignIn(out _);
+            using var backend = SignIn();
             AnalyticsService.ClearRecorded();
             var windows = Windows();
             var canvas = Add<Canvas>(null).gameObject;

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
@@ -14,20 +13,20 @@ using Galvetix.Welnotra.Presentation.Setup;
 using Juce4Unity;
 using UnityEngine;
 using Xunit;
+using static Welnotra.Tests.Juce4Unity.JuceSamplerTests;
+using static Welnotra.Tests.SceneHelpers;
 using static Welnotra.Tests.Sound.SoundScene;
 
 namespace Welnotra.Tests.Sound
 {
     public class ChordPlayerTests
     {
-        [DllImport("AudioPlugin_Juce4Unity_Sampler")] private static extern float samplerQueryNote(int channel, int midi);
-
         private static int[] Played() => Audio.Cells.State.Value.Played.MidiValues.ToArray();
 
         [Fact]
         public void APlayedChordSoundsOnTheSamplerAndTheEnabledOutputUntilTheNextChordOrAStop()
         {
-            Begin();
+            BeginWithNewPorts();
             var port = Ports.AddOutput("Keys");
             Persistent();
             Devices.Instance.SetOutputEnabled(Device("Keys"), true);
@@ -48,12 +47,25 @@ namespace Welnotra.Tests.Sound
             Audio.Cells.ActionToDispatch.Update(new StopAction());
             Assert.Equal(second.Order(), NoteOffs(port).Skip(first.Length).Select(m => (int)m[1]).Order());
             Assert.All(second, midi => Assert.Equal(0f, samplerQueryNote(1, midi)));
+
+            // The bass ends after its own sustain (100%: one tick), while the chord sounds on.
+            var chord = Chord(0);
+            DbUtils.UpdateDb(rep =>
+            {
+                var bass = rep.Cymatics[chord.CymaticId].Setting.Bass;
+                bass.SetEnabled(true);
+                bass.LocalValue.Sustain = 100;
+            });
+            CymaticActions.Instance.Play(chord);
+            var offs = first.Length + second.Length;
+            Assert.True(Until(() => NoteOffs(port).Length > offs));
+            Assert.Equal(Audio.Cells.State.Value.Played.Bass.Select(v => (int)v.Midi), NoteOffs(port).Skip(offs).Select(m => (int)m[1]));
         }
 
         [Fact]
         public void SustainedCommonTonesSoundOnWhileTheOthersAreStruckAgainOneStrumStepApart()
         {
-            Begin();
+            BeginWithNewPorts();
             var port = Ports.AddOutput("Keys");
             Persistent();
             Devices.Instance.SetOutputEnabled(Device("Keys"), true);
@@ -84,7 +96,7 @@ namespace Welnotra.Tests.Sound
         [Fact]
         public void WithTheSequencerOnTheNotesComeOnePerTickInThePatternsOrder()
         {
-            Begin();
+            BeginWithNewPorts();
             var port = Ports.AddOutput("Keys");
             var metronome = Persistent();
             Devices.Instance.SetOutputEnabled(Device("Keys"), true);
@@ -113,7 +125,7 @@ namespace Welnotra.Tests.Sound
         [Fact]
         public void TappingSetsTheSequencersTempoAndTheMetronomeFollowsIt()
         {
-            Begin();
+            BeginWithNewPorts();
             var metronome = Persistent();
             var tap = Add<SequencerTap>(null);
             EngineLoop.RunFrame(30f);
@@ -129,7 +141,7 @@ namespace Welnotra.Tests.Sound
         [Fact]
         public void WithDawSyncTheMetronomeTicksAndMeasuresTheTempoFromTheClockOfTheChosenInput()
         {
-            Begin();
+            BeginWithNewPorts();
             var daw = Ports.AddInput("DAW");
             var metronome = Persistent();
             Device("DAW");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.DataStructs;
@@ -16,6 +15,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Welnotra.Tests.SceneHelpers;
 using static Welnotra.Tests.Sound.SoundScene;
 using MidiMapping = Galvetix.Welnotra.Domain.Repository.Values.MidiMapping.MidiMapping;
 using SettingDataList = Galvetix.Welnotra.Presentation.Components.MidiMapping.SettingDataList.SettingDataList;
@@ -24,9 +24,6 @@ namespace Welnotra.Tests.Sound
 {
     public class MidiDeviceTests
     {
-        private static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-
         private static APLayerSelect LayerSelect()
         {
             HighlightableIcon Icon() => Add<Button>(null).gameObject.AddComponent<HighlightableIcon>();
@@ -36,7 +33,7 @@ namespace Welnotra.Tests.Sound
         [Fact]
         public void TheDeviceListShowsThePortsAndEnablingAPortStoresItInThePaletteAndUsesItUntilDisabled()
         {
-            Begin();
+            BeginWithNewPorts();
             var synth = Ports.AddOutput("Synth");
             Ports.AddInput("Pads");
             var row = Add<DeviceItem>(null);
@@ -57,27 +54,27 @@ namespace Welnotra.Tests.Sound
             // The program's own virtual port comes with the machine's ports, sorted by name.
             Assert.Equal(new[] { "Cymasphere", "Pads", "Synth" }, rows.Select(r => r.Device.Name));
             var synthRow = rows[2];
-            Assert.False(Field<Button>(synthRow, "input").gameObject.activeSelf);
+            Assert.False(Get<Button>(synthRow, "input").gameObject.activeSelf);
 
-            Click(Field<Button>(synthRow, "output"));
+            Click(Get<Button>(synthRow, "output"));
             Assert.Equal(new[] { "Synth" }, Db.Cells.MidiDevices.Value.Value.Outputs);
             Midi.NoteOn(60, 90);
             Assert.Equal(new byte[] { 0x90, 60, 90 }, synth.Sent.Single());
 
-            Click(Field<Button>(synthRow, "output"));
+            Click(Get<Button>(synthRow, "output"));
             Assert.Empty(Db.Cells.MidiDevices.Value.Value.Outputs);
             Assert.Equal(new byte[] { 0x80, 60, 0 }, synth.Sent.Last());
             Midi.NoteOn(62, 90);
             Assert.Equal(2, synth.Sent.Count);
 
-            Click(Field<Button>(rows[1], "input"));
+            Click(Get<Button>(rows[1], "input"));
             Assert.Equal(new[] { "Pads" }, Db.Cells.MidiDevices.Value.Value.Inputs);
         }
 
         [Fact]
         public void AMappingLearnsTheControlThatIsMovedAndThenTheControlDrivesItsTarget()
         {
-            Begin();
+            BeginWithNewPorts();
             // Pro only: the account data that the server sends for a subscriber, set by the test itself.
             DbUtils.UpdateEncryptedAccountData(account => account.SetMinutesLeftOfPro(60));
             var pads = Ports.AddInput("Pads");

@@ -1,7 +1,4 @@
-using System;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.Text;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.App.Cells;
 using Galvetix.Welnotra.Presentation.Components.Audio;
@@ -13,34 +10,28 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Networking;
 using UnityEngine.UI;
+using Welnotra.Tests.Juce4Unity;
 using Xunit;
+using static Welnotra.Tests.SceneHelpers;
 using static Welnotra.Tests.Sound.SoundScene;
 
 namespace Welnotra.Tests.Sound
 {
-    public class SynthWindowTests : IDisposable
+    public class SynthWindowTests : DataFolderTest
     {
-        [DllImport("AudioPlugin_Juce4Unity_Sampler")] private static extern int samplerQueryActiveInstrument(byte[] buffer, int capacity);
-
-        private readonly string _data = Directory.CreateTempSubdirectory("welnotra-synth").FullName;
-
-        public void Dispose()
+        public override void Dispose()
         {
-            EngineLoop.Reset();
+            base.Dispose();
             Juce.DisableSampler();
-            UnityWebRequest.BackendUrl = null;
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", null);
-            Directory.Delete(_data, true);
         }
 
         [Fact]
         public void TheSynthWindowEnablesTheSamplerListsTheInstrumentsLoadsOneAndSetsTheVolume()
         {
-            Begin();
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", _data);
+            BeginWithNewPorts();
             // No instrument catalogue: its request goes to a closed port on this machine and fails.
             UnityWebRequest.BackendUrl = "http://127.0.0.1:1";
-            var piano = Path.Combine(Directory.CreateDirectory(Path.Combine(_data, "SFZ_Instruments")).FullName, "Piano.sfz");
+            var piano = Path.Combine(Directory.CreateDirectory(Path.Combine(Data, "SFZ_Instruments")).FullName, "Piano.sfz");
             File.WriteAllText(piano, "");
             DbUtils.UpdatePDb(rep => rep.SynthEnabled = false);
             Add<DownloadManager>(null);
@@ -57,15 +48,10 @@ namespace Welnotra.Tests.Sound
             var volume = Add<Slider>(null);
             volume.maxValue = 100;
             var mixer = new AudioMixer();
-            var go = new GameObject("SynthWindow");
-            go.SetActive(false);
-            go.AddComponent<FriendsPanelManager>();
-            var fields = new object[] { "instrumentListItemPrefab", row.gameObject, "samplerEnabled", samplerSwitch,
+            // The window's FriendsPanelManager comes with it (RequireComponent).
+            Add<SynthWindow>(null, "instrumentListItemPrefab", row.gameObject, "samplerEnabled", samplerSwitch,
                 "folderPickerButton", Add<Button>(null), "synthToggle", Add<Toggle>(null), "list", list,
-                "scrollArea", Add<ScrollRect>(null), "volumeSlider", volume, "mixer", mixer };
-            var window = go.AddComponent<SynthWindow>();
-            for (var i = 0; i < fields.Length; i += 2) Set(window, (string)fields[i], fields[i + 1]);
-            go.SetActive(true);
+                "scrollArea", Add<ScrollRect>(null), "volumeSlider", volume, "mixer", mixer);
             EngineLoop.RunFrames(3);
             Assert.False(Juce.SamplerEnabled);
 
@@ -78,8 +64,7 @@ namespace Welnotra.Tests.Sound
 
             Click(item.button);
             Assert.True(Until(() => PDb.Cells.ActiveInstrumentPath.Value == piano));
-            var buffer = new byte[4096];
-            Assert.Equal(piano, Encoding.UTF8.GetString(buffer, 0, samplerQueryActiveInstrument(buffer, buffer.Length)));
+            Assert.Equal(piano, JuceSamplerTests.ActiveInNative());
 
             volume.value = 50;
             Assert.Equal(50, PDb.Cells.InstrumentVolume.Value);

@@ -15,18 +15,9 @@ namespace Welnotra.Tests.Start
     /// The player's start (stubs/Player) on a temporary data folder. The first start runs in this
     /// process; later starts run the player as its own process, as each start of the program is.
     /// </summary>
-    public class StartTests : IDisposable
+    public class StartTests : DataFolderTest
     {
-        private readonly string _data = Directory.CreateTempSubdirectory("welnotra-start").FullName;
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", null);
-            Directory.Delete(_data, true);
-        }
-
-        private string DataFile(string name) => Path.Combine(_data, name);
+        private string DataFile(string name) => Path.Combine(Data, name);
 
         private (int code, string log) StartPlayer()
         {
@@ -35,7 +26,7 @@ namespace Welnotra.Tests.Start
             foreach (var arg in new[] { "exec", "--runtimeconfig", Path.Combine(bin, "Welnotra.Tests.runtimeconfig.json"),
                          "--depsfile", Path.Combine(bin, "Welnotra.Tests.deps.json"), typeof(Player.Program).Assembly.Location })
                 start.ArgumentList.Add(arg);
-            start.Environment["WELNOTRA_DATA_PATH"] = _data;
+            start.Environment["WELNOTRA_DATA_PATH"] = Data;
             using var player = Process.Start(start);
             var log = player.StandardOutput.ReadToEnd();
             player.WaitForExit();
@@ -47,7 +38,6 @@ namespace Welnotra.Tests.Start
         {
             EngineLoop.Reset();
             Services.Clear();
-            Environment.SetEnvironmentVariable("WELNOTRA_DATA_PATH", _data);
 
             Assert.Equal(0, Player.Program.Run(600));
             Assert.Equal(new[] { "Login" }, SceneManager.LoadedSceneNames);

@@ -11,9 +11,9 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
     {
         public static ChordQuality CalculateChordQuality(SettingEntry entry, Chord chord, Letter key, bool forceAvoid = false)
         {
-            // Scale tiles other than Spectrum show a key-prefixed quality; all else falls back to
+            // Scale tiles other than blank show a key-prefixed quality; all else falls back to
             // diatonic chord names.
-            if (entry is Cymatic cymatic && cymatic.Scale != Scale.chromatic)
+            if (entry is Cymatic cymatic && cymatic.Scale != Scale.blank)
             {
                 var avoidType = entry.Setting.SmartChord.Value.Avoid;
                 // Forcing avoidance only upgrades None to ExcessChordTones; an explicit avoid

@@ -16,7 +16,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Sequencer
     /// <summary>
     /// Sounds the played chord: the voicing as one (strummed) chord, or, with the sequencer on,
     /// one note of the sequencer's order on each metronome tick. A new chord or a stop releases
-    /// what sounds, but for the common tones that the chord's setting sustains.
+    /// what sounds, but for the common tones that the chord's setting sustains; the chord's bass
+    /// is released sooner when its own sustain says so.
     /// </summary>
     public class ChordPlayer : PersistentGameObjectSingleton<ChordPlayer>
     {
@@ -111,15 +112,17 @@ namespace Galvetix.Welnotra.Presentation.Components.Sequencer
                     : new List<int>();
             ReleaseAll(kept);
 
-            _strum = StartCoroutine(StrikeChord(_played.Select(v => v.Midi).Except(kept).ToList()));
+            _strum = StartCoroutine(StrikeChord(_played.Select(v => v.Midi).Except(kept).ToList(),
+                _played.Bass.Select(v => v.Midi).ToList(), state.LastPlayedCymatic.Setting.Bass.Value.Sustain));
         }
 
-        private IEnumerator StrikeChord(List<int> notes)
+        private IEnumerator StrikeChord(List<int> notes, List<int> bass, int bassSustain)
         {
             var strum = App.Cells.Db.Cells.Strum.Value.Value;
             foreach (var midi in notes)
             {
-                Strike(midi);
+                var strike = Strike(midi);
+                if (bass.Contains(midi)) ReleaseAfter(midi, strike, bassSustain);
                 if (strum.Enabled) yield return new WaitForSeconds(strum.StrumSpeedMS / 1000f);
             }
 
@@ -128,8 +131,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Sequencer
 
         /// <summary>
         /// Sounds the next note of the sequence; at its end the sequence starts again when it
-        /// loops. A rest sounds nothing, and a note sounds for the sustain's share of a tick, or
-        /// until the chord ends when the sustain is 0.
+        /// loops. A rest sounds nothing, and a note sounds for the sequencer's sustain.
         /// </summary>
         private void OnTick()
         {
@@ -151,13 +153,19 @@ namespace Galvetix.Welnotra.Presentation.Components.Sequencer
 
                 var midi = _sequence.Current;
                 if (midi == SequencerSetting.BlankMidi) return;
-                var strike = Strike(midi);
-                if (sequencer.Sustain > 0)
-                {
-                    var ms = (int)(Metronome.Instance.SecondsBetweenNotes() * sequencer.Sustain / 100f);
-                    Task.Delay(ms).ContinueWith(_ => Release(midi, strike));
-                }
+                ReleaseAfter(midi, Strike(midi), sequencer.Sustain);
             }
+        }
+
+        /// <summary>
+        /// A sustain (the sequencer's or the bass's, as their windows show it) is a percentage of
+        /// a tick; 0 is infinite, and the note sounds until the chord ends.
+        /// </summary>
+        private void ReleaseAfter(int midi, int strike, int sustain)
+        {
+            if (sustain <= 0) return;
+            var ms = (int)(Metronome.Instance.SecondsBetweenNotes() * sustain / 100f);
+            Task.Delay(ms).ContinueWith(_ => Release(midi, strike));
         }
 
         private int Strike(int midi)

@@ -23,8 +23,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
 
         public override IEnumerable<string> Modes(MidiMapping mapping)
         {
-            // Skip(1) drops the first avoid type and "Toggle" takes position 0, so mode m maps to
-            // avoid type m + 1.
+            // Skip(1) drops the first avoid type and "Toggle" takes its position 0, so mode m maps
+            // to avoid type m.
             return mapping.ControlDirection == ControlDirection.MomentarySwitch ? 
                    AvoidTypeExtensions.Names.NamesByEnumValue().Skip(1).Prepend("Toggle")
                     : new List<string> { "Toggle" };
@@ -49,8 +49,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
                     return;
                 }
 
-                // Undoes the Skip(1) in Modes: mode 1 sets avoid type 2.
-                followValue.SetAvoidType((AvoidType)(mapping.SettingMode + 1));
+                // Mode 1 sets avoid type 1: "Toggle" stands where Modes skipped the first one.
+                followValue.SetAvoidType((AvoidType)mapping.SettingMode);
             }, transaction: false);
         }
 
