@@ -12,7 +12,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
         InOutSine,
         OutQuad,
@@ -30,16 +29,13 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default,
-        Verbose,
-        ErrorsOnly
+        Default
     }
 
     public abstract class Tween
     {
         public TweenCallback onComplete;
         public TweenCallback onKill;
-        public TweenCallback onStepComplete;
 
         internal float duration;
         internal float delay;
@@ -51,7 +47,6 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal bool recyclable;
         internal bool active = true;
-        internal bool isComplete;
         internal bool begun;
         internal object target;
 
@@ -68,7 +63,7 @@ namespace DG.Tweening
             if (target is UnityEngine.Object o && o == null)
             {
                 // The target was destroyed: the tween dies quietly, as in safe mode.
-                TweenManager.Kill(this, false);
+                TweenManager.Kill(this);
                 return false;
             }
 
@@ -91,12 +86,10 @@ namespace DG.Tweening
                 position = duration <= 0 ? 0 : position - duration;
                 Apply(EaseTime(1f, completedLoops), completedLoops);
                 completedLoops++;
-                onStepComplete?.Invoke();
                 if (loops != -1 && completedLoops >= loops)
                 {
-                    isComplete = true;
                     onComplete?.Invoke();
-                    if (active) TweenManager.Kill(this, false);
+                    if (active) TweenManager.Kill(this);
                     return false;
                 }
 
@@ -142,22 +135,19 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static void Kill(this Tween t, bool complete = false) => TweenManager.Kill(t, complete);
+        // Every caller kills without completing.
+        public static void Kill(this Tween t, bool complete = false) => TweenManager.Kill(t);
 
         public static int CompletedLoops(this Tween t) => t.completedLoops;
 
         public static int Loops(this Tween t) => t.loops;
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
-
-        public static bool IsComplete(this Tween t) => t.isComplete;
     }
 
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.ease = ease == Ease.Unset ? Ease.OutQuad : ease;
+            t.ease = ease;
             return t;
         }
 
@@ -185,58 +175,22 @@ namespace DG.Tweening
             t.target = target;
             return t;
         }
-
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onComplete = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onKill = action;
-            return t;
-        }
     }
 
-    public interface IDOTweenInit
+    public static class DOTween
     {
-        IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity);
-    }
+        internal static bool defaultRecyclable;
 
-    public class DOTween : IDOTweenInit
-    {
-        public static bool useSafeMode = true;
-        public static LogBehaviour logBehaviour = LogBehaviour.Default;
-        public static bool defaultRecyclable;
-        internal static int tweenersCapacity = 200;
-        internal static int sequencesCapacity = 50;
-
-        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null,
-            LogBehaviour? logBehaviour = null)
+        // Safe mode is always on here (a tween of a destroyed target dies quietly) and the log is the console's.
+        public static void Init(bool? recycleAllByDefault, bool? useSafeMode, LogBehaviour? logBehaviour)
         {
             if (recycleAllByDefault.HasValue) defaultRecyclable = recycleAllByDefault.Value;
-            if (useSafeMode.HasValue) DOTween.useSafeMode = useSafeMode.Value;
-            if (logBehaviour.HasValue) DOTween.logBehaviour = logBehaviour.Value;
-            return new DOTween();
         }
 
-        public IDOTweenInit SetCapacity(int tweeners, int sequences)
-        {
-            SetTweensCapacity(tweeners, sequences);
-            return this;
-        }
-
+        // The list of playing tweens grows as it needs to.
         public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity)
         {
-            DOTween.tweenersCapacity = tweenersCapacity;
-            DOTween.sequencesCapacity = sequencesCapacity;
         }
-
-        /// <summary>The tweens playing now.</summary>
-        public static int TotalPlayingTweens() => TweenManager.Count;
-
-        public static int KillAll(bool complete = false) => TweenManager.KillAll(complete);
 
         public static TweenerCore<float, float, Plugins.Options.FloatOptions> To(DOGetter<float> getter,
             DOSetter<float> setter, float endValue, float duration) =>
@@ -265,8 +219,6 @@ namespace DG.Tweening
         private static readonly List<Tween> Tweens = new List<Tween>();
         private static TweenDriver _driver;
 
-        internal static int Count => Tweens.Count;
-
         internal static T Add<T>(T tween) where T : Tween
         {
             tween.recyclable = DOTween.defaultRecyclable;
@@ -288,32 +240,12 @@ namespace DG.Tweening
                     tween.Advance(dt);
         }
 
-        internal static void Kill(Tween t, bool complete)
+        internal static void Kill(Tween t)
         {
             if (t == null || !t.active) return;
-            if (complete && !t.isComplete)
-            {
-                if (!t.begun)
-                {
-                    t.begun = true;
-                    t.Begin();
-                }
-
-                t.Apply(t.EaseTime(1f, Math.Max(0, t.loops - 1)), Math.Max(0, t.loops - 1));
-                t.isComplete = true;
-                t.onComplete?.Invoke();
-            }
-
             t.active = false;
             Tweens.Remove(t);
             t.onKill?.Invoke();
-        }
-
-        internal static int KillAll(bool complete)
-        {
-            var all = Tweens.ToArray();
-            foreach (var t in all) Kill(t, complete);
-            return all.Length;
         }
     }
 
@@ -340,7 +272,6 @@ namespace DG.Tweening.Core
         private readonly Func<T1, T1, T1> _diff;
         public T1 startValue;
         public T2 endValue;
-        public TPlugOptions plugOptions;
         private T1 _end;
 
         internal TweenerCore(DOGetter<T1> getter, DOSetter<T1> setter, T2 endValue, float duration,
@@ -393,16 +324,13 @@ namespace DG.Tweening.Plugins.Options
 {
     public struct FloatOptions
     {
-        public bool snapping;
     }
 
     public struct VectorOptions
     {
-        public bool snapping;
     }
 
     public struct ColorOptions
     {
-        public bool alphaOnly;
     }
 }

@@ -13,7 +13,6 @@ namespace Michsky.UI.ModernUIPack
     public class ModalWindowManager : MonoBehaviour
     {
         public TMP_Text windowTitle;
-        public TMP_Text windowDescription;
         public Button confirmButton;
         public Button cancelButton;
         public UnityEvent onConfirm = new UnityEvent();

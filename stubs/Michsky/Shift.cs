@@ -3,8 +3,6 @@
 // a slider with a value label, and its modal window.
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 
 namespace Michsky.UI.Shift
 {
@@ -89,52 +87,12 @@ namespace Michsky.UI.Shift
     }
 
     /// <summary>A slider with a label that shows its value, rounded when useRoundValue is set.</summary>
-    public class SliderManager : MonoBehaviour
+    public class SliderManager : ModernUIPack.SliderManager
     {
-        public Slider mainSlider;
-        public TMP_Text valueText;
-        public bool useRoundValue;
-
-        private void Awake()
-        {
-            if (mainSlider == null) mainSlider = GetComponent<Slider>();
-            if (mainSlider != null) mainSlider.onValueChanged.AddListener(_ => UpdateUI());
-            UpdateUI();
-        }
-
-        public void UpdateUI()
-        {
-            if (valueText == null || mainSlider == null) return;
-            valueText.text = useRoundValue ? Mathf.Round(mainSlider.value).ToString() : mainSlider.value.ToString("F1");
-        }
     }
 
     /// <summary>A modal window that opens and closes and raises onConfirm and onCancel from its buttons.</summary>
-    public class ModalWindowManager : MonoBehaviour
+    public class ModalWindowManager : ModernUIPack.ModalWindowManager
     {
-        public TMP_Text windowTitle;
-        public Button confirmButton;
-        public Button cancelButton;
-        public UnityEvent onConfirm = new UnityEvent();
-        public UnityEvent onCancel = new UnityEvent();
-        public bool isOn;
-
-        private void Awake()
-        {
-            if (confirmButton != null) confirmButton.onClick.AddListener(onConfirm.Invoke);
-            if (cancelButton != null) cancelButton.onClick.AddListener(onCancel.Invoke);
-        }
-
-        public void OpenWindow()
-        {
-            isOn = true;
-            gameObject.SetActive(true);
-        }
-
-        public void CloseWindow()
-        {
-            isOn = false;
-            gameObject.SetActive(false);
-        }
     }
 }

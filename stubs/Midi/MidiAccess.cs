@@ -23,7 +23,6 @@ namespace Commons.Music.Midi
 
     public class MidiReceivedEventArgs : EventArgs
     {
-        public long Timestamp { get; set; }
         public byte[] Data { get; set; }
         public int Start { get; set; }
         public int Length { get; set; }
@@ -137,7 +136,7 @@ namespace Commons.Music.Midi
             var copy = (byte[]) data.Clone();
             MessageReceived?.Invoke(this, new MidiReceivedEventArgs
             {
-                Timestamp = 0, Data = copy, Start = 0, Length = copy.Length
+                Data = copy, Start = 0, Length = copy.Length
             });
         }
 
@@ -212,15 +211,6 @@ namespace Commons.Music.Midi
                 var port = new MemoryMidiOutputPort(new MidiPortDetails((++_nextId).ToString(), name));
                 _outputs.Add(port);
                 return port;
-            }
-        }
-
-        public void RemovePort(string portId)
-        {
-            lock (this)
-            {
-                _inputs.RemoveAll(p => p.Details.Id == portId);
-                _outputs.RemoveAll(p => p.Details.Id == portId);
             }
         }
 

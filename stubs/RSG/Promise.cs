@@ -108,8 +108,6 @@ namespace RSG
     {
         private readonly Settlement _s = new Settlement();
 
-        public PromiseState CurState => _s.State;
-
         public Promise() { }
 
         public Promise(Action<Action, Action<Exception>> resolver)
@@ -195,8 +193,6 @@ namespace RSG
     {
         private readonly Settlement _s = new Settlement();
         private T _value;
-
-        public PromiseState CurState => _s.State;
 
         public Promise() { }
 

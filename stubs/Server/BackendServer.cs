@@ -41,7 +41,7 @@ namespace Welnotra.Server
         {
             public string Id, Email, Username, Name, Description = "", Socials = "";
             public byte[] Salt, Hash;
-            public bool Newsletter, Verified = true;
+            public bool Newsletter;
             public List<int> Tutorials = new List<int>();
             public string Db, DbSyncDevice;
             public JToken DbSyncTime;
@@ -119,11 +119,6 @@ namespace Welnotra.Server
         }
 
         /// <summary>Accounts are verified on registering, as no mail reaches anyone here; a test may unverify one.</summary>
-        public void SetEmailVerifiedByTest(string emailOrUsername, bool verified)
-        {
-            lock (_lock) (Find(emailOrUsername) ?? throw new ArgumentException("No such account: " + emailOrUsername)).Verified = verified;
-        }
-
         public IReadOnlyList<string> Logs
         {
             get { lock (_lock) return _logs.ToList(); }
@@ -253,8 +248,6 @@ namespace Welnotra.Server
             var password = (string)b["password"] ?? "";
             if (a == null || !CryptographicOperations.FixedTimeEquals(HashPassword(password, a.Salt), a.Hash))
                 return Fail("Invalid email/username or password");
-            // LoginManager matches this wording.
-            if (!a.Verified) return Fail("Email not verified");
 
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
             _tokens[token] = a;

@@ -53,12 +53,6 @@ namespace TMPro
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public TMP_Text captionText
-        {
-            get => m_CaptionText;
-            set => m_CaptionText = value;
-        }
-
         public List<OptionData> options
         {
             get => m_Options;

@@ -39,7 +39,6 @@ namespace TMPro
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private bool m_ReadOnly;
         [SerializeField] private bool m_RestoreOriginalTextOnEscape = true;
-        [SerializeField] private int m_CharacterLimit;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
@@ -60,12 +59,6 @@ namespace TMPro
             set => SetText(value, true);
         }
 
-        public LineType lineType
-        {
-            get => m_LineType;
-            set => m_LineType = value;
-        }
-
         public bool multiLine => m_LineType != LineType.SingleLine;
 
         public bool readOnly
@@ -78,12 +71,6 @@ namespace TMPro
         {
             get => m_RestoreOriginalTextOnEscape;
             set => m_RestoreOriginalTextOnEscape = value;
-        }
-
-        public int characterLimit
-        {
-            get => m_CharacterLimit;
-            set => m_CharacterLimit = value;
         }
 
         public OnChangeEvent onValueChanged
@@ -123,7 +110,6 @@ namespace TMPro
         private void SetText(string value, bool sendCallback)
         {
             value ??= string.Empty;
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
             if (m_Text == value) return;
             m_Text = value;
             if (m_TextComponent != null) m_TextComponent.text = value;

@@ -32,7 +32,6 @@ namespace TMPro
         [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
-        [SerializeField] protected bool m_enableWordWrapping = true;
 
         public virtual string text
         {
@@ -58,12 +57,6 @@ namespace TMPro
             set => m_overflowMode = value;
         }
 
-        public bool enableWordWrapping
-        {
-            get => m_enableWordWrapping;
-            set => m_enableWordWrapping = value;
-        }
-
         private float CharWidth => m_fontSize * 0.5f;
         private float LineHeight => m_fontSize * 1.2f;
 
@@ -74,7 +67,7 @@ namespace TMPro
             var offset = 0;
             foreach (var paragraph in shown.Split('\n'))
             {
-                if (!m_enableWordWrapping || float.IsInfinity(width) || width <= 0)
+                if (float.IsInfinity(width) || width <= 0)
                 {
                     lines.Add((offset, paragraph));
                     offset += paragraph.Length + 1;

@@ -7,12 +7,10 @@ namespace TMPro
     public struct TMP_LinkInfo
     {
         private readonly string _id;
-        private readonly string _text;
 
         internal TMP_LinkInfo(string id, string text, int firstCharacter)
         {
             _id = id;
-            _text = text;
             linkTextfirstCharacterIndex = firstCharacter;
             linkTextLength = text.Length;
         }
@@ -21,8 +19,6 @@ namespace TMPro
         public int linkTextLength;
 
         public string GetLinkID() => _id;
-
-        public string GetLinkText() => _text;
     }
 
     public class TMP_TextInfo
@@ -30,11 +26,9 @@ namespace TMPro
         internal TMP_TextInfo(TMP_LinkInfo[] links)
         {
             linkInfo = links;
-            linkCount = links.Length;
         }
 
         public TMP_LinkInfo[] linkInfo;
-        public int linkCount;
     }
 
     public static class TMP_TextUtilities

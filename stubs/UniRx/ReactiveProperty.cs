@@ -32,7 +32,6 @@ namespace UniRx
             }
         }
 
-        public void SetValueAndForceNotify(T value) => _subject.OnNext(value);
 
         public IDisposable Subscribe(IObserver<T> observer) => _subject.Subscribe(observer);
 

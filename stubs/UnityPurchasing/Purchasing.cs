@@ -56,12 +56,10 @@ namespace UnityEngine.Purchasing
         public ProductDefinition(string id, ProductType type)
         {
             this.id = id;
-            this.storeSpecificId = id;
             this.type = type;
         }
 
         public string id { get; }
-        public string storeSpecificId { get; }
         public ProductType type { get; }
     }
 
@@ -71,7 +69,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
@@ -111,7 +108,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IAppleExtensions : IStoreExtension
@@ -121,13 +117,13 @@ namespace UnityEngine.Purchasing
 
     public class StandardPurchasingModule : IPurchasingModule
     {
-        private StandardPurchasingModule(AppStore store) => appStore = store;
-
-        public AppStore appStore { get; }
+        private StandardPurchasingModule()
+        {
+        }
 
         public static StandardPurchasingModule Instance() => Instance(AppStore.NotSpecified);
 
-        public static StandardPurchasingModule Instance(AppStore store) => new StandardPurchasingModule(store);
+        public static StandardPurchasingModule Instance(AppStore store) => new StandardPurchasingModule();
     }
 
     public class ConfigurationBuilder
@@ -212,12 +208,7 @@ namespace UnityEngine.Purchasing
             }
 
             product.receipt = receipt;
-            product.transactionID = Guid.NewGuid().ToString();
             _listener.ProcessPurchase(new PurchaseEventArgs(product));
-        }
-
-        public void ConfirmPendingPurchase(Product product)
-        {
         }
 
         public T GetExtension<T>() where T : IStoreExtension => (T) (IStoreExtension) this;

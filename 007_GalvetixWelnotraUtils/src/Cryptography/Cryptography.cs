@@ -36,7 +36,6 @@ namespace Galvetix.Welnotra.Utils.Cryptography
         public static string Decrypt(string cipherText, string password)
         {
             var input = Convert.FromBase64String(cipherText);
-            if (input.Length < SaltSize + NonceSize + TagSize) throw new CryptographicException("Cipher text is too short");
 
             var plain = new byte[input.Length - SaltSize - NonceSize - TagSize];
             using (var aes = new AesGcm(Key(password, input.AsSpan(0, SaltSize).ToArray()), TagSize))

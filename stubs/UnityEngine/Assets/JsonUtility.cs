@@ -26,9 +26,6 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) =>
             JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
-
         private class FieldsResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)

@@ -3,15 +3,10 @@
 // (OnAudioFilterRead) when a test or the player asks, and advances dspTime.
 namespace UnityEngine
 {
-    public enum AudioSpeakerMode { Mono = 1, Stereo = 2, Quad = 3, Surround = 4, Mode5point1 = 5, Mode7point1 = 6, Prologic = 7 }
-
     public struct AudioConfiguration
     {
-        public AudioSpeakerMode speakerMode;
         public int dspBufferSize;
         public int sampleRate;
-        public int numRealVoices;
-        public int numVirtualVoices;
     }
 
     public static class AudioSettings
@@ -20,11 +15,7 @@ namespace UnityEngine
         internal static double dspTimeValue;
 
         private static AudioConfiguration Default() => new AudioConfiguration
-            { speakerMode = AudioSpeakerMode.Stereo, dspBufferSize = 1024, sampleRate = 48000, numRealVoices = 32, numVirtualVoices = 512 };
-
-        public delegate void AudioConfigurationChangeHandler(bool deviceWasChanged);
-
-        public static event AudioConfigurationChangeHandler OnAudioConfigurationChanged;
+            { dspBufferSize = 1024, sampleRate = 48000 };
 
         /// <summary>Seconds of audio the device has played: each frame and each audio callback advance it.</summary>
         public static double dspTime => dspTimeValue;
@@ -39,7 +30,6 @@ namespace UnityEngine
             _config = config;
             foreach (var b in EngineLoop.behaviours.ToArray())
                 if (b is AudioSource s) s.Stop();
-            OnAudioConfigurationChanged?.Invoke(false);
             return true;
         }
 
@@ -47,7 +37,6 @@ namespace UnityEngine
         {
             _config = Default();
             dspTimeValue = 0;
-            OnAudioConfigurationChanged = null;
         }
     }
 

@@ -194,8 +194,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Has(object target, string name) => Find(target.GetType(), name) != null;
-
         /// <summary>Calls the method if the type has it; an exception is logged, as the engine does.</summary>
         internal static object Call(object target, string name)
         {

@@ -46,30 +46,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
-
-        public static bool HasKey(string key)
-        {
-            lock (Lock) return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (Lock)
-            {
-                Values.Remove(key);
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (Lock)
-            {
-                Values.Clear();
-                Save();
-            }
-        }
 
         public static void Save()
         {

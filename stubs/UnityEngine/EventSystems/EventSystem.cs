@@ -64,8 +64,6 @@ namespace UnityEngine.EventSystems
         }
 
         public virtual bool IsActive() => isActiveAndEnabled;
-
-        public bool IsDestroyed() => this == null;
     }
 
     public class EventSystem : UIBehaviour

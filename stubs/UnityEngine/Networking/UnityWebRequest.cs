@@ -40,10 +40,8 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
         public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient Client = new HttpClient(new HttpClientHandler {UseCookies = false})
@@ -86,15 +84,12 @@ namespace UnityEngine.Networking
 
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
         public bool isDone => _isDone;
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public ulong downloadedBytes => (ulong) Interlocked.Read(ref _downloadedBytes);
-        public ulong uploadedBytes { get; private set; }
 
         public float downloadProgress
         {
@@ -106,14 +101,10 @@ namespace UnityEngine.Networking
             }
         }
 
-        public float uploadProgress => _isDone ? 1f : 0f;
-
         public static UnityWebRequest Get(string uri) =>
             new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
 
         public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
 
@@ -136,17 +127,10 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => _requestHeaders[name] = value;
 
-        public string GetRequestHeader(string name) => _requestHeaders.TryGetValue(name, out var v) ? v : null;
-
         public string GetResponseHeader(string name)
         {
             lock (this)
                 return _responseHeaders.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            lock (this) return new Dictionary<string, string>(_responseHeaders);
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -238,11 +222,7 @@ namespace UnityEngine.Networking
         {
             var message = new HttpRequestMessage(new HttpMethod(method ?? kHttpVerbGET), Redirected(url));
             var data = uploadHandler?.data;
-            if (data != null)
-            {
-                message.Content = new ByteArrayContent(data);
-                uploadedBytes = (ulong) data.Length;
-            }
+            if (data != null) message.Content = new ByteArrayContent(data);
 
             foreach (var header in _requestHeaders)
             {
@@ -273,8 +253,8 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             Abort();
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
     }
 
@@ -332,18 +312,14 @@ namespace UnityEngine.Networking
 
     public class DownloadHandlerFile : DownloadHandler
     {
-        private readonly string _path;
         private FileStream _file;
 
         public DownloadHandlerFile(string path)
         {
-            _path = path;
             var dir = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
             _file = new FileStream(path, FileMode.Create, FileAccess.Write);
         }
-
-        public bool removeFileOnAbort { get; set; }
 
         public override string text => throw new NotSupportedException("Raw data access is not supported");
 
@@ -360,7 +336,6 @@ namespace UnityEngine.Networking
         {
             _file?.Dispose();
             _file = null;
-            if (removeFileOnAbort && File.Exists(_path)) File.Delete(_path);
         }
 
         public override void Dispose()

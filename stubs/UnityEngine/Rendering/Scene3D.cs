@@ -238,8 +238,6 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
 
-        public Vector3 GetPosition(int index) => _positions[index];
-
         public void SetPositions(Vector3[] positions)
         {
             for (var i = 0; i < positions.Length && i < _positions.Length; i++) _positions[i] = positions[i];

@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
         public int buildIndex { get; }
-        public bool isLoaded => name != null;
     }
 
     public static class SceneManager

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        public bool raycastTarget = true;
 
         public virtual Color color
         {
@@ -25,20 +24,10 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform => transform as RectTransform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
-
-        public virtual void SetAllDirty()
-        {
-        }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) =>
-            color = targetColor;
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic, ILayoutElement

@@ -35,11 +35,6 @@ namespace UnityEngine.UI
     {
     }
 
-    public interface ILayoutIgnorer
-    {
-        bool ignoreLayout { get; }
-    }
-
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
     {
@@ -75,8 +70,6 @@ namespace UnityEngine.UI
             foreach (Transform child in transform)
             {
                 if (!(child is RectTransform rect) || !child.gameObject.activeInHierarchy) continue;
-                if (child.GetComponents<ILayoutIgnorer>().Any(i => (!(i is Behaviour b) || b.enabled) && i.ignoreLayout))
-                    continue;
                 m_RectChildren.Add(rect);
             }
         }
@@ -96,19 +89,6 @@ namespace UnityEngine.UI
         protected float GetTotalMinSize(int axis) => axis == 0 ? m_TotalMinSize.x : m_TotalMinSize.y;
         protected float GetTotalPreferredSize(int axis) => axis == 0 ? m_TotalPreferredSize.x : m_TotalPreferredSize.y;
         protected float GetTotalFlexibleSize(int axis) => axis == 0 ? m_TotalFlexibleSize.x : m_TotalFlexibleSize.y;
-
-        /// <summary>Where content of requiredSpaceWithoutPadding starts along the axis, by childAlignment.</summary>
-        protected float GetStartOffset(int axis, float requiredSpaceWithoutPadding)
-        {
-            var requiredSpace = requiredSpaceWithoutPadding + (axis == 0 ? padding.horizontal : padding.vertical);
-            var availableSpace = axis == 0 ? rectTransform.rect.width : rectTransform.rect.height;
-            var surplusSpace = availableSpace - requiredSpace;
-            var alignmentOnAxis = GetAlignmentOnAxis(axis);
-            return (axis == 0 ? padding.left : padding.top) + surplusSpace * alignmentOnAxis;
-        }
-
-        protected float GetAlignmentOnAxis(int axis) =>
-            axis == 0 ? (int) childAlignment % 3 * 0.5f : (int) childAlignment / 3 * 0.5f;
 
         protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
         {
@@ -154,23 +134,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
+    public class LayoutElement : UIBehaviour, ILayoutElement
     {
-        [SerializeField] private bool m_IgnoreLayout;
-        [SerializeField] private float m_MinWidth = -1;
-        [SerializeField] private float m_MinHeight = -1;
-        [SerializeField] private float m_PreferredWidth = -1;
-        [SerializeField] private float m_PreferredHeight = -1;
-        [SerializeField] private float m_FlexibleWidth = -1;
-        [SerializeField] private float m_FlexibleHeight = -1;
-        [SerializeField] private int m_LayoutPriority = 1;
-
-        public virtual bool ignoreLayout
-        {
-            get => m_IgnoreLayout;
-            set => m_IgnoreLayout = value;
-        }
-
         public virtual void CalculateLayoutInputHorizontal()
         {
         }
@@ -179,47 +144,13 @@ namespace UnityEngine.UI
         {
         }
 
-        public virtual float minWidth
-        {
-            get => m_MinWidth;
-            set => m_MinWidth = value;
-        }
-
-        public virtual float minHeight
-        {
-            get => m_MinHeight;
-            set => m_MinHeight = value;
-        }
-
-        public virtual float preferredWidth
-        {
-            get => m_PreferredWidth;
-            set => m_PreferredWidth = value;
-        }
-
-        public virtual float preferredHeight
-        {
-            get => m_PreferredHeight;
-            set => m_PreferredHeight = value;
-        }
-
-        public virtual float flexibleWidth
-        {
-            get => m_FlexibleWidth;
-            set => m_FlexibleWidth = value;
-        }
-
-        public virtual float flexibleHeight
-        {
-            get => m_FlexibleHeight;
-            set => m_FlexibleHeight = value;
-        }
-
-        public virtual int layoutPriority
-        {
-            get => m_LayoutPriority;
-            set => m_LayoutPriority = value;
-        }
+        public virtual float minWidth { get; set; } = -1;
+        public virtual float minHeight { get; set; } = -1;
+        public virtual float preferredWidth { get; set; } = -1;
+        public virtual float preferredHeight { get; set; } = -1;
+        public virtual float flexibleWidth { get; set; } = -1;
+        public virtual float flexibleHeight { get; set; } = -1;
+        public virtual int layoutPriority { get; set; } = 1;
 
         protected override void OnEnable() => LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
     }
@@ -274,22 +205,15 @@ namespace UnityEngine.UI
         public static float GetPreferredSize(RectTransform rect, int axis) =>
             axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect);
 
-        public static float GetFlexibleSize(RectTransform rect, int axis) =>
-            axis == 0 ? GetFlexibleWidth(rect) : GetFlexibleHeight(rect);
-
         public static float GetMinWidth(RectTransform rect) => GetLayoutProperty(rect, e => e.minWidth, 0);
 
         public static float GetPreferredWidth(RectTransform rect) =>
             Mathf.Max(GetLayoutProperty(rect, e => e.minWidth, 0), GetLayoutProperty(rect, e => e.preferredWidth, 0));
 
-        public static float GetFlexibleWidth(RectTransform rect) => GetLayoutProperty(rect, e => e.flexibleWidth, 0);
-
         public static float GetMinHeight(RectTransform rect) => GetLayoutProperty(rect, e => e.minHeight, 0);
 
         public static float GetPreferredHeight(RectTransform rect) =>
             Mathf.Max(GetLayoutProperty(rect, e => e.minHeight, 0), GetLayoutProperty(rect, e => e.preferredHeight, 0));
-
-        public static float GetFlexibleHeight(RectTransform rect) => GetLayoutProperty(rect, e => e.flexibleHeight, 0);
 
         /// <summary>
         /// The value from the enabled layout elements on the object: the highest priority wins, negative

@@ -63,28 +63,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-            set
-            {
-                var offset = value - offsetMin;
-                sizeDelta -= offset;
-                anchoredPosition += Vector2.Scale(offset, Vector2.one - pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-            set
-            {
-                var offset = value - offsetMax;
-                sizeDelta += offset;
-                anchoredPosition += Vector2.Scale(offset, pivot);
-            }
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             var r = rect;

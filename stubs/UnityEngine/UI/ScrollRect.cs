@@ -53,12 +53,6 @@ namespace UnityEngine.UI
             set => m_Inertia = value;
         }
 
-        public float decelerationRate
-        {
-            get => m_DecelerationRate;
-            set => m_DecelerationRate = value;
-        }
-
         public RectTransform viewport
         {
             get => m_Viewport;

@@ -73,8 +73,6 @@ namespace UnityEngine.UI
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private Graphic m_TargetGraphic;
 
-        public static Selectable[] allSelectablesArray => Enabled.ToArray();
-
         public bool interactable
         {
             get => m_Interactable;
@@ -97,12 +95,6 @@ namespace UnityEngine.UI
         {
             get => m_Navigation;
             set => m_Navigation = value;
-        }
-
-        public Graphic targetGraphic
-        {
-            get => m_TargetGraphic;
-            set => m_TargetGraphic = value;
         }
 
         public Image image
@@ -133,20 +125,7 @@ namespace UnityEngine.UI
             isPointerInside = false;
         }
 
-        /// <summary>Interactable, and no parent CanvasGroup blocks interaction.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var group = t.GetComponent<CanvasGroup>();
-                if (group == null || !group.enabled) continue;
-                if (!group.interactable) return false;
-                if (group.ignoreParentGroups) break;
-            }
-
-            return true;
-        }
+        public virtual bool IsInteractable() => m_Interactable;
 
         public virtual void Select()
         {
@@ -356,21 +335,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => _toggles.Any(t => t.isOn);
-
-        public IEnumerable<Toggle> ActiveToggles() => _toggles.Where(t => t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            var old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var toggle in _toggles.ToArray())
-            {
-                if (sendCallback) toggle.isOn = false;
-                else toggle.SetIsOnWithoutNotify(false);
-            }
-
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable, IDragHandler

@@ -86,13 +86,13 @@ namespace Welnotra.Tests.MainScene
             Assert.Equal(snapshots + 1, templateList.childCount);
             selector.AddPalette();
             var snapRow = templateList.GetComponentsInChildren<PaletteSnapshotItem>().Single(i => i.SnapshotId.Equals(snapshot.SnapshotId));
-            Get<TMP_InputField>(snapRow, "nameEdit").text = "Renamed";
+            SceneHelpers.Get<TMP_InputField>(snapRow, "nameEdit").text = "Renamed";
             Assert.Equal("Renamed", DbUtils.ActiveRepository.Snapshots[snapshot.SnapshotId].Palette.Name);
             snapRow.OnAddClicked();
             Assert.Equal("Renamed", DbUtils.ActiveRepository.ActivePalette.Name);
             Assert.Equal(palettes + 2, entries.Entries.Count());
             selector.AddPalette();
-            Click(Get<Button>(snapRow, "deleteButton"));
+            Click(SceneHelpers.Get<Button>(snapRow, "deleteButton"));
             Assert.False(DbUtils.ActiveRepository.Snapshots.Contains(snapshot.SnapshotId));
             Assert.Equal(snapshots, templateList.childCount);
 
@@ -136,14 +136,14 @@ namespace Welnotra.Tests.MainScene
             GrantPro();
             Assert.True(PDb.Cells.BankEditMode.Value);
             EngineLoop.RunFrames(20);
-            Click(Get<RotateButton>(first, "rotateButton").button);
+            Click(SceneHelpers.Get<RotateButton>(first, "rotateButton").button);
             Assert.Equal(banks[0].Rotation + 1, DbUtils.ActiveRepository.Banks[id].Rotation);
 
             first.EditBank();
             first.EditBank();
-            var nameInput = Get<TMP_InputField>(edit, "nameInput");
+            var nameInput = SceneHelpers.Get<TMP_InputField>(edit, "nameInput");
             Assert.Equal(banks[0].Name, nameInput.text);
-            Assert.Equal("Create Template", Get<TMP_Text>(edit, "saveOrEditTemplate").text);
+            Assert.Equal("Create Template", SceneHelpers.Get<TMP_Text>(edit, "saveOrEditTemplate").text);
             nameInput.text = "Mine";
             edit.SaveTemplate();
             Assert.Equal("Mine", DbUtils.ActiveRepository.Banks[id].Name);

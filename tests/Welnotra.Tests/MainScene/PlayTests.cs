@@ -46,7 +46,7 @@ namespace Welnotra.Tests.MainScene
             var row = (BankListItem)list.Entries.First();
             var cymatic = Db.Cells.ActiveBanks.Value[0].Cymatics.First(c => c.Scale != Scale.blank);
             var pad = row.cymatics.Single(p => cymatic.CymaticId.Equals(p.CymaticId));
-            var padButton = Get<Button>(pad, "cymaticButton");
+            var padButton = SceneHelpers.Get<Button>(pad, "cymaticButton");
 
             Click(padButton, up: false);
             var state = Audio.Cells.State.Value;
@@ -100,7 +100,7 @@ namespace Welnotra.Tests.MainScene
             var id = Db.Cells.ActiveBanks.Value[0].Cymatics.First(c => c.Scale != Scale.blank).CymaticId;
             Cymatic Stored() => DbUtils.ActiveRepository.Cymatics[id];
             AddExpressions(id, Scale.lydian, Scale.locrian);
-            var padButton = Get<Button>(((BankListItem)list.Entries.First()).cymatics.Single(p => id.Equals(p.CymaticId)), "cymaticButton");
+            var padButton = SceneHelpers.Get<Button>(((BankListItem)list.Entries.First()).cymatics.Single(p => id.Equals(p.CymaticId)), "cymaticButton");
 
             var scales = new List<Scale>();
             for (var i = 0; i < 4; i++)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.DataStructs;
 using Galvetix.Welnotra.Domain.Repository.Models.Ids;
@@ -19,7 +18,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Welnotra.Tests.App;
 using Xunit;
 
 namespace Welnotra.Tests.MainScene
@@ -37,8 +35,7 @@ namespace Welnotra.Tests.MainScene
 
         public static CWindowManager Load()
         {
-            AppServices.Register();
-            EngineLoop.RunRuntimeInitializeMethods(RuntimeInitializeLoadType.BeforeSceneLoad, typeof(global::Juce4Unity.ThreadManager).Assembly);
+            SceneHelpers.Begin();
             Errors.Clear();
             Application.logMessageReceived += (message, stack, type) =>
             {
@@ -96,22 +93,7 @@ namespace Welnotra.Tests.MainScene
 
         public static void Set(object target, params object[] fields)
         {
-            for (var i = 0; i < fields.Length; i += 2)
-            {
-                FieldInfo f = null;
-                for (var t = target.GetType(); f == null && t != null; t = t.BaseType)
-                    f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                Assert.True(f != null, $"{target.GetType().Name}.{fields[i]}");
-                f.SetValue(target, fields[i + 1]);
-            }
-        }
-
-        public static T Get<T>(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-                if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is { } f)
-                    return (T)f.GetValue(target);
-            throw new KeyNotFoundException(field);
+            for (var i = 0; i < fields.Length; i += 2) SceneHelpers.Set(target, (string)fields[i], fields[i + 1]);
         }
 
         public static Button ButtonOn(GameObject go)

@@ -198,7 +198,7 @@ namespace Welnotra.Tests.MainScene
 
             // Voice lead: the lower bound's octave, the mode and reverse; the piano shows the range.
             var (oldLower, upper) = (VoiceLead().Range.Lower, VoiceLead().Range.Upper);
-            Get<TMP_Dropdown>(lower, "octaves").value = oldLower.Octave + 2;
+            SceneHelpers.Get<TMP_Dropdown>(lower, "octaves").value = oldLower.Octave + 2;
             var newLower = new Voice(oldLower.Letter, oldLower.Octave + 1);
             Assert.Equal((newLower, upper), (VoiceLead().Range.Lower, VoiceLead().Range.Upper));
             Assert.Equal(Enumerable.Range(0, pianoRange.pianoKeys.Length).Select(i => i + 12 >= newLower.Midi && i + 12 <= upper.Midi ? Color.red : Color.white),
@@ -308,25 +308,25 @@ namespace Welnotra.Tests.MainScene
             Assert.Equal(1, DbUtils.ActiveRepository.ActivePalette.Rotation);
             Assert.Equal(2, degrees[11].layout.GetSiblingIndex());
             while (DbUtils.ActiveRepository.Account.DegreePrefix != ChordPrefix.Solfege) Click(prefix);
-            Assert.Equal(Data.HarmonicSolfege[Data.DegreeValue[degrees[7].degree]].Name(), Get<TMP_Text>(degrees[7], "letterText").text);
+            Assert.Equal(Data.HarmonicSolfege[Data.DegreeValue[degrees[7].degree]].Name(), SceneHelpers.Get<TMP_Text>(degrees[7], "letterText").text);
 
             // A degree asks before it transposes; cancel keeps the key, confirm with "don't show again" moves it and stops asking.
             var key = Db.Cells.Key.Value;
             var five = degrees.Single(d => d.degree == Degree.V);
-            Click(Get<Button>(five, "button"), up: false);
+            Click(SceneHelpers.Get<Button>(five, "button"), up: false);
             Assert.Same(ask, windows.ActiveWindow);
             Click(cancel);
             EngineLoop.RunFrames(20);
             Assert.Equal(key, Db.Cells.Key.Value);
             Assert.False(ask.activeSelf);
-            Click(Get<Button>(five, "button"), up: false);
+            Click(SceneHelpers.Get<Button>(five, "button"), up: false);
             Click(dontShowAgain);
             Click(confirm);
             EngineLoop.RunFrames(20);
             var newKey = Data.ToCommonEquivalent(Data.ShiftByDegree(key, Degree.V).Letter);
             Assert.Equal(newKey, Db.Cells.Key.Value);
             Assert.False(PDb.Cells.Repository.Value.InterstitialDegreeChange);
-            Click(Get<Button>(degrees.Single(d => d.degree == Degree.IV), "button"), up: false);
+            Click(SceneHelpers.Get<Button>(degrees.Single(d => d.degree == Degree.IV), "button"), up: false);
             Assert.Equal(key, Db.Cells.Key.Value);
             Assert.NotSame(ask, windows.ActiveWindow);
             Done();

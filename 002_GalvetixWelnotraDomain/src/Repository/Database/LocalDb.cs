@@ -27,7 +27,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Database
             try
             {
                 var repository = File.Exists(path) ? Serializer.Deserialize<T>(File.ReadAllBytes(path)) : fallback;
-                if (repository == null) throw new InvalidDataException($"{path} holds no repository");
                 return Promise<IDb<T>>.Resolved(new LocalDb<T>(path, repository));
             }
             catch (Exception e)
