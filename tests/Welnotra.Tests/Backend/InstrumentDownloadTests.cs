@@ -1,3 +1,4 @@
+using Juce4Unity;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -47,6 +48,8 @@ namespace Welnotra.Tests.Backend
             Assert.Equal(installed, rows[0].InstrumentPath);
             Assert.Equal("<region> sample=piano.wav\n", File.ReadAllText(installed));
             Assert.Equal("Strings", downloads[0].Name);
+            // The sampler is on, so the window loads the default instrument by itself.
+            RunUntil(() => Juce.ActiveInstrument?.Path == installed && rows[0].button.interactable);
 
             // The archive that is not a zip leaves nothing installed and the rows usable again.
             Click(downloads[0].button);

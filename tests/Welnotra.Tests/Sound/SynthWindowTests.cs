@@ -65,6 +65,7 @@ namespace Welnotra.Tests.Sound
             Click(item.button);
             Assert.True(Until(() => PDb.Cells.ActiveInstrumentPath.Value == piano));
             Assert.Equal(piano, JuceSamplerTests.ActiveInNative());
+            Assert.True(Until(() => item.button.interactable));
 
             volume.value = 50;
             Assert.Equal(50, PDb.Cells.InstrumentVolume.Value);
