@@ -171,9 +171,10 @@ namespace Galvetix.Welnotra.App.Logging
             
                 ShowNextToast();
                 yield return new WaitWhile(() => _displayTimer > 0f);
-                // Called from inside this coroutine. It stops this coroutine and starts a fresh
-                // one.
+                // Called from inside this coroutine. It starts a fresh one, and this one ends
+                // here.
                 DismissActiveToast();
+                yield break;
             }
         }
         

@@ -109,7 +109,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = LifeCycle.Create<ScriptableObject>(type);
             LifeCycle.Call(so, "Awake");
             LifeCycle.Call(so, "OnEnable");
             return so;

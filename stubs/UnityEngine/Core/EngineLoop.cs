@@ -163,7 +163,8 @@ namespace UnityEngine
             while (queue.Count > 0)
             {
                 var (d, state) = queue.Dequeue();
-                d(state);
+                try { d(state); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
 

@@ -96,7 +96,7 @@ namespace UnityEngine
 
         internal Component AttachRaw(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = LifeCycle.Create<Component>(type);
             c.gameObjectValue = this;
             SerializedFields.Fill(c);
             if (c is Transform t)

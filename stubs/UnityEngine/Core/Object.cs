@@ -98,7 +98,7 @@ namespace UnityEngine
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
             {
-                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
+                var copy = LifeCycle.Create<ScriptableObject>(so.GetType());
                 CopyFields(so, copy, new Dictionary<Object, Object>());
                 copy.name = so.name + "(Clone)";
                 LifeCycle.Call(copy, "Awake");
@@ -192,6 +192,20 @@ namespace UnityEngine
                     m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 return Methods[(type, name)] = m;
             }
+        }
+
+        /// <summary>
+        /// Makes an object as the engine does, without constructor arguments: uninitialized, then the
+        /// parameterless constructor of the type, or of its nearest base that has one.
+        /// </summary>
+        internal static T Create<T>(Type type)
+        {
+            var obj = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            ConstructorInfo constructor = null;
+            for (var t = type; constructor == null; t = t.BaseType)
+                constructor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            constructor.Invoke(obj, null);
+            return (T)obj;
         }
 
         /// <summary>Calls the method if the type has it; an exception is logged, as the engine does.</summary>

@@ -52,6 +52,16 @@ namespace Welnotra.Tests.App
             return JObject.Parse(Encoding.UTF8.GetString(body));
         }
 
+        private static byte[] Frame(string body)
+        {
+            var json = Encoding.UTF8.GetBytes(body);
+            var frame = new byte[8 + json.Length];
+            BitConverter.GetBytes(0xF2B49E2C).CopyTo(frame, 0);
+            BitConverter.GetBytes(json.Length).CopyTo(frame, 4);
+            json.CopyTo(frame, 8);
+            return frame;
+        }
+
         private static string UdpAnswer(UdpClient client, string request, int port)
         {
             var bytes = Encoding.ASCII.GetBytes(request);
@@ -82,12 +92,14 @@ namespace Welnotra.Tests.App
             var selecting = selector.GetStream();
             for (var i = 0; i < 5; i++)
                 Await(Task.Run(() => ReadFrame(selecting)));
-            var json = Encoding.UTF8.GetBytes("{\"type\":1,\"id\":\"entry-2\"}");
-            var frame = new byte[8 + json.Length];
-            BitConverter.GetBytes(0xF2B49E2C).CopyTo(frame, 0);
-            BitConverter.GetBytes(json.Length).CopyTo(frame, 4);
-            json.CopyTo(frame, 8);
-            selecting.Write(frame);
+            // A broken frame from another client is logged, as the engine logs an exception, and the frames go on.
+            var logged = false;
+            Application.logMessageReceived += (_, _, type) => logged |= type == LogType.Exception;
+            using var broken = new TcpClient();
+            broken.Connect(IPAddress.Loopback, port);
+            broken.GetStream().Write(Frame("{\"type\":"));
+            Assert.True(SceneHelpers.Until(() => logged));
+            selecting.Write(Frame("{\"type\":1,\"id\":\"entry-2\"}"));
 
             var selection = Await(Task.Run(() => ReadFrame(watching)));
             Assert.Equal((1, "entry-2"), ((int)selection["type"], (string)selection["id"]));

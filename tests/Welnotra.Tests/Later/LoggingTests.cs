@@ -37,6 +37,7 @@ namespace Welnotra.Tests.Later
             CLogger.Instance.LogWarning("Disk full");
             CLogger.Instance.Log("Saved");
             CLogger.Instance.LogWarning("Disk full");
+            CLogger.Instance.Log("Done");
 
             Assert.True(Until(() => toast.text == "Disk full" && count.activeSelf));
             Assert.Equal("3", countText.text);
@@ -47,6 +48,8 @@ namespace Welnotra.Tests.Later
             Assert.True(Until(() => toast.text == "Saved"));
             Assert.False(count.activeSelf);
             Assert.True(toast.gameObject.activeSelf);
+            EngineLoop.RunFrame(2.5f);
+            Assert.True(Until(() => toast.text == "Done"));
         }
 
         [Fact]

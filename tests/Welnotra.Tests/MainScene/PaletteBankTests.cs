@@ -113,9 +113,7 @@ namespace Welnotra.Tests.MainScene
             for (var i = 0; i < 12; i++)
             {
                 var c = Obj("Cymatic" + i, itemPrefab);
-                Add<Image>(c);
-                Text("Scale", c);
-                Add<BankTemplateCymatic>(c);
+                Add<BankTemplateCymatic>(c, "image", Add<Image>(c), "scaleText", Text("Scale", c));
             }
             Add<BankTemplateItem>(itemPrefab, "addToggle", Add<Toggle>("Add", itemPrefab), "nameField", Text("Name", itemPrefab),
                 "nameFieldEdit", Input("NameEdit", itemPrefab), "deleteButton", Button("Delete", itemPrefab));
@@ -139,6 +137,9 @@ namespace Welnotra.Tests.MainScene
             Click(SceneHelpers.Get<RotateButton>(first, "rotateButton").button);
             Assert.Equal(banks[0].Rotation + 1, DbUtils.ActiveRepository.Banks[id].Rotation);
 
+            // The template menu, opened and closed again, is left inactive by CWindowManager.
+            Click(addBank);
+            windows.CloseWindow();
             first.EditBank();
             first.EditBank();
             var nameInput = SceneHelpers.Get<TMP_InputField>(edit, "nameInput");
@@ -147,6 +148,7 @@ namespace Welnotra.Tests.MainScene
             nameInput.text = "Mine";
             edit.SaveTemplate();
             Assert.Equal("Mine", DbUtils.ActiveRepository.Banks[id].Name);
+            Assert.Equal("Mine", first.nameField.text);
             var template = Db.Cells.BankTemplates.Value.Single(t => !t.Default && t.Name == "Mine");
 
             Click(addBank);

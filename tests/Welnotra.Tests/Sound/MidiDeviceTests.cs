@@ -7,6 +7,7 @@ using Galvetix.Welnotra.Presentation.Components;
 using Galvetix.Welnotra.Presentation.Components.ButtonGroup;
 using Galvetix.Welnotra.Presentation.Components.DeviceChooser;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping;
+using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc;
 using Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequencer;
 using Galvetix.Welnotra.Presentation.MidiExtensions;
 using Juce4Unity;
@@ -82,13 +83,18 @@ namespace Welnotra.Tests.Sound
             DbUtils.UpdateDb(rep => rep.Account.MidiMappings.Add(new MidiMapping(true, "Arp", "", MidiCommand.MidiNoteOn, 0,
                 ControlDirection.Switch, Layer.Palette, MidiSettingType.ActiveLayer, SettingName.SequencerEnabled)));
             var index = Db.Cells.MidiMappings.Value.Count - 1;
+            var chord = Chord(0);
+            DbUtils.UpdateDb(rep => rep.Account.MidiMappings.Add(new MidiMapping(true, "Play", "Pads", MidiCommand.MidiNoteOn, 50,
+                ControlDirection.Switch, Layer.Cymatic, MidiSettingType.Specific, SettingName.PlayCymatic, settingId: chord.CymaticId)));
             Add<SequencerEnabledTarget>(null);
+            Add<PlayCymaticTarget>(null);
             var handler = Add<MidiInputHandler>(null);
             TMP_Dropdown Dropdown() => Add<TMP_Dropdown>(null);
+            var settingName = Dropdown();
             var selected = Add<MidiMappingSelected>(null, "listenButton", Add<Button>(null), "deviceNames", Dropdown(),
                 "commands", Dropdown(), "controlTypes", Dropdown(), "controlDirections", Dropdown(),
                 "controlMin", Add<TMP_InputField>(null), "controlMax", Add<TMP_InputField>(null), "layers", Add<ButtonGroup>(null),
-                "settingType", Dropdown(), "settingName", Dropdown(), "settingModes", Dropdown(),
+                "settingType", Dropdown(), "settingName", settingName, "settingModes", Dropdown(),
                 "settingDataList", Add<SettingDataList>(null, "entries", Dropdown()));
             // What the mapping menu does with its selection.
             selected.InputHandler = handler;
@@ -106,6 +112,14 @@ namespace Welnotra.Tests.Sound
             pads.Feed(0x93, 48, 100);
             EngineLoop.RunFrames(2);
             Assert.True(Db.Cells.SequencerEnabled.Value);
+
+            // A mapped note plays the cymatic, and its mapping can be selected in the panel.
+            pads.Feed(0x93, 50, 100);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(chord.Id, DbUtils.Audio.AudioState.LastPlayedCymatic?.Id);
+            selected.MidiMappingIndex.Value = index + 1;
+            EngineLoop.RunFrames(2);
+            Assert.Equal(SettingName.PlayCymatic.Name(), settingName.options[settingName.value].text);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Galvetix.Welnotra.Presentation.Components.BankTemplateMenu
             i.Id = bankTemplate.BankTemplateId;
             // Cymatics are gathered from the prefab's children, so UpdateUI indexes them by scale
             // position and needs at least as many as the template has scales.
-            i.cymatics = i.GetComponentsInChildren<BankTemplateCymatic>();
+            i.cymatics = i.GetComponentsInChildren<BankTemplateCymatic>(true);
             i.nameFieldEdit.onSubmit.AddListener(i.OnNameChanged);
             i.Entry = bankTemplate;
             // Subscribed here and dropped in OnDestroy, so a theme change recolours every live
