@@ -259,4 +259,12 @@ namespace RSG
         public IPromise<T> Finally(Action onComplete) =>
             _s.Chain(new Promise<T>(), r => { onComplete(); r.Resolve(_value); }, (r, ex) => { onComplete(); r.Reject(ex); });
     }
+
+    // RSG's Then(Func<T, TConverted>) that turns the value into another. An extension, so that a
+    // handler returning a Promise still takes Then(Func<T, IPromise>), as the program's callers expect.
+    public static class PromiseTransform
+    {
+        public static IPromise<TConverted> Then<T, TConverted>(this IPromise<T> promise, Func<T, TConverted> transform) =>
+            promise.Then(value => Promise<TConverted>.Resolved(transform(value)));
+    }
 }

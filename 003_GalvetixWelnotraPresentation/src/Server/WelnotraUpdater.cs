@@ -72,7 +72,7 @@ namespace Galvetix.Welnotra.Presentation.Server {
             });
 
             return this.YieldForInput(updateButton.onClick, skipUpdateButton.onClick)
-                       .Then(result => Promise<bool>.Resolved(result == WindowInputResult.Confirm));
+                       .Then(result => result == WindowInputResult.Confirm);
         }
 
         private void CheckForUpdates() {
@@ -208,7 +208,7 @@ namespace Galvetix.Welnotra.Presentation.Server {
             public string WindowsUpdater { get; }
             public string OSX { get; }
             public string OSXFile { get; }
-            public Version[] RequiredVersions { get; }
+            public int[] RequiredVersions { get; }
         }
 
         private IEnumerator GetRequest(string url, Action<string> ok, Action<Exception> fail) {

@@ -19,8 +19,12 @@ namespace Galvetix.Welnotra.Utils.MathE
         }
 
         /// <summary>
-        /// "1.2.3" as a comparable Version.
+        /// "1.2.3" as an int that orders versions: three digits for each of minor and build.
         /// </summary>
-        public static Version ParseVersion(this string value) => Version.Parse(value.Trim());
+        public static int ParseVersion(this string value)
+        {
+            var version = Version.Parse(value.Trim());
+            return version.Major * 1_000_000 + version.Minor * 1_000 + Math.Max(version.Build, 0);
+        }
     }
 }
