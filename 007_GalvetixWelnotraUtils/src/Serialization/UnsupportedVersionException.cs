@@ -8,7 +8,5 @@ namespace Galvetix.Welnotra.Utils.Serialization
     public class UnsupportedVersionException : Exception
     {
         public UnsupportedVersionException() : base("Unsupported serialization version") {}
-
-        public UnsupportedVersionException(string message) : base(message) {}
     }
 }
