@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.JsonUtility, over Newtonsoft.Json: like the engine it reads and writes the
-// public fields and [SerializeField] fields of a type, not its properties.
+// Stands in for UnityEngine.JsonUtility, over Newtonsoft.Json: like the engine it reads the public
+// fields and [SerializeField] fields of a type, not its properties.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,13 +18,6 @@ namespace UnityEngine
         };
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
-
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint) =>
-            JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 
         private class FieldsResolver : DefaultContractResolver
         {

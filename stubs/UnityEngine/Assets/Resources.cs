@@ -1,37 +1,18 @@
-// Stands in for UnityEngine.Resources: the build's Resources folders. Nothing ships in them here, so the
-// player or a test registers the assets that a path should give; an unknown path gives null, as in the engine.
-using System.Collections.Generic;
-
+// Stands in for UnityEngine.Resources: the build's Resources folders. Nothing ships in them here, so every
+// path gives null, as an unknown path does in the engine.
 namespace UnityEngine
 {
     public class ResourceRequest : AsyncOperation
     {
-        internal ResourceRequest(Object asset) => this.asset = asset;
-
-        public Object asset { get; }
-
-        internal void Finish() => Complete();
+        public Object asset => null;
     }
 
     public static class Resources
     {
-        private static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
-
-        /// <summary>Stand-in only: makes Load(path) give this asset.</summary>
-        public static void Register(string path, Object asset)
-        {
-            lock (Assets) Assets[path] = asset;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            lock (Assets) return Assets.TryGetValue(path, out var asset) ? asset as T : null;
-        }
-
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
-            var request = new ResourceRequest(Load<T>(path));
-            request.Finish();
+            var request = new ResourceRequest();
+            request.Complete();
             return request;
         }
     }

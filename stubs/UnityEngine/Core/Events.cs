@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Events: UnityAction delegates and UnityEvent with 0 to 4 arguments,
+// Stands in for UnityEngine.Events: UnityAction delegates and UnityEvent with 0 to 2 arguments,
 // holding listeners that Invoke calls in the order they were added.
 using System;
 using System.Collections.Generic;
@@ -8,8 +8,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract class UnityEventBase
@@ -67,28 +65,6 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (UnityAction<T0, T1, T2, T3> a in Snapshot()) a(arg0, arg1, arg2, arg3);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace UnityEngine
 
         /// <summary>The active scene; objects kept with DontDestroyOnLoad are in their own scene.</summary>
         public SceneManagement.Scene scene => transform.root.gameObject.dontDestroyOnLoad
-            ? new SceneManagement.Scene("DontDestroyOnLoad", -1)
+            ? new SceneManagement.Scene("DontDestroyOnLoad")
             : SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value)

@@ -8,15 +8,10 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
-        RightCommand = 309, LeftCommand = 310,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+        Mouse0 = 323
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -69,7 +64,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
-        public static bool GetKey(string name) => GetKey(ToKeyCode(name));
         public static bool GetKeyDown(string name) => GetKeyDown(ToKeyCode(name));
         public static bool GetKeyUp(string name) => GetKeyUp(ToKeyCode(name));
 
@@ -83,33 +77,12 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
 
-        // The engine's key names: "a".."z", "0".."9", "space", "up", "left shift", "escape"...
+        // The engine's key names that the code uses: "a".."z" and "space".
         private static KeyCode ToKeyCode(string name)
         {
             name = name.ToLowerInvariant();
             if (name.Length == 1 && char.IsLetter(name[0])) return (KeyCode)name[0];
-            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-            switch (name)
-            {
-                case "space": return KeyCode.Space;
-                case "return": case "enter": return KeyCode.Return;
-                case "escape": return KeyCode.Escape;
-                case "tab": return KeyCode.Tab;
-                case "backspace": return KeyCode.Backspace;
-                case "delete": return KeyCode.Delete;
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "left shift": return KeyCode.LeftShift;
-                case "right shift": return KeyCode.RightShift;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-                case "left alt": return KeyCode.LeftAlt;
-                case "right alt": return KeyCode.RightAlt;
-                case "left cmd": return KeyCode.LeftCommand;
-                case "right cmd": return KeyCode.RightCommand;
-            }
+            if (name == "space") return KeyCode.Space;
             throw new ArgumentException($"Input Key named: {name} is unknown");
         }
     }

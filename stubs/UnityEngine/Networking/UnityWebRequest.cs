@@ -17,13 +17,13 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) => webRequest = request;
+        private readonly UnityWebRequest _request;
 
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) => _request = request;
 
-        public override bool isDone => webRequest.isDone;
+        public override bool isDone => _request.isDone;
 
-        public override float progress => webRequest.downloadProgress;
+        public override float progress => _request.downloadProgress;
 
         internal void Finish() => Complete();
     }
@@ -40,9 +40,6 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbDELETE = "DELETE";
 
         private static readonly HttpClient Client = new HttpClient(new HttpClientHandler {UseCookies = false})
             {Timeout = System.Threading.Timeout.InfiniteTimeSpan};
@@ -55,14 +52,6 @@ namespace UnityEngine.Networking
         private long _downloadedBytes;
         private long _expectedBytes = -1;
         private UnityWebRequestAsyncOperation _operation;
-
-        public UnityWebRequest() : this(null, kHttpVerbGET)
-        {
-        }
-
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET)
-        {
-        }
 
         public UnityWebRequest(string url, string method) : this(url, method, null, null)
         {
@@ -104,24 +93,10 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) =>
             new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
-
-        public static UnityWebRequest Put(string uri, byte[] bodyData) =>
-            new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
-            var request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
+            var request = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(),
                 new UploadHandlerRaw(formData.data) {contentType = formData.headers["Content-Type"]});
-            return request;
-        }
-
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            var request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(),
-                new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData)) {contentType = contentType});
             return request;
         }
 
@@ -385,8 +360,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) =>
             _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
 
         public Dictionary<string, string> headers => new Dictionary<string, string>
             {{"Content-Type", "application/x-www-form-urlencoded"}};

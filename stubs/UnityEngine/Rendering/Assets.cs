@@ -1,8 +1,5 @@
 // Stands in for the engine's asset types (Sprite, Texture, Texture2D, Material, Shader, TextAsset). There
-// is no art here: assets are blank placeholders that keep their size, colour and bytes.
-using System;
-using System.Text;
-
+// is no art here: assets are blank placeholders that keep their size and colour.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -19,14 +16,10 @@ namespace UnityEngine
             this.height = height;
         }
 
-        /// <summary>The encoded image the texture was loaded from.</summary>
-        public byte[] encoded { get; private set; }
-
-        /// <summary>Keeps the bytes and reads the size from a PNG header; other formats keep 0 x 0.</summary>
+        /// <summary>Reads the size from a PNG header; other formats keep 0 x 0.</summary>
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
-            encoded = data;
             if (data.Length >= 24 && data[0] == 0x89 && data[1] == (byte) 'P' && data[2] == (byte) 'N' &&
                 data[3] == (byte) 'G')
             {
@@ -40,17 +33,10 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot };
     }
 
     public class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
@@ -70,15 +56,6 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        private readonly byte[] _bytes;
-
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
-        public TextAsset(string text) => _bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
-
-        public string text => Encoding.UTF8.GetString(_bytes);
-        public byte[] bytes => _bytes;
+        public string text { get; }
     }
 }

@@ -1,5 +1,5 @@
 // Stands in for the engine's 3D and rendering components (Bounds, Camera, Ray, Physics, Collider,
-// BoxCollider, Renderer, MeshRenderer, LineRenderer, Animator). Nothing is drawn: cameras project points
+// Renderer, MeshRenderer, LineRenderer, Animator). Nothing is drawn: cameras project points
 // (looking along +z, unrotated), colliders are boxes that Physics.Raycast tests, renderers keep their
 // materials and bounds, line renderers keep their points, animators keep their parameters.
 using System;
@@ -89,15 +89,7 @@ namespace UnityEngine
 
     public class Collider : Behaviour
     {
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
+        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public static class Physics
@@ -252,23 +244,14 @@ namespace UnityEngine
 
         public void SetBool(int id, bool value) => _bools[id] = value;
 
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
-
         public bool GetBool(int id) => _bools.TryGetValue(id, out var value) && value;
-
-        public bool GetBool(string name) => GetBool(StringToHash(name));
     }
 }
 
 namespace UnityEngine.Animations
 {
-    /// <summary>Stands in for UnityEngine.Animations.Axis, the axes an animation constraint acts on.</summary>
-    [Flags]
+    /// <summary>Stands in for UnityEngine.Animations.Axis; nothing uses its values, only the namespace.</summary>
     public enum Axis
     {
-        None = 0,
-        X = 1,
-        Y = 2,
-        Z = 4
     }
 }

@@ -4,9 +4,7 @@ namespace UnityEngine
 {
     public enum FullScreenMode
     {
-        ExclusiveFullScreen,
         FullScreenWindow,
-        MaximizedWindow,
         Windowed
     }
 
@@ -14,9 +12,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public static class Screen
@@ -32,7 +27,7 @@ namespace UnityEngine
         }
 
         public static Resolution currentResolution => new Resolution
-            {width = Display.main.systemWidth, height = Display.main.systemHeight, refreshRate = 60};
+            {width = Display.main.systemWidth, height = Display.main.systemHeight};
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {
@@ -40,16 +35,11 @@ namespace UnityEngine
             Screen.height = height;
             fullScreenMode = fullscreenMode;
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen) =>
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, 60);
     }
 
     public class Display
     {
         public static Display main { get; } = new Display();
-
-        public static Display[] displays { get; } = {main};
 
         public int systemWidth { get; set; } = 1920;
         public int systemHeight { get; set; } = 1080;
@@ -62,6 +52,5 @@ namespace UnityEngine.Profiling
     public static class Profiler
     {
         public static int maxUsedMemory { get; set; }
-        public static bool enabled { get; set; }
     }
 }

@@ -1,34 +1,20 @@
 // Stands in for UnityEngine.SceneManagement: there are no scenes to build, so loading a scene records and
-// prints its name, makes it the active scene and raises sceneLoaded. The objects already made stay.
+// prints its name and makes it the active scene. The objects already made stay.
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single,
-        Additive
-    }
-
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
-        {
-            this.name = name;
-            this.buildIndex = buildIndex;
-        }
+        internal Scene(string name) => this.name = name;
 
         public string name { get; }
-        public int buildIndex { get; }
     }
 
     public static class SceneManager
     {
         private static readonly List<string> Loaded = new List<string>();
-        private static Scene _active = new Scene(string.Empty, 0);
-
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        private static Scene _active = new Scene(string.Empty);
 
         /// <summary>Stand-in only: the names of the scenes loaded so far, in order.</summary>
         public static IReadOnlyList<string> LoadedSceneNames
@@ -41,30 +27,12 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => _active;
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            int index;
-            lock (Loaded)
-            {
-                Loaded.Add(sceneName);
-                index = Loaded.Count;
-            }
-
-            Debug.Log($"Loading scene {sceneName}");
-            var scene = new Scene(sceneName, index);
-            if (mode == LoadSceneMode.Single) _active = scene;
-            sceneLoaded?.Invoke(scene, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) =>
-            LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var operation = new AsyncOperation();
-            LoadScene(sceneName, mode);
+            lock (Loaded) Loaded.Add(sceneName);
+            Debug.Log($"Loading scene {sceneName}");
+            _active = new Scene(sceneName);
             operation.Complete();
             return operation;
         }
@@ -73,7 +41,7 @@ namespace UnityEngine.SceneManagement
         public static void ResetLoaded()
         {
             lock (Loaded) Loaded.Clear();
-            _active = new Scene(string.Empty, 0);
+            _active = new Scene(string.Empty);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.UI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text): components
-// that keep what they draw (colour, sprite, texture, text). Nothing is drawn; Image reports its sprite's
-// size to layout as the engine does.
+// that keep what they draw (colour, sprite, texture, text). Nothing is drawn; Image reports no size to
+// layout, as no sprite has one here.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -32,16 +32,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic, ILayoutElement
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type = Type.Simple;
         [SerializeField] private bool m_PreserveAspect;
         [SerializeField] private float m_FillAmount = 1f;
 
@@ -49,12 +40,6 @@ namespace UnityEngine.UI
         {
             get => m_Sprite;
             set => m_Sprite = value;
-        }
-
-        public Type type
-        {
-            get => m_Type;
-            set => m_Type = value;
         }
 
         public bool preserveAspect
@@ -78,10 +63,10 @@ namespace UnityEngine.UI
         }
 
         public float minWidth => 0;
-        public float preferredWidth => sprite == null ? 0 : sprite.rect.width;
+        public float preferredWidth => 0;
         public float flexibleWidth => -1;
         public float minHeight => 0;
-        public float preferredHeight => sprite == null ? 0 : sprite.rect.height;
+        public float preferredHeight => 0;
         public float flexibleHeight => -1;
         public int layoutPriority => 0;
     }
@@ -99,7 +84,7 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        [TextArea] [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] protected string m_Text = string.Empty;
 
         public virtual string text
         {

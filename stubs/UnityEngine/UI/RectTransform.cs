@@ -129,12 +129,6 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) =>
-            RectangleContainsScreenPoint(rect, screenPoint, null);
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
-
         public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam,
             out Vector3 worldPoint)
         {
@@ -150,9 +144,6 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(world);
             return true;
         }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) =>
-            cam == null ? (Vector2) worldPoint : (Vector2) cam.WorldToScreenPoint(worldPoint);
     }
 
     /// <summary>Stands in for UnityEngine.RectOffset: padding on four sides.</summary>

@@ -40,7 +40,7 @@ namespace Welnotra.Tests.MainScene
             var arrows = Item<GenericArrowDashboardItem>(octaveGo, octaveAvailable, "dashboardItem", octave, "left", left, "right", right);
             right.onClick.AddListener(arrows.RightPressed);
             var voiceLeadGo = Obj("VoiceLead");
-            var sprite = Sprite.Create(null, default, default);
+            var sprite = new Sprite();
             var voiceLeadButton = Button("Toggle", voiceLeadGo);
             Item<VoiceLeadDashboardItem>(voiceLeadGo, Add<VoiceLeadAvailable>(voiceLeadGo), "button", voiceLeadButton, "bestChoice", sprite,
                 "similarUp", sprite, "similarDown", sprite, "obliqueUp", sprite, "obliqueDown", sprite);
@@ -101,7 +101,7 @@ namespace Welnotra.Tests.MainScene
         public void ItemsShowTheSelectedCymaticTogglesAndArrowsStepItsSettingsAndMenusOpen()
         {
             var windows = Load();
-            var sprite = Sprite.Create(null, default, default);
+            var sprite = new Sprite();
             var key = Item<KeyDashboardItem>("Key", "button", Button("Open"));
             var scale = Item<ScaleDashboardItem>("Scale", "button", Button("Open"));
             var inversionLine = Add<Image>("Line", Obj("InversionLine"));

@@ -36,7 +36,7 @@ namespace Welnotra.Tests.MainScene
                     Add<MeshRenderer>(key);
                     keys.Add(Add<PianoKey>(key, "octave", octave, "letter", letter, "displayBackground", Obj("Background", key), "display", Text("Label", key)));
                 }
-            Add<Piano>(piano, "keyMat", new Material(Shader.Find("Keys")));
+            Add<Piano>(piano, "keyMat", new Material(new Shader()));
             var listen = Add<ListenButton>(Obj("Listen"), "button", Button("ListenButton"));
             var stop = Sidebar<StopSidebarButton>("Stop");
             var sustain = Sidebar<SustainSidebarButton>("Sustain");

@@ -132,7 +132,7 @@ namespace Welnotra.Tests.MainScene
             var slots = new Transform[12];
             var pads = new ICymaticImage[12];
             var titles = new CymaticTitle[12];
-            var sprite = Sprite.Create(null, default, default);
+            var sprite = new Sprite();
             for (var i = 0; i < 12; i++)
             {
                 var pad = Obj("Pad", Obj("Slot" + i, prefab));
