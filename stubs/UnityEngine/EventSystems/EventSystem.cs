@@ -88,7 +88,6 @@ namespace UnityEngine.EventSystems
 
                 return _current;
             }
-            set => _current = value;
         }
 
         public GameObject currentSelectedGameObject => _selected;

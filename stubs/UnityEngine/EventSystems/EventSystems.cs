@@ -8,17 +8,13 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData() { }
         public BaseEventData(EventSystem eventSystem) { }
-
-        public bool used { get; private set; }
-        public void Use() => used = true;
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public InputButton button { get; set; }
         public Camera pressEventCamera { get; set; }
     }

@@ -116,14 +116,6 @@ namespace UnityEngine.UI
             rect.SetInsetAndSizeFromParentEdge(axis == 0 ? RectTransform.Edge.Left : RectTransform.Edge.Top, pos, size);
         }
 
-        /// <summary>Places a child along one axis at its current size.</summary>
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
-        {
-            if (rect == null) return;
-            var size = axis == 0 ? rect.sizeDelta.x : rect.sizeDelta.y;
-            SetChildAlongAxis(rect, axis, pos, size);
-        }
-
         protected override void OnEnable() => SetDirty();
 
         protected override void OnDisable() => SetDirty();
@@ -161,7 +153,6 @@ namespace UnityEngine.UI
         public enum FitMode
         {
             Unconstrained,
-            MinSize,
             PreferredSize
         }
 
@@ -188,10 +179,7 @@ namespace UnityEngine.UI
         {
             var fit = axis == 0 ? m_HorizontalFit : m_VerticalFit;
             if (fit == FitMode.Unconstrained || !(transform is RectTransform rect)) return;
-            var size = fit == FitMode.MinSize
-                ? LayoutUtility.GetMinSize(rect, axis)
-                : LayoutUtility.GetPreferredSize(rect, axis);
-            rect.SetSizeWithCurrentAnchors((RectTransform.Axis) axis, size);
+            rect.SetSizeWithCurrentAnchors((RectTransform.Axis) axis, LayoutUtility.GetPreferredSize(rect, axis));
         }
 
         protected override void OnEnable() => LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
@@ -199,18 +187,11 @@ namespace UnityEngine.UI
 
     public static class LayoutUtility
     {
-        public static float GetMinSize(RectTransform rect, int axis) =>
-            axis == 0 ? GetMinWidth(rect) : GetMinHeight(rect);
-
         public static float GetPreferredSize(RectTransform rect, int axis) =>
             axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect);
 
-        public static float GetMinWidth(RectTransform rect) => GetLayoutProperty(rect, e => e.minWidth, 0);
-
         public static float GetPreferredWidth(RectTransform rect) =>
             Mathf.Max(GetLayoutProperty(rect, e => e.minWidth, 0), GetLayoutProperty(rect, e => e.preferredWidth, 0));
-
-        public static float GetMinHeight(RectTransform rect) => GetLayoutProperty(rect, e => e.minHeight, 0);
 
         public static float GetPreferredHeight(RectTransform rect) =>
             Mathf.Max(GetLayoutProperty(rect, e => e.minHeight, 0), GetLayoutProperty(rect, e => e.preferredHeight, 0));

@@ -1,9 +1,8 @@
-// Stands in for UnityEngine.UI's selectables (Selectable, ColorBlock, Navigation, Button, Toggle,
-// ToggleGroup, Slider, Scrollbar): they keep their state and raise their events as the engine's do when
-// clicked, set or moved between; there is no drawing, so colour transitions are only kept.
+// Stands in for UnityEngine.UI's selectables (Selectable, ColorBlock, Navigation, Button, Toggle, Slider,
+// Scrollbar): they keep their state and raise their events as the engine's do when clicked, set or moved
+// between; there is no drawing, so colours are only kept.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -41,35 +40,20 @@ namespace UnityEngine.UI
             None = 0,
             Horizontal = 1,
             Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic = 3
         }
 
         public Mode mode;
-        public Selectable selectOnUp;
-        public Selectable selectOnDown;
-        public Selectable selectOnLeft;
-        public Selectable selectOnRight;
 
         public static Navigation defaultNavigation => new Navigation {mode = Mode.Automatic};
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler,
-        IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition
-        {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
-        }
-
         private static readonly List<Selectable> Enabled = new List<Selectable>();
 
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
         [SerializeField] private Graphic m_TargetGraphic;
 
@@ -85,12 +69,6 @@ namespace UnityEngine.UI
             set => m_Colors = value;
         }
 
-        public Transition transition
-        {
-            get => m_Transition;
-            set => m_Transition = value;
-        }
-
         public Navigation navigation
         {
             get => m_Navigation;
@@ -102,11 +80,6 @@ namespace UnityEngine.UI
             get => m_TargetGraphic as Image;
             set => m_TargetGraphic = value;
         }
-
-        /// <summary>Whether the pointer is over it and whether it is held down (stand-in state).</summary>
-        protected bool isPointerInside { get; private set; }
-
-        protected bool isPointerDown { get; private set; }
 
         protected override void Awake()
         {
@@ -121,8 +94,6 @@ namespace UnityEngine.UI
         protected override void OnDisable()
         {
             Enabled.Remove(this);
-            isPointerDown = false;
-            isPointerInside = false;
         }
 
         public virtual bool IsInteractable() => m_Interactable;
@@ -138,18 +109,7 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            isPointerDown = false;
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
 
         public virtual void OnSelect(BaseEventData eventData)
         {
@@ -160,20 +120,16 @@ namespace UnityEngine.UI
         }
 
         public Selectable FindSelectableOnLeft() =>
-            m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnLeft
-            : (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.left) : null;
+            (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.left) : null;
 
         public Selectable FindSelectableOnRight() =>
-            m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnRight
-            : (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.right) : null;
+            (m_Navigation.mode & Navigation.Mode.Horizontal) != 0 ? FindSelectable(Vector3.right) : null;
 
         public Selectable FindSelectableOnUp() =>
-            m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnUp
-            : (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.up) : null;
+            (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.up) : null;
 
         public Selectable FindSelectableOnDown() =>
-            m_Navigation.mode == Navigation.Mode.Explicit ? m_Navigation.selectOnDown
-            : (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.down) : null;
+            (m_Navigation.mode & Navigation.Mode.Vertical) != 0 ? FindSelectable(Vector3.down) : null;
 
         /// <summary>The nearest interactable selectable in that direction, weighing closeness and alignment.</summary>
         public Selectable FindSelectable(Vector3 dir)
@@ -238,21 +194,7 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private bool m_IsOn;
-        [SerializeField] private ToggleGroup m_Group;
-        public Graphic graphic;
         public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                if (m_Group != null) m_Group.UnregisterToggle(this);
-                m_Group = value;
-                if (m_Group != null && IsActive()) m_Group.RegisterToggle(this);
-                if (m_Group != null && m_IsOn && IsActive()) m_Group.NotifyToggleOn(this);
-            }
-        }
 
         public bool isOn
         {
@@ -262,32 +204,10 @@ namespace UnityEngine.UI
 
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            if (m_Group != null) m_Group.RegisterToggle(this);
-        }
-
-        protected override void OnDisable()
-        {
-            if (m_Group != null) m_Group.UnregisterToggle(this);
-            base.OnDisable();
-        }
-
         private void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
-            {
-                if (m_IsOn || !m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)
-                {
-                    m_IsOn = true;
-                    m_Group.NotifyToggleOn(this, sendCallback);
-                }
-            }
-
-            if (graphic != null) graphic.enabled = m_IsOn;
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
 
@@ -304,37 +224,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        [SerializeField] private bool m_AllowSwitchOff;
-        private readonly List<Toggle> _toggles = new List<Toggle>();
-
-        public bool allowSwitchOff
-        {
-            get => m_AllowSwitchOff;
-            set => m_AllowSwitchOff = value;
-        }
-
-        public void RegisterToggle(Toggle toggle)
-        {
-            if (!_toggles.Contains(toggle)) _toggles.Add(toggle);
-        }
-
-        public void UnregisterToggle(Toggle toggle) => _toggles.Remove(toggle);
-
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-        {
-            foreach (var other in _toggles.ToArray())
-            {
-                if (other == toggle) continue;
-                if (sendCallback) other.isOn = false;
-                else other.SetIsOnWithoutNotify(false);
-            }
-        }
-
-        public bool AnyTogglesOn() => _toggles.Any(t => t.isOn);
     }
 
     public class Slider : Selectable, IDragHandler
