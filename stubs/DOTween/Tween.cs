@@ -45,7 +45,6 @@ namespace DG.Tweening
         internal int completedLoops;
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.OutQuad;
-        internal bool recyclable;
         internal bool active = true;
         internal bool begun;
         internal object target;
@@ -164,11 +163,8 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetRecyclable<T>(this T t, bool recyclable = true) where T : Tween
-        {
-            t.recyclable = recyclable;
-            return t;
-        }
+        // Tweens are never reused here, so being recyclable changes nothing.
+        public static T SetRecyclable<T>(this T t, bool recyclable = true) where T : Tween => t;
 
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
@@ -179,12 +175,10 @@ namespace DG.Tweening
 
     public static class DOTween
     {
-        internal static bool defaultRecyclable;
-
-        // Safe mode is always on here (a tween of a destroyed target dies quietly) and the log is the console's.
+        // Safe mode is always on here (a tween of a destroyed target dies quietly), the log is the console's
+        // and tweens are never reused.
         public static void Init(bool? recycleAllByDefault, bool? useSafeMode, LogBehaviour? logBehaviour)
         {
-            if (recycleAllByDefault.HasValue) defaultRecyclable = recycleAllByDefault.Value;
         }
 
         // The list of playing tweens grows as it needs to.
@@ -221,7 +215,6 @@ namespace DG.Tweening
 
         internal static T Add<T>(T tween) where T : Tween
         {
-            tween.recyclable = DOTween.defaultRecyclable;
             Tweens.Add(tween);
             if (_driver == null)
             {

@@ -1,6 +1,6 @@
 // Stands in for the Michsky Modern UI Pack (Michsky.UI.ModernUIPack): a modal window that opens and closes
 // and raises onConfirm and onCancel from its buttons, a window manager that shows one named panel at a
-// time, an on/off switch that raises OnEvents or OffEvents when clicked, and a slider with a value label.
+// time, an on/off switch that raises OnEvents or OffEvents when clicked, and a slider (no label is drawn).
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -49,14 +49,12 @@ namespace Michsky.UI.ModernUIPack
         }
 
         public List<WindowItem> windows = new List<WindowItem>();
-        public int currentWindowIndex;
 
         /// <summary>Shows the named window and hides the others.</summary>
         public void OpenPanel(string newPanel)
         {
             var index = windows.FindIndex(w => w.windowName == newPanel);
             if (index < 0) return;
-            currentWindowIndex = index;
             for (var i = 0; i < windows.Count; i++)
                 if (windows[i].windowObject != null)
                     windows[i].windowObject.SetActive(i == index);
@@ -95,20 +93,11 @@ namespace Michsky.UI.ModernUIPack
     public class SliderManager : MonoBehaviour
     {
         public Slider mainSlider;
-        public TMP_Text valueText;
         public bool useRoundValue;
 
         private void Awake()
         {
             if (mainSlider == null) mainSlider = GetComponent<Slider>();
-            if (mainSlider != null) mainSlider.onValueChanged.AddListener(_ => UpdateUI());
-            UpdateUI();
-        }
-
-        public void UpdateUI()
-        {
-            if (valueText == null || mainSlider == null) return;
-            valueText.text = useRoundValue ? Mathf.Round(mainSlider.value).ToString() : mainSlider.value.ToString("F1");
         }
     }
 }

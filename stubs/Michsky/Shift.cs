@@ -86,7 +86,7 @@ namespace Michsky.UI.Shift
         public void WindowOut() => isOn = false;
     }
 
-    /// <summary>A slider with a label that shows its value, rounded when useRoundValue is set.</summary>
+    /// <summary>A slider; no label is drawn, so useRoundValue is only kept.</summary>
     public class SliderManager : ModernUIPack.SliderManager
     {
     }

@@ -1,6 +1,5 @@
 // Stands in for the BMIDI virtual MIDI port driver (namespaces BMIDI2 and MidiPro): ports live in
-// memory. A connected port keeps what the app sends through it, and a test can feed it messages,
-// which reach the app's callback as the driver would deliver them.
+// memory; the app can add, connect, send through and disconnect them, and no message comes in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +28,7 @@ namespace BMIDI2
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void CALLBACK_FUNC(IntPtr handle, IntPtr msg, int len, IntPtr userData);
 
-        public static bool isLibAvailable() => VirtualMidiPorts.Available;
+        public static bool isLibAvailable() => true;
 
         public static int GetVersion() => 2;
 
@@ -56,8 +55,6 @@ namespace BMIDI2
             if (port.Connected) return RESULT.PORT_IN_USE;
             port.Connected = true;
             port.Direction = (int) dir;
-            port.Callback = callback;
-            port.UserData = userData;
             handle = port.Handle;
             return RESULT.OK;
         }
@@ -67,17 +64,15 @@ namespace BMIDI2
             var port = VirtualMidiPorts.ByHandle(handle);
             if (port == null) return RESULT.UNKNOWN_ERROR;
             port.Connected = false;
-            port.Callback = null;
             return RESULT.OK;
         }
 
         public static RESULT Send(IntPtr handle, byte[] data, int len)
         {
             var port = VirtualMidiPorts.ByHandle(handle);
-            if (port == null || !port.Connected || (port.Direction & (int) PORT_DIR.OUT) == 0)
-                return RESULT.UNKNOWN_ERROR;
-            port.Keep(data.Take(len).ToArray());
-            return RESULT.OK;
+            return port == null || !port.Connected || (port.Direction & (int) PORT_DIR.OUT) == 0
+                ? RESULT.UNKNOWN_ERROR
+                : RESULT.OK;
         }
     }
 }
@@ -88,14 +83,6 @@ namespace MidiPro
     public static class VirtualMidiPorts
     {
         private static readonly List<VirtualMidiPort> Ports = new List<VirtualMidiPort>();
-
-        /// <summary>Whether the driver is installed; a test may turn it off.</summary>
-        public static bool Available { get; set; } = true;
-
-        public static IReadOnlyList<VirtualMidiPort> All
-        {
-            get { lock (Ports) return Ports.ToList(); }
-        }
 
         internal static int IndexOf(string appId, string name)
         {
@@ -121,11 +108,6 @@ namespace MidiPro
             lock (Ports) return Ports.FirstOrDefault(p => p.Handle == handle);
         }
 
-        public static VirtualMidiPort Find(string name)
-        {
-            lock (Ports) return Ports.FirstOrDefault(p => p.Name == name);
-        }
-
         public static void Reset()
         {
             lock (Ports) Ports.Clear();
@@ -134,8 +116,6 @@ namespace MidiPro
 
     public class VirtualMidiPort
     {
-        private readonly List<byte[]> _sent = new List<byte[]>();
-
         internal VirtualMidiPort(string appId, string name, IntPtr handle)
         {
             AppId = appId;
@@ -148,35 +128,5 @@ namespace MidiPro
         public IntPtr Handle { get; }
         public bool Connected { get; internal set; }
         internal int Direction { get; set; }
-        internal BMIDI2.BMIDI.CALLBACK_FUNC Callback { get; set; }
-        internal IntPtr UserData { get; set; }
-
-        /// <summary>What the app sent through this port.</summary>
-        public IReadOnlyList<byte[]> Sent
-        {
-            get { lock (_sent) return _sent.ToList(); }
-        }
-
-        internal void Keep(byte[] data)
-        {
-            lock (_sent) _sent.Add(data);
-        }
-
-        /// <summary>Delivers a message to the connected app, as another program writing to the port.</summary>
-        public void Feed(params byte[] data)
-        {
-            var callback = Callback;
-            if (!Connected || callback == null || (Direction & (int) BMIDI2.BMIDI.PORT_DIR.IN) == 0) return;
-            var buffer = Marshal.AllocHGlobal(data.Length);
-            try
-            {
-                Marshal.Copy(data, 0, buffer, data.Length);
-                callback(Handle, buffer, data.Length, UserData);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(buffer);
-            }
-        }
     }
 }

@@ -11,8 +11,7 @@ namespace Commons.Music.Midi
     public enum MidiPortConnectionState
     {
         Open,
-        Closed,
-        Pending
+        Closed
     }
 
     public interface IMidiPortDetails
@@ -112,11 +111,6 @@ namespace Commons.Music.Midi
         internal void Keep(byte[] data)
         {
             lock (_sent) _sent.Add(data);
-        }
-
-        public void Clear()
-        {
-            lock (_sent) _sent.Clear();
         }
     }
 

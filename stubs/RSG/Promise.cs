@@ -108,20 +108,6 @@ namespace RSG
     {
         private readonly Settlement _s = new Settlement();
 
-        public Promise() { }
-
-        public Promise(Action<Action, Action<Exception>> resolver)
-        {
-            try
-            {
-                resolver(Resolve, Reject);
-            }
-            catch (Exception ex)
-            {
-                TryReject(ex);
-            }
-        }
-
         public void Resolve()
         {
             if (!_s.TrySettle(PromiseState.Resolved, null)) Settlement.ThrowSettled(_s.State);
@@ -149,8 +135,6 @@ namespace RSG
             p.Reject(ex);
             return p;
         }
-
-        public static IPromise All(params IPromise[] promises) => All((IEnumerable<IPromise>)promises);
 
         /// <summary>Resolves when every promise has resolved; rejects with the first rejection.</summary>
         public static IPromise All(IEnumerable<IPromise> promises)
@@ -193,20 +177,6 @@ namespace RSG
     {
         private readonly Settlement _s = new Settlement();
         private T _value;
-
-        public Promise() { }
-
-        public Promise(Action<Action<T>, Action<Exception>> resolver)
-        {
-            try
-            {
-                resolver(Resolve, Reject);
-            }
-            catch (Exception ex)
-            {
-                TryReject(ex);
-            }
-        }
 
         public void Resolve(T value)
         {

@@ -14,7 +14,6 @@ namespace TMPro
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
 
             public OptionData()
             {
@@ -22,24 +21,10 @@ namespace TMPro
 
             public OptionData(string text) => m_Text = text;
 
-            public OptionData(Sprite image) => m_Image = image;
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
-
             public string text
             {
                 get => m_Text;
                 set => m_Text = value;
-            }
-
-            public Sprite image
-            {
-                get => m_Image;
-                set => m_Image = value;
             }
         }
 
@@ -100,12 +85,6 @@ namespace TMPro
         }
 
         public void AddOptions(List<string> options)
-        {
-            foreach (var option in options) m_Options.Add(new OptionData(option));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
         {
             foreach (var option in options) m_Options.Add(new OptionData(option));
             RefreshShownValue();

@@ -11,13 +11,7 @@ namespace TMPro
 {
     public enum TextOverflowModes
     {
-        Overflow,
-        Ellipsis,
-        Masking,
-        Truncate,
-        ScrollRect,
-        Page,
-        Linked
+        Overflow
     }
 
     public class TMP_FontAsset : ScriptableObject
@@ -109,10 +103,6 @@ namespace TMPro
         public Vector2 GetPreferredValues() => Measure(m_text, float.PositiveInfinity);
 
         public Vector2 GetPreferredValues(float width, float height) => Measure(m_text, width);
-
-        public Vector2 GetPreferredValues(string value) => Measure(value, float.PositiveInfinity);
-
-        public Vector2 GetPreferredValues(string value, float width, float height) => Measure(value, width);
 
         /// <summary>The bounds of the text as laid out in its rectangle, centred on it.</summary>
         public Bounds textBounds
