@@ -15,7 +15,6 @@ static char loaded[MAX_INSTRUMENTS][MAX_PATH_LEN];
 static int loaded_count;
 static char active[MAX_PATH_LEN];
 static float notes[CHANNELS][128];
-static int resets;
 static MidiInputCallback midi_callback;
 
 static void copy_path(char *to, const char *from, int len)
@@ -46,7 +45,6 @@ void samplerReset(void)
 {
     pthread_mutex_lock(&lock);
     memset(notes, 0, sizeof notes);
-    resets++;
     pthread_mutex_unlock(&lock);
 }
 
@@ -146,12 +144,4 @@ float samplerQueryNote(int channel, int midi)
     float v = valid(channel, midi) ? notes[channel][midi] : 0;
     pthread_mutex_unlock(&lock);
     return v;
-}
-
-int samplerQueryResetCount(void)
-{
-    pthread_mutex_lock(&lock);
-    int n = resets;
-    pthread_mutex_unlock(&lock);
-    return n;
 }

@@ -10,19 +10,12 @@ namespace UnityEngine.Purchasing
 {
     public enum AppStore
     {
-        NotSpecified,
         GooglePlay,
-        AmazonAppStore,
-        MacAppStore,
-        AppleAppStore,
-        WinRT,
-        fake
+        AppleAppStore
     }
 
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
         Subscription
     }
 
@@ -34,21 +27,13 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public class ProductDefinition
@@ -121,20 +106,15 @@ namespace UnityEngine.Purchasing
         {
         }
 
-        public static StandardPurchasingModule Instance() => Instance(AppStore.NotSpecified);
-
         public static StandardPurchasingModule Instance(AppStore store) => new StandardPurchasingModule();
     }
 
     public class ConfigurationBuilder
     {
-        private ConfigurationBuilder(IPurchasingModule module) => Module = module;
-
-        internal IPurchasingModule Module { get; }
         public HashSet<ProductDefinition> products { get; } = new HashSet<ProductDefinition>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) =>
-            new ConfigurationBuilder(first);
+            new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {

@@ -1,5 +1,4 @@
 // Stands in for Unity Gaming Services core (Unity.Services.Core): initialization only, no service is reached.
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Unity.Services.Core
@@ -7,13 +6,11 @@ namespace Unity.Services.Core
     public enum ServicesInitializationState
     {
         Uninitialized,
-        Initializing,
         Initialized
     }
 
     public class InitializationOptions
     {
-        public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
     }
 
     public static class UnityServices

@@ -44,7 +44,7 @@ namespace Welnotra.Tests.Later
             var windows = Windows();
             var iap = Add<IAPManager>(null);
             // The store's setup, which IAPManager starts on mobile only (Platform is fixed to a desktop OS).
-            UnityPurchasing.Initialize(iap, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance())
+            UnityPurchasing.Initialize(iap, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance(AppStore.GooglePlay))
                 .AddProduct("annual", ProductType.Subscription).AddProduct("monthly", ProductType.Subscription));
             var b = Buttons(12);
             var spinner = Go();
