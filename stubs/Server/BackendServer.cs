@@ -1,15 +1,17 @@
 // Stand-in for the program's own backend (the sign-in and game server that CymasphereServer talks
 // to, and the hosts of the updater manifest, the instruments and the articles): answers on the
-// loopback interface the endpoints that the program calls, in its {type, data} envelope, from state
-// kept in memory, and serves the files that it was given. It never makes an account pro or starts a
+// loopback interface, through the runtime's HttpListener, the endpoints that the program calls, in
+// its {type, data} envelope, from state kept in memory, and serves the files that it was given. It never makes an account pro or starts a
 // trial; only a test's own call (SetAccountStatusByTest) changes an account's status.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -41,13 +43,11 @@ namespace Welnotra.Server
         {
             public string Id, Email, Username, Name, Description = "", Socials = "";
             public byte[] Salt, Hash;
-            public bool Newsletter;
             public List<int> Tutorials = new List<int>();
             public string Db, DbSyncDevice;
             public JToken DbSyncTime;
             public string SubscriptionStatus = "inactive", TrialStatus = "not-started";
             public int? SubscriptionEnd;
-            public readonly List<string> Receipts = new List<string>();
             public readonly Dictionary<string, int> Vibes = new Dictionary<string, int>();
             public readonly HashSet<string> Subscriptions = new HashSet<string>();
         }
@@ -62,31 +62,46 @@ namespace Welnotra.Server
             public readonly List<string> Versions = new List<string>();
         }
 
+        private class Reply
+        {
+            public int Status = 200;
+            public string ContentType = "application/json";
+            public byte[] Body;
+        }
+
         private readonly object _lock = new object();
-        private readonly HttpHost _host;
+        private readonly HttpListener _listener = new HttpListener();
         private readonly List<Account> _accounts = new List<Account>();
         private readonly Dictionary<string, Account> _tokens = new Dictionary<string, Account>();
         private readonly List<SharedItem> _shared = new List<SharedItem>();
         private readonly Dictionary<string, string> _tags = new Dictionary<string, string>();
-        private readonly Dictionary<string, string> _checkoutSessions = new Dictionary<string, string>();
         private readonly Dictionary<string, byte[]> _files = new Dictionary<string, byte[]>();
         private readonly List<string> _logs = new List<string>();
         private readonly List<string> _mails = new List<string>();
         private readonly List<ReceivedRequest> _received = new List<ReceivedRequest>();
 
-        public BackendServer() => _host = new HttpHost(Handle);
-
-        public int Port => _host.Port;
+        public int Port { get; private set; }
         public string BaseUrl => $"http://127.0.0.1:{Port}";
 
         /// <summary>Listens on 127.0.0.1 at the port, or at a free one when it is 0.</summary>
         public BackendServer Start(int port = 0)
         {
-            _host.Start(port);
+            if (port == 0)
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+            }
+
+            Port = port;
+            _listener.Prefixes.Add(BaseUrl + "/");
+            _listener.Start();
+            _ = Serve();
             return this;
         }
 
-        public void Stop() => _host.Stop();
+        public void Stop() => _listener.Close();
         public void Dispose() => Stop();
 
         // Test-side calls: the files it serves, and the account status that only a test may set.
@@ -137,18 +152,64 @@ namespace Welnotra.Server
 
         // Requests
 
-        private HttpResponse Handle(HttpRequest req)
+        private async Task Serve()
         {
-            var path = Uri.UnescapeDataString(req.Path).Trim('/');
-            var route = req.Method + " " + path;
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await _listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                _ = Task.Run(() => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            Reply reply;
+            try
+            {
+                reply = Handle(context.Request);
+            }
+            catch (Exception e)
+            {
+                reply = new Reply { Status = 500, ContentType = "text/plain", Body = Encoding.UTF8.GetBytes(e.ToString()) };
+            }
+
+            try
+            {
+                context.Response.StatusCode = reply.Status;
+                context.Response.ContentType = reply.ContentType;
+                context.Response.ContentLength64 = reply.Body.Length;
+                context.Response.OutputStream.Write(reply.Body);
+                context.Response.Close();
+            }
+            catch (Exception)
+            {
+                // A client that goes away mid-request gets no answer.
+            }
+        }
+
+        private Reply Handle(HttpListenerRequest req)
+        {
+            var method = req.HttpMethod;
+            var path = Uri.UnescapeDataString(req.Url.AbsolutePath).Trim('/');
+            var route = method + " " + path;
+            var text = new StreamReader(req.InputStream, Encoding.UTF8).ReadToEnd();
             lock (_lock)
             {
-                _received.Add(new ReceivedRequest(req.Method, path, req.BodyText));
+                _received.Add(new ReceivedRequest(method, path, text));
 
-                if (req.Method == "GET" && _files.TryGetValue(path, out var file))
-                    return new HttpResponse { ContentType = ContentType(path), Body = file };
+                if (method == "GET" && _files.TryGetValue(path, out var file))
+                    return new Reply { ContentType = ContentType(path), Body = file };
 
-                var b = Body(req);
+                var b = Body(req.ContentType ?? "", text);
                 switch (route)
                 {
                     case "POST auth/register": return Register(b);
@@ -156,11 +217,11 @@ namespace Welnotra.Server
                     case "POST email/sendverification": return Mail("verification", (string)b["emailOrUsername"]);
                     case "POST email/sendresetpassword": return Mail("resetpassword", (string)b["email"]);
                     case "POST logs":
-                        _logs.Add(req.BodyText);
+                        _logs.Add(text);
                         return Ok();
                 }
 
-                var token = req.Header("x-access-token");
+                var token = req.Headers["x-access-token"];
                 if (token == null || !_tokens.TryGetValue(token, out var me))
                     return Fail("Unauthorized", Unauthorized);
 
@@ -188,11 +249,10 @@ namespace Welnotra.Server
                         return Ok();
                     case "POST user/activate_trial": return Fail("Trial could not be started");
                     case "POST iap":
-                        // Kept, not verified: the account's status stays as it was.
-                        me.Receipts.Add(req.BodyText);
+                        // Not verified: the account's status stays as it was.
                         return Ok();
                     case "GET customer-portal-url": return Fail("No billing account for this user");
-                    case "POST v3/create-checkout-session": return CheckoutSession(me, (string)b["type"]);
+                    case "POST v3/create-checkout-session": return CheckoutSession((string)b["type"]);
                     case "GET user/db": return Ok(me.Db);
                     case "POST user/db":
                         if ((string)b["db"] == null) return Fail("No database given");
@@ -211,20 +271,20 @@ namespace Welnotra.Server
                     case "POST vibes": return PostVibe(me, b);
                 }
 
-                if (req.Method == "GET" && path.StartsWith("shared/user/"))
+                if (method == "GET" && path.StartsWith("shared/user/"))
                 {
                     var user = _accounts.FirstOrDefault(a => a.Id == path.Substring("shared/user/".Length));
                     return user == null ? Fail("User not found") : Ok(new { user = UserDto(user), owned = user == me, items = Items(user, me) });
                 }
 
-                if (req.Method == "POST" && path.StartsWith("shared/update/"))
+                if (method == "POST" && path.StartsWith("shared/update/"))
                     return UpdateShared(me, path.Substring("shared/update/".Length), b);
 
                 return Fail("Not found", 404);
             }
         }
 
-        private HttpResponse Register(JObject b)
+        private Reply Register(JObject b)
         {
             string email = (string)b["email"], username = (string)b["username"], password = (string)b["password"];
             if (string.IsNullOrWhiteSpace(email) || string.IsNullOrWhiteSpace(username) || string.IsNullOrEmpty(password))
@@ -236,13 +296,13 @@ namespace Welnotra.Server
             _accounts.Add(new Account
             {
                 Id = NewId(), Email = email.Trim(), Username = username.Trim(), Name = username.Trim(),
-                Salt = salt, Hash = HashPassword(password, salt), Newsletter = (bool?)b["newsletter"] ?? false
+                Salt = salt, Hash = HashPassword(password, salt)
             });
             _mails.Add("verification " + email.Trim());
             return Ok();
         }
 
-        private HttpResponse Login(JObject b)
+        private Reply Login(JObject b)
         {
             var a = Find((string)b["emailOrUsername"]);
             var password = (string)b["password"] ?? "";
@@ -254,7 +314,7 @@ namespace Welnotra.Server
             return Ok(token);
         }
 
-        private HttpResponse Mail(string kind, string emailOrUsername)
+        private Reply Mail(string kind, string emailOrUsername)
         {
             var a = Find(emailOrUsername);
             if (a == null) return Fail("User not found");
@@ -262,7 +322,7 @@ namespace Welnotra.Server
             return Ok();
         }
 
-        private HttpResponse DeleteAccount(Account me)
+        private Reply DeleteAccount(Account me)
         {
             _accounts.Remove(me);
             foreach (var t in _tokens.Where(t => t.Value == me).Select(t => t.Key).ToList()) _tokens.Remove(t);
@@ -270,16 +330,14 @@ namespace Welnotra.Server
             return Ok();
         }
 
-        private HttpResponse CheckoutSession(Account me, string type)
+        private Reply CheckoutSession(string type)
         {
             if (type != "monthly" && type != "annual" && type != "lifetime") return Fail("Unknown checkout type");
-            // The session is kept, but nothing pays it here: the account stays unpaid.
-            var id = NewId();
-            _checkoutSessions[id] = me.Id + " " + type;
-            return Ok($"{BaseUrl}/checkout/{id}");
+            // Nothing pays the session here: the account stays unpaid.
+            return Ok($"{BaseUrl}/checkout/{NewId()}");
         }
 
-        private HttpResponse Users(JObject b)
+        private Reply Users(JObject b)
         {
             var filter = ((string)b["filter"] ?? "").Trim();
             var tagIds = b["tags"]?.Values<string>().ToList() ?? new List<string>();
@@ -299,7 +357,7 @@ namespace Welnotra.Server
             return Ok(users);
         }
 
-        private HttpResponse Share(Account me, JObject b)
+        private Reply Share(Account me, JObject b)
         {
             var data = (string)b["data"];
             var dataType = (int?)b["dataType"];
@@ -316,7 +374,7 @@ namespace Welnotra.Server
         }
 
         /// <summary>The body is the whole ShareDTO; its owner changes what it holds, which is also how an item is taken out of public view.</summary>
-        private HttpResponse UpdateShared(Account me, string id, JObject b)
+        private Reply UpdateShared(Account me, string id, JObject b)
         {
             var item = FindItem(id);
             if (item == null) return Fail("Shared item not found");
@@ -331,7 +389,7 @@ namespace Welnotra.Server
         }
 
         /// <summary>A vibe of -1 (Vibe.None) takes the user's vibe back; subscribed, when sent, (un)subscribes.</summary>
-        private HttpResponse PostVibe(Account me, JObject b)
+        private Reply PostVibe(Account me, JObject b)
         {
             var item = FindItem((string)b["entryId"]);
             if (item == null || !Visible(item, me)) return Fail("Shared item not found");
@@ -439,11 +497,9 @@ namespace Welnotra.Server
 
         // Bodies and envelopes
 
-        /// <summary>JSON bodies, and the form that auth/login posts (url-encoded or multipart), as one object.</summary>
-        private static JObject Body(HttpRequest req)
+        /// <summary>JSON bodies, and the url-encoded form that auth/login posts, as one object.</summary>
+        private static JObject Body(string type, string text)
         {
-            var type = req.Header("Content-Type") ?? "";
-            var text = req.BodyText;
             var fields = new JObject();
             if (type.Contains("application/x-www-form-urlencoded"))
             {
@@ -451,22 +507,6 @@ namespace Welnotra.Server
                 {
                     var kv = pair.Split('=', 2);
                     fields[WebUtility.UrlDecode(kv[0])] = kv.Length > 1 ? WebUtility.UrlDecode(kv[1]) : "";
-                }
-
-                return fields;
-            }
-
-            if (type.Contains("multipart/form-data"))
-            {
-                var boundary = "--" + type.Split("boundary=")[1].Trim('"');
-                foreach (var part in text.Split(boundary).Skip(1))
-                {
-                    var split = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                    var nameAt = part.IndexOf("name=\"", StringComparison.Ordinal);
-                    if (split < 0 || nameAt < 0 || nameAt > split) continue;
-                    var name = part.Substring(nameAt + 6, part.IndexOf('"', nameAt + 6) - nameAt - 6);
-                    var value = part.Substring(split + 4);
-                    fields[name] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
                 }
 
                 return fields;
@@ -484,13 +524,13 @@ namespace Welnotra.Server
         }
 
         /// <summary>The envelope ServerResponseDTO: data is a string, holding JSON when it carries an object.</summary>
-        private static HttpResponse Ok(object data = null) =>
+        private static Reply Ok(object data = null) =>
             Envelope(200, "success", data == null ? "" : data as string ?? JsonConvert.SerializeObject(data));
 
         /// <summary>The code shows the data of an "error" reply as the message, so user errors come with 200.</summary>
-        private static HttpResponse Fail(string message, int status = 200) => Envelope(status, "error", message);
+        private static Reply Fail(string message, int status = 200) => Envelope(status, "error", message);
 
-        private static HttpResponse Envelope(int status, string type, string data) => new HttpResponse
+        private static Reply Envelope(int status, string type, string data) => new Reply
         {
             Status = status,
             Body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { type, data }))
