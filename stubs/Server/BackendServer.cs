@@ -1,8 +1,9 @@
 // Stand-in for the program's own backend (the sign-in and game server that CymasphereServer talks
 // to, and the hosts of the updater manifest, the instruments and the articles): answers on the
 // loopback interface, through the runtime's HttpListener, the endpoints that the program calls, in
-// its {type, data} envelope, from state kept in memory, and serves the files that it was given. It never makes an account pro or starts a
-// trial; only a test's own call (SetAccountStatusByTest) changes an account's status.
+// its {type, data} envelope, from state kept in memory, and serves the files that it was given. It
+// never makes an account pro or starts a trial; only a test's own call (SetAccountStatusByTest)
+// changes an account's status.
 using System;
 using System.Collections.Generic;
 using System.IO;
