@@ -15,10 +15,8 @@ namespace Welnotra.Tests.App
     /// The network bridges as scene objects on this machine, each on a free port set in its
     /// serialized field, with the frames run while a client waits for its answer.
     /// </summary>
-    public class BridgeTests : IDisposable
+    public class BridgeTests : DataFolderTest
     {
-        public void Dispose() => EngineLoop.Reset();
-
         private static void Add<T>(params object[] fields) where T : MonoBehaviour
         {
             SceneHelpers.Add<T>(null, fields);

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Welnotra.Tests.App
 {
-    public class CymaticActionsTests
+    public class CymaticActionsTests : DataFolderTest
     {
         private static IEnumerable<int> Generated(PlayAction action, Voicing previous) =>
             VoicingGenerator.Generate(action.VoiceLead, action.VoiceLeadMode, action.Cymatic, action.Cymatic.Setting,
@@ -20,7 +20,7 @@ namespace Welnotra.Tests.App
         [Fact]
         public void PlaySelectsTheCymaticPlaysItsVoicingLeadsTheNextFromItAndStopEndsIt()
         {
-            AppServices.Register();
+            SceneHelpers.Begin();
             var actions = new List<IAction>();
             Audio.Cells.ActionToDispatch.Subscribe(() => actions.Add(Audio.Cells.ActionToDispatch.Value));
             var (cymatic, next) = (SceneHelpers.Chord(0), SceneHelpers.Chord(3));
@@ -55,7 +55,7 @@ namespace Welnotra.Tests.App
         [Fact]
         public void ABlankCymaticIsOnlySelectedAndNotPlayed()
         {
-            AppServices.Register();
+            SceneHelpers.Begin();
             var cymatic = DbUtils.ActiveRepository.ActivePalette.Banks.First().Cymatics.First();
             cymatic.Scale = Scale.blank;
 

@@ -4,12 +4,12 @@ using Xunit;
 
 namespace Welnotra.Tests.App
 {
-    public class DbUtilsTests
+    public class DbUtilsTests : DataFolderTest
     {
         [Fact]
         public void UpdateDbReachesTheDerivedCellsOnceAndOnlyWhenSomethingChanged()
         {
-            AppServices.Register();
+            SceneHelpers.Begin();
             var calls = 0;
             Db.Cells.Repository.Subscribe(() => calls++);
 

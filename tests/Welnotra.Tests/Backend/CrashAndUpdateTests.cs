@@ -48,7 +48,7 @@ namespace Welnotra.Tests.Backend
             Assert.False(Get<Button>(updater, "skipUpdateButton").gameObject.activeSelf);
 
             Click(Get<Button>(updater, "updateButton"));
-            var file = Path.Combine(Data, "Updates", "welnotra.pkg");
+            var file = Path.Combine(DataFolder, "Updates", "welnotra.pkg");
             RunUntil(() => Server.Received.Any(r => r.Path == "welnotra.pkg") && File.Exists(file) && File.ReadAllText(file) == "installer");
             Assert.DoesNotContain("GameEntry", SceneManager.LoadedSceneNames);
         }

@@ -10,7 +10,7 @@ using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {
-    public class LoggingTests
+    public class LoggingTests : DataFolderTest
     {
         [Fact]
         public void DebugWindowListsEveryLogMessageOnce()

@@ -17,7 +17,7 @@ using static Welnotra.Tests.SceneHelpers;
 namespace Welnotra.Tests.Later
 {
     /// <summary>Upgrading to pro: the store, the backend's status, the trial. Nothing here opens the gate but a test's own call.</summary>
-    public class ProTests : IDisposable
+    public class ProTests : DataFolderTest
     {
         private readonly BackendServer _backend;
 
@@ -27,11 +27,10 @@ namespace Welnotra.Tests.Later
             _backend = SignIn();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            EngineLoop.Reset();
+            base.Dispose();
             StandInStore.ClearApprovals();
-            UnityWebRequest.BackendUrl = null;
             _backend.Stop();
         }
 

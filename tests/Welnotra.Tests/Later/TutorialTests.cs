@@ -15,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using Unity.Services.Analytics;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using Xunit;
 using static Welnotra.Tests.Later.Scene;
@@ -23,7 +22,7 @@ using static Welnotra.Tests.SceneHelpers;
 
 namespace Welnotra.Tests.Later
 {
-    public class TutorialTests
+    public class TutorialTests : DataFolderTest
     {
         [Fact]
         public void TutorialRunsInTheTutorialStoresStepByStepOnTheUsersActionsAndPostsItsCompletion()
@@ -109,8 +108,6 @@ namespace Welnotra.Tests.Later
             Assert.Contains(AnalyticsService.Recorded, e => e.Name == "tutorialCompleted" && (int)e.Parameters["tutorialId"] == 3);
             Assert.True(Until(() => windows.ActiveWindow == window));
             Assert.Equal(ColorUtils.ToColor("28D909FF"), mark.color);
-            EngineLoop.Reset();
-            UnityWebRequest.BackendUrl = null;
         }
     }
 }

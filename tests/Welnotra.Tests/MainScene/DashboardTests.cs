@@ -16,7 +16,7 @@ using static Welnotra.Tests.MainScene.Scene;
 
 namespace Welnotra.Tests.MainScene
 {
-    public class DashboardTests
+    public class DashboardTests : DataFolderTest
     {
         private static T Item<T>(GameObject go, SettingAvailable available, params object[] fields) where T : DashboardItem
         {

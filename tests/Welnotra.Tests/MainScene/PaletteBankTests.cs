@@ -16,7 +16,7 @@ using static Welnotra.Tests.MainScene.Scene;
 
 namespace Welnotra.Tests.MainScene
 {
-    public class PaletteBankTests
+    public class PaletteBankTests : DataFolderTest
     {
         private static PaletteFullscreenWindow FullWindow(string name)
         {

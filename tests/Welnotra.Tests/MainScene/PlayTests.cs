@@ -19,7 +19,7 @@ using static Welnotra.Tests.MainScene.Scene;
 
 namespace Welnotra.Tests.MainScene
 {
-    public class PlayTests
+    public class PlayTests : DataFolderTest
     {
         [Fact]
         public void APadPlaysItsChordThePianoLabelsItAndStopSustainAndListenEndOrHoldIt()

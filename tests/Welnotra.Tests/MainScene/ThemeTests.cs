@@ -16,7 +16,7 @@ using static Welnotra.Tests.MainScene.Scene;
 
 namespace Welnotra.Tests.MainScene
 {
-    public class ThemeTests
+    public class ThemeTests : DataFolderTest
     {
         [Fact]
         public void StartupQueuesThemeChoiceThenTutorialAndTheProCoverOpensTheUpgradeWindowUntilProCloses()

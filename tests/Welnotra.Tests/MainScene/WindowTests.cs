@@ -30,7 +30,7 @@ using static Welnotra.Tests.MainScene.Scene;
 
 namespace Welnotra.Tests.MainScene
 {
-    public class WindowTests
+    public class WindowTests : DataFolderTest
     {
         private static SelectableButton Selectable(GameObject parent, int index)
         {

@@ -19,7 +19,7 @@ using static Welnotra.Tests.Sound.SoundScene;
 
 namespace Welnotra.Tests.Sound
 {
-    public class ChordPlayerTests
+    public class ChordPlayerTests : DataFolderTest
     {
         private static int[] Played() => Audio.Cells.State.Value.Played.MidiValues.ToArray();
 

@@ -22,7 +22,7 @@ using SettingDataList = Galvetix.Welnotra.Presentation.Components.MidiMapping.Se
 
 namespace Welnotra.Tests.Sound
 {
-    public class MidiDeviceTests
+    public class MidiDeviceTests : DataFolderTest
     {
         private static APLayerSelect LayerSelect()
         {

@@ -31,7 +31,7 @@ namespace Welnotra.Tests.Sound
             BeginWithNewPorts();
             // No instrument catalogue: its request goes to a closed port on this machine and fails.
             UnityWebRequest.BackendUrl = "http://127.0.0.1:1";
-            var piano = Path.Combine(Directory.CreateDirectory(Path.Combine(Data, "SFZ_Instruments")).FullName, "Piano.sfz");
+            var piano = Path.Combine(Directory.CreateDirectory(Path.Combine(DataFolder, "SFZ_Instruments")).FullName, "Piano.sfz");
             File.WriteAllText(piano, "");
             DbUtils.UpdatePDb(rep => rep.SynthEnabled = false);
             Add<DownloadManager>(null);

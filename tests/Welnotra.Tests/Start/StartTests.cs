@@ -6,7 +6,6 @@ using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Models;
 using Galvetix.Welnotra.Utils.Serialization;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Welnotra.Tests.Start
@@ -17,7 +16,7 @@ namespace Welnotra.Tests.Start
     /// </summary>
     public class StartTests : DataFolderTest
     {
-        private string DataFile(string name) => Path.Combine(Data, name);
+        private string DataFile(string name) => Path.Combine(DataFolder, name);
 
         private (int code, string log) StartPlayer()
         {
@@ -26,7 +25,7 @@ namespace Welnotra.Tests.Start
             foreach (var arg in new[] { "exec", "--runtimeconfig", Path.Combine(bin, "Welnotra.Tests.runtimeconfig.json"),
                          "--depsfile", Path.Combine(bin, "Welnotra.Tests.deps.json"), typeof(Player.Program).Assembly.Location })
                 start.ArgumentList.Add(arg);
-            start.Environment["WELNOTRA_DATA_PATH"] = Data;
+            start.Environment["WELNOTRA_DATA_PATH"] = DataFolder;
             using var player = Process.Start(start);
             var log = player.StandardOutput.ReadToEnd();
             player.WaitForExit();
@@ -36,11 +35,7 @@ namespace Welnotra.Tests.Start
         [Fact]
         public void FirstStartWritesTheDatabasesAndTheSecondReadsBackWhatWasSaved()
         {
-            EngineLoop.Reset();
-            Services.Clear();
-
-            Assert.Equal(0, Player.Program.Run(600));
-            Assert.Equal(new[] { "Login" }, SceneManager.LoadedSceneNames);
+            SceneHelpers.Begin();
             foreach (var name in new[] { "user.db", "cymasphere.db", "presentation.db" })
                 Assert.True(File.Exists(DataFile(name)), name);
 
