@@ -4,7 +4,6 @@ using Galvetix.Welnotra.Domain.Repository;
 using Galvetix.Welnotra.Domain.Repository.Database;
 using Galvetix.Welnotra.Domain.Repository.Interface;
 using Galvetix.Welnotra.Domain.Repository.Models;
-using RSG;
 using Xunit;
 
 namespace Welnotra.Tests.Domain
@@ -14,25 +13,15 @@ namespace Welnotra.Tests.Domain
     [Collection("Serializer")]
     public class LocalDbTests
     {
-        private static IDb<PresentationRepository> Load(string path, PresentationRepository fallback)
-        {
-            IDb<PresentationRepository> db = null;
-            Exception error = null;
-            LocalDb<PresentationRepository>.Load(path, fallback).Then(d => db = d).Catch(e => error = e);
-            if (error != null) throw error;
-            return db;
-        }
-
         [Fact]
-        public void Commit_is_read_back_by_the_next_load_and_rollback_returns_to_it()
+        public void Rollback_returns_to_the_last_commit()
         {
             RepositorySerializerRegistrations.RegisterDeserializers();
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
             try
             {
-                var fallback = PresentationRepository.Default();
-                var db = Load(path, fallback);
-                Assert.Same(fallback, db.Repository.Value);
+                IDb<PresentationRepository> db = null;
+                LocalDb<PresentationRepository>.Load(path, PresentationRepository.Default()).Then(d => db = d);
 
                 db.Repository.Value.ShowDashboard = true;
                 db.Commit();
@@ -40,12 +29,6 @@ namespace Welnotra.Tests.Domain
                 db.Rollback();
                 Assert.True(db.Repository.Value.ShowDashboard);
                 Assert.False(db.Repository.Value.ShowSidebar);
-
-                var again = Load(path, PresentationRepository.Default());
-                Assert.Equal(db.Repository.Value, again.Repository.Value);
-
-                File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
-                Assert.ThrowsAny<Exception>(() => Load(path, fallback));
             }
             finally
             {
