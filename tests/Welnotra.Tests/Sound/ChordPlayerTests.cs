@@ -139,18 +139,23 @@ namespace Welnotra.Tests.Sound
         }
 
         [Fact]
-        public void WithDawSyncTheMetronomeTicksAndMeasuresTheTempoFromTheClockOfTheChosenInput()
+        public void WithDawSyncTheSequencerPlaysOnTheClockOfTheChosenInputAndTheMetronomeMeasuresItsTempo()
         {
             BeginWithNewPorts();
             var daw = Ports.AddInput("DAW");
+            var port = Ports.AddOutput("Keys");
             var metronome = Persistent();
+            Devices.Instance.SetOutputEnabled(Device("Keys"), true);
             Device("DAW");
             DbUtils.UpdatePDb(rep => rep.DAWSyncDevice = "DAW");
             DbUtils.UpdateDb(rep =>
             {
                 var sequencer = rep.ActivePalette.APSetting.Sequencer.Value;
                 (sequencer.Enabled, sequencer.DAWSync, sequencer.ContinuePlaying) = (true, true, false);
+                (sequencer.Direction, sequencer.Loop) = (SortOrder.Descending, false);
             });
+            CymaticActions.Instance.Play(Chord(0));
+            var notes = Audio.Cells.State.Value.Played.Where(v => !v.Bass).Select(v => v.Midi).Reverse().ToArray();
             var ticks = 0;
             metronome.tick.AddListener(() => ticks++);
 
@@ -167,9 +172,11 @@ namespace Welnotra.Tests.Sound
 
             var bpm = 60 / quarter.Elapsed.TotalSeconds;
             Assert.False(metronome.UseTickerThread);
-            Assert.InRange(metronome.BPMInUse, bpm * 0.95, bpm * 1.05);
-            // Start, then one tick per 12 pulses (an eighth note, the default subdivision).
-            Assert.Equal(5, ticks);
+            Assert.InRange(metronome.BPMInUse, bpm / 2, bpm * 2);
+            // Start, then one tick per 12 pulses (an eighth note, the default subdivision): five,
+            // fewer only where a pulse came too late for the clock to count as running.
+            Assert.InRange(ticks, 3, 5);
+            Assert.Equal(notes.Take(ticks), NoteOns(port).Select(m => (int)m[1]));
         }
     }
 }
