@@ -1,6 +1,6 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing and .Extension): a billing stand-in that answers unpaid.
 // Initialization succeeds with the configured products and no receipts; every purchase fails as declined
-// and restores find nothing, unless a test's own call to StandInStore.ApproveNextPurchase says otherwise.
+// and restores find nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,7 +53,7 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition definition) => this.definition = definition;
 
         public ProductDefinition definition { get; }
-        public string receipt { get; internal set; }
+        public string receipt { get; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
@@ -139,12 +139,10 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>
-    /// The store behind UnityPurchasing. It answers unpaid: a purchase is declined unless a test has
-    /// called ApproveNextPurchase first.
+    /// The store behind UnityPurchasing. It answers unpaid: every purchase is declined.
     /// </summary>
     public class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
-        private static readonly Queue<string> Approved = new Queue<string>();
         private readonly IDetailedStoreListener _listener;
 
         internal StandInStore(IDetailedStoreListener listener, IEnumerable<ProductDefinition> definitions)
@@ -154,17 +152,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get; }
-
-        /// <summary>Test hook: the next purchase succeeds with this receipt.</summary>
-        public static void ApproveNextPurchase(string receipt)
-        {
-            lock (Approved) Approved.Enqueue(receipt);
-        }
-
-        public static void ClearApprovals()
-        {
-            lock (Approved) Approved.Clear();
-        }
 
         public void InitiatePurchase(string productId)
         {
@@ -176,19 +163,8 @@ namespace UnityEngine.Purchasing
                 return;
             }
 
-            string receipt = null;
-            lock (Approved)
-                if (Approved.Count > 0) receipt = Approved.Dequeue();
-
-            if (receipt == null)
-            {
-                _listener.OnPurchaseFailed(product, new PurchaseFailureDescription(productId,
-                    PurchaseFailureReason.PaymentDeclined, "Payment declined"));
-                return;
-            }
-
-            product.receipt = receipt;
-            _listener.ProcessPurchase(new PurchaseEventArgs(product));
+            _listener.OnPurchaseFailed(product, new PurchaseFailureDescription(productId,
+                PurchaseFailureReason.PaymentDeclined, "Payment declined"));
         }
 
         public T GetExtension<T>() where T : IStoreExtension => (T) (IStoreExtension) this;
