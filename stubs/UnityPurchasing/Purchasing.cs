@@ -70,8 +70,6 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product) => purchasedProduct = product;
-
         public Product purchasedProduct { get; }
     }
 
@@ -171,16 +169,7 @@ namespace UnityEngine.Purchasing
 
         public void RestoreTransactions(Action<bool, string> callback)
         {
-            var owned = products.all.Where(p => p.hasReceipt).ToList();
-            if (owned.Count == 0)
-            {
-                callback(false, "No purchases to restore");
-                return;
-            }
-
-            foreach (var product in owned)
-                _listener.ProcessPurchase(new PurchaseEventArgs(product));
-            callback(true, null);
+            callback(false, "No purchases to restore");
         }
     }
 }
