@@ -217,6 +217,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                      (midiIntervals[i] >= 24 && midiIntervals.Contains((midiIntervals[i] % 12) + 12))))
                 {
                     midiIntervals.RemoveAt(i);
+                    intervals.RemoveAt(i);
                 }
             }
 
@@ -445,6 +446,12 @@ namespace Galvetix.Welnotra.App.Cymathesia
                     Disconnect(connection);
                     break;
                 }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                    Disconnect(connection);
+                    break;
+                }
             }
         }
         
@@ -658,6 +665,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                 if (index > -1)
                 {
                     data.Cymatics[index].CymaticId = (string)clickedCymaticId;
+                    updated = true;
                 
                     if (Recording != null)
                     {
@@ -676,7 +684,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                     // If there is none selected, assign the cymatic to the first one
                     // then select the next
                     
-                    if (1 >= data.Cymatics.Count)
+                    while (1 >= data.Cymatics.Count)
                     {
                         data.Cymatics.Add(new CymaticData(2, Guid.NewGuid().ToString(), "", 4));
                     }

@@ -97,6 +97,11 @@ namespace Welnotra.Tests.App
             broken.Connect(IPAddress.Loopback, port);
             broken.GetStream().Write(Frame("{\"type\":"));
             Assert.True(SceneHelpers.Until(() => logged));
+            // and the broken client is let go: after its five opening frames its socket closes.
+            var breaking = broken.GetStream();
+            for (var i = 0; i < 5; i++)
+                Await(Task.Run(() => ReadFrame(breaking)));
+            Assert.Equal(0, Await(breaking.ReadAsync(new byte[1], 0, 1)));
             selecting.Write(Frame("{\"type\":1,\"id\":\"entry-2\"}"));
 
             var selection = Await(Task.Run(() => ReadFrame(watching)));
