@@ -37,7 +37,27 @@ namespace Galvetix.Welnotra.App
             IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, Port);
             // EndReceive overwrites endPoint with the sender's address, which the reply is then
             // sent to.
-            byte[] data = _udpClient.EndReceive(ar, ref endPoint);
+            byte[] data;
+            try
+            {
+                data = _udpClient.EndReceive(ar, ref endPoint);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The socket was closed at quit; stop listening.
+                return;
+            }
+            catch (SocketException e)
+            {
+                if (e.SocketErrorCode == SocketError.OperationAborted)
+                {
+                    return;
+                }
+
+                Debug.Log("Receive failed: " + e.Message);
+                _udpClient.BeginReceive(ReceiveCallback, null);
+                return;
+            }
 
             // Other messages are logged and ignored.
             string message = Encoding.ASCII.GetString(data);

@@ -131,8 +131,7 @@ namespace Welnotra.Tests.App
         [Fact]
         public void DawPluginServerAnswersDiscovery()
         {
-            // Its port is a constant. Quitting closes the socket under a pending receive, whose
-            // callback then throws on a socket thread, so the server stays open to the end.
+            // Its port is a constant.
             using var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             Add<DAWPluginServer>();
 
