@@ -14,24 +14,27 @@ namespace Galvetix.Welnotra.App.Logging
         private ILogger _logger;
 
         /// <summary>
-        /// _logger is assigned in Start, so any log call made before Start runs finds it null.
+        /// _logger is created on first use, or in Start if nothing has logged before then.
         /// </summary>
         private void Start()
         {
+            if (_logger != null) return;
             _logger = new LogGroup(
                 toastLogger,
                 new UnityLogger()
                 );
         }
 
+        private ILogger Inner => _logger ?? (_logger = new LogGroup(toastLogger, new UnityLogger()));
+
         public void Log(string s)
         {
-            _logger.Log(s);
+            Inner.Log(s);
         }
 
         public void LogWarning(string s)
         {
-            _logger.LogWarning(s);
+            Inner.LogWarning(s);
         }
 
         /// <summary>
@@ -55,7 +58,7 @@ namespace Galvetix.Welnotra.App.Logging
 
         public void LogError(string s)
         {
-            _logger.LogError(s);
+            Inner.LogError(s);
         }
     }
 }
