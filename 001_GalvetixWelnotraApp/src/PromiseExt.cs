@@ -284,23 +284,34 @@ namespace Galvetix.Welnotra.App
         }
 
         /// <summary>
-        /// Only the resolve path sets result. If p rejects, this task keeps polling and never
-        /// completes.
+        /// Polls every 1 ms until p settles. If p rejects, the task throws the rejection
+        /// exception.
         /// </summary>
         public static async Task<T> AsTask<T>(this IPromise<T> p)
         {
             var result = false;
             var retval = default(T);
+            Exception error = null;
             
             p.Then(t =>
             {
                 retval = t;
+                result = true;
+            })
+            .Catch(ex =>
+            {
+                error = ex;
                 result = true;
             });
 
             while (!result)
             {
                 await Task.Delay(1);
+            }
+
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             }
 
             return retval;
