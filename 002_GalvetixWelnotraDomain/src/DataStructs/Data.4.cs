@@ -449,7 +449,7 @@ namespace Galvetix.Welnotra.Domain.DataStructs
                V(M9),
                V(M10),
                V(A11),
-               V(A11),
+               V(A12),
                Avoid(M13),
                V(M14)
            });
