@@ -150,21 +150,11 @@ namespace Galvetix.Welnotra.Domain.DataStructs
 
         public override int GetHashCode()
         {
-            // The hash may wrap around on overflow. Folding the intervals in order with the
-            // multiplier keeps it order-sensitive, as SequenceEqual is.
-            unchecked
-            {
-                int valueHash = 0;
-                if (this.Value != null)
-                {
-                    foreach (Interval interval in this.Value)
-                    {
-                        valueHash = (valueHash * 31) ^ (int)interval;
-                    }
-                }
-
-                return ((int)this.Type * 397) ^ valueHash;
-            }
+            // Equals treats named qualities of one type as equal whatever their intervals, and any
+            // two qualities with equal intervals as equal whatever their types. Together these
+            // leave neither the type nor the intervals safe to hash, so every quality shares one
+            // hash code.
+            return 0;
         }
     }
 }
