@@ -225,7 +225,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
             {
                 SortOrder.Ascending => MathE.Wrap(before + 1, 0, max),
                 SortOrder.Descending => MathE.Wrap(before - 1, 0, max),
-                SortOrder.Random => max < 1 ? 0 : ThreadSafeRandom.Next(0, max),
+                SortOrder.Random => max < 1 ? 0 : ThreadSafeRandom.Next(0, max + 1),
                 SortOrder.Locked => ActiveExpression,
                 _ => throw new ArgumentOutOfRangeException()
             };
