@@ -36,12 +36,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
     public int Version => 17;
 
     /// <summary>
-    /// Drawn once per instance and never recomputed, so the hash stays the same while the mutable
-    /// settings below change.
-    /// </summary>
-    private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-    
-    /// <summary>
     /// Takes ownership of the passed collections as they are. Callers must not share one collection
     /// between two repositories.
     /// </summary>
@@ -539,7 +533,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
       return Equals((PresentationRepository) obj);
     }
 
-    public override int GetHashCode() => this._hashcode;
+    public override int GetHashCode() => this.DeviceId.GetHashCode();
 
     /// <summary>
     /// Drops showFreeTutorial, which has no property, and otherwise defers to ConstructV11.
