@@ -66,5 +66,17 @@ namespace Welnotra.Tests.Domain
             Assert.Equal(pdb, back);
             Assert.IsType<Snapshot>(back.Uploaded.Single());
         }
+
+        [Fact]
+        public void Song_edit_made_after_a_save_is_written_by_the_next()
+        {
+            var song = Song.Default();
+            var data = song.DeserializedData;
+            RoundTrip(song);
+
+            data.Name = "Edited";
+
+            Assert.Equal("Edited", RoundTrip(song).DeserializedData.Name);
+        }
     }
 }

@@ -94,7 +94,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Models
 
         public void Save()
         {
-            Data = JsonConvert.SerializeObject(DeserializedData);
+            _data = JsonConvert.SerializeObject(DeserializedData);
         }
 
         public void Revert()
