@@ -17,8 +17,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Immutable
         
         public int Version => 3;
         
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-        
         public AccountData(string usernameOrEmail, string password, int minutesLeftOfPro, string token, string username, string name, List<int> tutorialsCompleted)
         {
             UsernameOrEmail = usernameOrEmail;
@@ -69,6 +67,21 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Immutable
             return Equals((AccountData) obj);
         }
 
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (UsernameOrEmail?.GetHashCode() ?? 0);
+                hash = hash * 31 + (Password?.GetHashCode() ?? 0);
+                hash = hash * 31 + MinutesLeftOfPro;
+                hash = hash * 31 + (Token?.GetHashCode() ?? 0);
+                hash = hash * 31 + (Username?.GetHashCode() ?? 0);
+                hash = hash * 31 + (Name?.GetHashCode() ?? 0);
+                if (TutorialsCompleted != null)
+                    foreach (var tutorial in TutorialsCompleted) hash = hash * 31 + tutorial;
+                return hash;
+            }
+        }
     }
 }
