@@ -117,10 +117,13 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Immutable
             var acc = Value[0];
 
             foreach (var value in Value.Skip(1))
+            {
                 if (value.Midi < acc.Midi && !acc.Bass)
                     throw new VoiceOrderException(
                             Value.Where(v => v.Bass).OrderBy(F.Id).Concat(Value.Where(v => !v.Bass).OrderBy(F.Id)).ToList(),
                             Value);
+                acc = value;
+            }
         }
 
         public class LengthOutOfRangeException : Exception
