@@ -9,8 +9,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.MidiMapping
 {
     public class MidiMapping : IEquatable<MidiMapping>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         [JsonProperty] public bool Enabled { get; set; }
         [JsonProperty] public string Title { get; set; }
         [JsonProperty] public string DeviceName { get; set; }
@@ -102,6 +100,25 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.MidiMapping
             return Equals((MidiMapping) obj);
         }
 
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hash = Enabled.GetHashCode();
+                hash = hash * 397 ^ (Title?.GetHashCode() ?? 0);
+                hash = hash * 397 ^ (DeviceName?.GetHashCode() ?? 0);
+                hash = hash * 397 ^ Command.GetHashCode();
+                hash = hash * 397 ^ ControlType.GetHashCode();
+                hash = hash * 397 ^ ControlDirection.GetHashCode();
+                hash = hash * 397 ^ Layer.GetHashCode();
+                hash = hash * 397 ^ MidiSettingType.GetHashCode();
+                hash = hash * 397 ^ SettingName.GetHashCode();
+                hash = hash * 397 ^ SettingMode;
+                hash = hash * 397 ^ SettingIndex;
+                hash = hash * 397 ^ Min.GetHashCode();
+                hash = hash * 397 ^ Max.GetHashCode();
+                return hash;
+            }
+        }
     }
 }
