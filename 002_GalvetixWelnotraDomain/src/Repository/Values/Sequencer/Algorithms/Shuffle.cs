@@ -38,7 +38,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Algorithms
                 .ToList();
             
             while (newList.Count < length)
-                newList.AddRange(newList.Take(length - newList.Count));
+                newList.AddRange(newList.Take(length - newList.Count).ToList());
 
             return newList;
         }
