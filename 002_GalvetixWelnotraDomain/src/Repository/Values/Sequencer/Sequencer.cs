@@ -232,8 +232,8 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
                         reader.ReadInt(), reader.ReadBool(), reader.ReadSerializable<Algorithms.Shuffle>(),
                         reader.ReadSerializable<CustomSequence>());
                 case 9:
-                    // Version 9 streams carry a swing-enabled flag between tuplet and swing; it is
-                    // read to advance the stream and then dropped by V9.
+                    // Version 9 streams carry a swing-enabled flag between tuplet and swing; V9
+                    // uses straight swing when it is off.
                     return V9(reader.ReadBool(), reader.ReadEnum<SortOrder>(), reader.ReadInt(),
                         reader.ReadInt(), reader.ReadInt(), reader.ReadBool(), reader.ReadBool(), reader.ReadInt(), reader.ReadBool(),
                         reader.ReadBool(), reader.ReadInt(), reader.ReadEnum<Tuplet>(), reader.ReadBool(),
@@ -319,7 +319,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
             bool continuePlaying, Algorithms.Shuffle shuffle,
             CustomSequence customSequence) {
             return new Sequencer(enabled, direction, bpm, subdivisions, deviation, loop, latch, sustain, includeBass, dawSync, 
-                ppqn, tuplet, swing, continuePlaying, shuffle, customSequence);
+                ppqn, tuplet, swingEnabled ? swing : SwingStraight, continuePlaying, shuffle, customSequence);
         }
 
         private static int DeserializeNotesPriorToV7(IStreamReader reader) {
