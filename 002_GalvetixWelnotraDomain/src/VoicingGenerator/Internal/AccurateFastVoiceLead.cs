@@ -97,7 +97,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 				{
 					// Once every target letter is used, clearing the filter allows doubling when
 					// more voices than letters are requested.
-					if (letterFilter.Count == to.Count)
+					if (letterFilter.Count == to.Select(t => t % 12).Distinct().Count())
 					{
 						letterFilter.Clear();
 					}
