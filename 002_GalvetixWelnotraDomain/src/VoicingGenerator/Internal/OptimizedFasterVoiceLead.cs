@@ -66,8 +66,8 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
         private class VoiceDistanceListComparer : IComparer<List<VL.VoiceDistance>>
         {
             /// <summary>
-            /// Sorts lists in descending order of their smallest distance, so the list with the
-            /// largest minimum comes first.
+            /// Sorts lists in ascending order of their smallest distance, so the list with the
+            /// smallest minimum comes first.
             /// </summary>
             public int Compare(List<VL.VoiceDistance> x, List<VL.VoiceDistance> y)
             {
@@ -78,7 +78,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 
             private static int MinVoiceDistance(List<VL.VoiceDistance> voiceDistances)
             {
-                // An empty list yields int.MaxValue and sorts ahead of all others.
+                // An empty list yields int.MaxValue and sorts after all others.
                 int outValue = int.MaxValue;
 
                 for(var i = 0; i < voiceDistances.Count; i++)
@@ -124,6 +124,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
                 }
                 if(needsRecalc)
                 {
+                    needsRecalc = false;
                     i = 0;
                     ExcludeUsedVoicesAndOutsideRange(distances, lead, range);
                     distances.Sort(_comparer);
