@@ -51,9 +51,8 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal {
             
             var (directionHasChanged, result) = ApplyVoiceLeadMode(mode, voicingFrom, bestOption.Voicing, reverseDirection, 
                 (min, max));
-            // Upper bound here is exclusive while the filter above and the mode check treat max as
-            // inclusive, so a top note equal to max reports out of range.
-            var isInRange = result[0].Midi >= min && result.Last().Midi < max;
+            // Upper bound here is inclusive, matching the filter above and the mode check.
+            var isInRange = result[0].Midi >= min && result.Last().Midi <= max;
                 
             // Bass goes first, then each voice's letter is replaced by a spelling from the target
             // voicing with the same pitch class, keeping the computed octave.
