@@ -240,7 +240,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio
                 yield break;
             }
 
-            var zipPath = Path.Combine(_tempPath, dto.name, ".zip");
+            var zipPath = Path.Combine(_tempPath, dto.name + ".zip");
             // Rejects names whose path resolves outside the temp folder.
             if (!IsWithinFolder(_tempPath, zipPath))
             {
