@@ -70,9 +70,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Audio {
 				// The flag stays at 1 if the native load takes the process down, so the next Start
 				// clears the active instrument.
 				PlayerPrefs.SetInt(SynthWindow.SamplerCrashedWhileLoadingInstrument, 1);
+				PlayerPrefs.Save();
 				// The native load runs off the main thread so the UI and spinner stay responsive.
 				await Task.Run(() => { return Juce.SamplerLoadInstrument(InstrumentPath); });
 				PlayerPrefs.SetInt(SynthWindow.SamplerCrashedWhileLoadingInstrument, 0);
+				PlayerPrefs.Save();
 				Juce4Unity.ThreadManager.RunOnMainThread(() => {
 					App.DbUtils.UpdatePDb(rep => {
 						rep.ActiveInstrumentPath = InstrumentPath;
