@@ -94,13 +94,13 @@ namespace Galvetix.Welnotra.Presentation.Components.BankTemplateMenu
                     // Keep the order of the default banks
                     var aIndex = _defaultBanks.FindIndex(x => x.Name == a.Name);
                     var bIndex = _defaultBanks.FindIndex(x => x.Name == b.Name);
-                    // Two defaults with the same index return 1 rather than 0, and a name absent
+                    // Two defaults with the same index compare equal, and a name absent
                     // from the generated list gets index -1 and sorts first.
                     if (aIndex < bIndex)
                     {
                         return -1;
                     }
-                    return 1;
+                    return aIndex == bIndex ? 0 : 1;
                 }
                 return String.Compare(a.Name, b.Name, StringComparison.Ordinal);
             });
