@@ -55,11 +55,12 @@ namespace Galvetix.Welnotra.Presentation.Components.Bass {
             _ignoreUpdate = true;
 
             Degree degree = bassState.Degree;
-            // An unlisted degree becomes the first DegreeValue key whose value belongs to any
-            // listed degree. It is not compared with the current degree.
+            // An unlisted degree becomes the first listed degree with the same DegreeValue value,
+            // or the first listed degree when none has it.
             if (!_validDegrees.ContainsKey(degree)) {
-                var validValues = _validDegrees.Keys.Select(d => Data.DegreeValue[d]).ToArray();
-                degree = Data.DegreeValue.Keys.First(key => validValues.Contains(Data.DegreeValue[key]));
+                var currentValue = Data.DegreeValue[degree];
+                degree = _validDegrees.Keys.Where(d => Equals(Data.DegreeValue[d], currentValue))
+                    .DefaultIfEmpty(_validDegrees.Keys.First()).First();
             }
 
             PresentationUtils.UpdateDropdownIndex(degreeDropdown, _validDegrees[degree]);
