@@ -29,8 +29,8 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
 
         /// <summary>
         /// Create calls SelectedEntryChanged itself before setting _initialized, so the first
-        /// enable after instantiation skips subscribing; later enables subscribe and refresh at
-        /// once.
+        /// enable after instantiation skips subscribing and Create subscribes instead; later
+        /// enables subscribe and refresh at once.
         /// </summary>
         private void OnEnable()
         {
@@ -64,6 +64,8 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality
             listItem.Chord = chord;
             listItem.SelectedEntryChanged();
             listItem._initialized = true;
+            if (listItem.isActiveAndEnabled)
+                listItem.OnEnable();
             return listItem;
         }
 
