@@ -230,8 +230,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
                 // s, at 240 BPM 0.125 s doubles to 0.25 s.
                 var timeBetweenBeats = 30f / bpm;
                 while (timeBetweenBeats < 0.25) timeBetweenBeats *= 2;
-                // Delay lines the pulse up with elapsed metronome time so tiles pulse in phase.
-                var time = Metronome.Instance.SecondsSinceStart % timeBetweenBeats;
+                // Delay waits out the time left to the next boundary so tiles pulse in phase.
+                var time = timeBetweenBeats - Metronome.Instance.SecondsSinceStart % timeBetweenBeats;
                 if (_bpmVibe != null)
                 {
                     _bpmVibe.Kill();
