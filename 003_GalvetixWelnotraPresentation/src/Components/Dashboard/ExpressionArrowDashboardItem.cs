@@ -34,9 +34,9 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard {
             DisplayNotAvailable();
         }
         private void DisplayAvailable () {
-            // The arrows show only when Max exceeds 1, that is, with 3 or more expressions. With
-            // exactly 2 expressions they stay hidden.
-            bool arrowsAvailable = Max() > 1;
+            // The arrows show only when Max exceeds Min, that is, with 2 or more expressions. With
+            // a single expression they stay hidden.
+            bool arrowsAvailable = Max() > Min();
             LeftAvailable.Value = arrowsAvailable;
             RightAvailable.Value = arrowsAvailable;
             // Indices are zero-based, but the display counts from 1.
