@@ -16,6 +16,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Degrees {
             degreePrefix.onClick.AddListener(OnCycleDegreeClicked);
         }
 
+        private void OnDestroy() {
+            Cells.BankEditMode.Unsubscribe(OnBankEditModeChanged);
+            base.OnDestroy();
+        }
+
         private void OnBankEditModeChanged() {
             degreePrefix.gameObject.SetActive(Cells.BankEditMode.Value);
         }
