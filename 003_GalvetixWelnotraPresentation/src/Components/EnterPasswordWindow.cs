@@ -99,6 +99,9 @@ namespace Galvetix.Welnotra.Presentation.Components
             if (_passwordRoutine != null)
             {
                 StopCoroutine(_passwordRoutine);
+                _passwordRoutine = null;
+                submit.interactable = true;
+                password.interactable = true;
             }
         }
     }
