@@ -19,11 +19,10 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
 
         protected override void HandleMessage(MidiMapping mapping, bool isOn)
         {
-            // Flips sustain on each message and ignores isOn, so the on/off state of the message
-            // does not decide the result.
+            // Sets sustain to the on/off state of the message.
             DbUtils.UpdateDb(rep =>
             {
-                rep.Sustain = !rep.Sustain;
+                rep.Sustain = isOn;
             }, transaction: false);
         }
 
