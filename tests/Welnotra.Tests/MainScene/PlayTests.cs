@@ -91,6 +91,45 @@ namespace Welnotra.Tests.MainScene
         }
 
         [Fact]
+        public void APianoKeySlidBackToBeforeItsReleaseEndsKeepsSounding()
+        {
+            Load();
+            var piano = Obj("Piano");
+            PianoKey Key(Letter letter, float x)
+            {
+                var key = Obj(letter.ToString(), piano);
+                key.transform.position = new Vector3(x, 0, 10);
+                Add<Animator>(key);
+                Add<MeshRenderer>(key);
+                Add<Collider>(key);
+                return Add<PianoKey>(key, "octave", 4, "letter", letter, "displayBackground", Obj("Background", key), "display", Text("Label", key));
+            }
+            var (c, d) = (Key(Letter.C, 0), Key(Letter.D, 1));
+            Add<Piano>(piano, "keyMat", new Material(new Shader()));
+            var camera = new GameObject("Camera").AddComponent<Camera>();
+            Activate();
+
+            // The pointer is held and slides C, D, then back to C before C's release (0.1 s) is due.
+            void PointAt(PianoKey key)
+            {
+                camera.transform.position = new Vector3(key.transform.position.x, 0, 0);
+                UnityEngine.Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f);
+                EngineLoop.RunFrame();
+            }
+            UnityEngine.Input.SetKey(KeyCode.Mouse0, true);
+            PointAt(c);
+            PointAt(d);
+            PointAt(c);
+            EngineLoop.RunFrames(30);
+            Assert.True(Midi.IsPlaying(c.Midi));
+            Assert.False(Midi.IsPlaying(d.Midi));
+            UnityEngine.Input.SetKey(KeyCode.Mouse0, false);
+            EngineLoop.RunFrames(30);
+            Assert.False(Midi.IsPlaying(c.Midi));
+            Done();
+        }
+
+        [Fact]
         public void PressingAPadAgainStepsItsExpression()
         {
             Load();

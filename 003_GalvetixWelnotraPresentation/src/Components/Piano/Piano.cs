@@ -92,6 +92,11 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
                         if (_lastPlayedMidi > -1)
                             ScheduleNoteOff(_lastPlayedMidi);
 
+                        if (_noteOffRoutines[key.Midi] != null) {
+                            StopCoroutine(_noteOffRoutines[key.Midi]);
+                            _noteOffRoutines[key.Midi] = null;
+                        }
+
                         Midi.NoteOn(key.Midi, 80);
 
                         _playingMidi.Add(key.Midi);
