@@ -17,8 +17,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
         }
 
         /// <summary>
-        /// Returning null means Following and Overwritten always report false for the key.
+        /// The key's follow value comes from a Palette entry's APSetting; other entries return null.
         /// </summary>
-        protected override IFollowValue GetFollowValue(SettingEntry entry) => null;
+        protected override IFollowValue GetFollowValue(SettingEntry entry) => entry is Domain.Repository.Models.Palette palette ? palette.APSetting.Key : null;
     }
 }
