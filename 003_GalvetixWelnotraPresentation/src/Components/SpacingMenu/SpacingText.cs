@@ -20,6 +20,7 @@ namespace Galvetix.Welnotra.Presentation.Components.SpacingMenu
         private void Awake()
         {
             App.Cells.PDb.Cells.SelectedSpacing.Subscribe(StateChanged);
+            StateChanged();
         }
 
         private void OnDestroy()
