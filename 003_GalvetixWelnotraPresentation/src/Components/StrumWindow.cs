@@ -37,6 +37,11 @@ namespace Galvetix.Welnotra.Presentation.Components
             // Subscribes with an immediate call so the controls show the stored values on open.
             Db.Cells.Strum.Subscribe(OnStrumChanged, true);
         }
+
+        private void OnDestroy()
+        {
+            Db.Cells.Strum.Unsubscribe(OnStrumChanged);
+        }
     
         private void OnStrumChanged()
         {
