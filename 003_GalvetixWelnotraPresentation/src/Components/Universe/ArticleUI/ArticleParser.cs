@@ -195,12 +195,12 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.ArticleUI
             /// it as text.
             /// </summary>
             private static readonly Regex _imageRegex =
-                new Regex(@"^\[(.+?)\]{\s*image\s*=\s*""(.+?)""\s*}\s*", RegexOptions.Compiled);
+                new Regex(@"^\[([^\]\n]+)\]{\s*image\s*=\s*""(.+?)""\s*}\s*", RegexOptions.Compiled);
             private static readonly Regex _namedLinkRegex =
                 new Regex(@"^\[(.+?)\]{\s*link\s*=\s*""(.+?)""\s*}", RegexOptions.Compiled);
                 
             private static readonly Regex _videoRegex =
-                new Regex(@"^\[(.+?)\]{\s*video\s*=\s*""(.+?)""\s*}\s*", RegexOptions.Compiled);
+                new Regex(@"^\[([^\]\n]+)\]{\s*video\s*=\s*""(.+?)""\s*}\s*", RegexOptions.Compiled);
 
             public static IReadOnlyList<Token> Tokenize(string input)
             {
