@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Threading;
 using UnityEngine;
 
 namespace Galvetix.Welnotra.Presentation.Components.Universe
@@ -24,7 +25,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
         /// </summary>
         public RCData<T> Read()
         {
-            _refs++;
+            Interlocked.Increment(ref _refs);
             return new(this);
         }
 
@@ -55,7 +56,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
             {
                 // Each reader must be disposed exactly once, since every Dispose lowers the count
                 // that Write waits on.
-                _parent._refs--;
+                Interlocked.Decrement(ref _parent._refs);
             }
             
             /// <summary>
