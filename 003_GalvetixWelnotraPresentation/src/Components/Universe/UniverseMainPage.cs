@@ -56,6 +56,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
             search.onSubmit.AddListener(Search);
 
             _initialized = true;
+            StartCoroutine(FetchArticles());
+            RefreshUsers();
         }
 
         private void OnEnable()
@@ -73,7 +75,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
             loadingScreen.SetActive(true);
             _server.UpdateCurrentUniverseUser()
                 .ThenOnMainThread(ShowUserPage)
-                .Catch(Debug.LogWarning);
+                .Catch(Debug.LogWarning)
+                .ThenOnMainThread(() => loadingScreen.SetActive(false));
         }
 
         // Actions
@@ -152,7 +155,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe
             loadingScreen.SetActive(true);
             _server.UpdateUniverseUser(userDTO._id)
                 .ThenOnMainThread(ShowUserPage)
-                .Catch(Debug.LogWarning);
+                .Catch(Debug.LogWarning)
+                .ThenOnMainThread(() => loadingScreen.SetActive(false));
         }
     }
 }
