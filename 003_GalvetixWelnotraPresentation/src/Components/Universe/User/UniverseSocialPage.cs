@@ -46,11 +46,12 @@ namespace Galvetix.Welnotra.Presentation.Components.Universe.User
             // order; with no selected user, each input gets an empty string.
             var socials = Cells.PDb.Cells.UniverseSelectedUserSharedItems.Value?.user.socials ?? string.Empty;
             var split = socials.Split(',');
-            // Surplus entries or surplus inputs are ignored; inputs beyond the stored entries keep
-            // their previous text.
+            // Surplus entries are ignored; inputs beyond the stored entries get an empty string.
             var limit = Math.Min(split.Length, inputs.Length);
             for (var i = 0; i < limit; i++)
                 inputs[i].input.text = split[i];
+            for (var i = limit; i < inputs.Length; i++)
+                inputs[i].input.text = string.Empty;
         }
 
         // UI Callbacks
