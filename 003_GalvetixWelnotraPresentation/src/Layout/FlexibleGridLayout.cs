@@ -79,8 +79,8 @@ namespace Galvetix.Welnotra.Presentation.Layout
             var paddingTop = padding.top / (float) rows;
             var paddingBottom = padding.bottom / (float) rows;
 
-            var cellWidthFinal = cellWidth - scaledSpacingX - (paddingLeft - paddingRight);
-            var cellHeightFinal = cellHeight - scaledSpacingY - (paddingTop - paddingBottom);
+            var cellWidthFinal = cellWidth - scaledSpacingX - (paddingLeft + paddingRight);
+            var cellHeightFinal = cellHeight - scaledSpacingY - (paddingTop + paddingBottom);
 
             if (fitX)
             {
