@@ -79,16 +79,16 @@ namespace Galvetix.Welnotra.Presentation.Layout {
 
             // Cross position comes from the vertical part of the anchor only; the horizontal part
             // is ignored.
-            var crossPos = childAlignment switch {
-                TextAnchor.UpperLeft => crossFront,
-                TextAnchor.UpperCenter => crossFront,
-                TextAnchor.UpperRight => crossFront,
-                TextAnchor.MiddleLeft => availableCrossSize * .5f + crossFront,
-                TextAnchor.MiddleCenter => availableCrossSize * .5f + crossFront,
-                TextAnchor.MiddleRight => availableCrossSize * .5f + crossFront,
-                TextAnchor.LowerLeft => availableCrossSize,
-                TextAnchor.LowerCenter => availableCrossSize,
-                TextAnchor.LowerRight => availableCrossSize,
+            var crossAlignment = childAlignment switch {
+                TextAnchor.UpperLeft => 0f,
+                TextAnchor.UpperCenter => 0f,
+                TextAnchor.UpperRight => 0f,
+                TextAnchor.MiddleLeft => .5f,
+                TextAnchor.MiddleCenter => .5f,
+                TextAnchor.MiddleRight => .5f,
+                TextAnchor.LowerLeft => 1f,
+                TextAnchor.LowerCenter => 1f,
+                TextAnchor.LowerRight => 1f,
                 _ => throw new ArgumentOutOfRangeException()
             };
 
@@ -196,6 +196,7 @@ namespace Galvetix.Welnotra.Presentation.Layout {
                 }
 
                 SetChildAlongAxis(child, axis, pos, size);
+                var crossPos = crossFront + (availableCrossSize - crossSize) * crossAlignment;
                 SetChildAlongAxis(child, crossAxis, crossPos, crossSize);
                 
                 pos += size + ActualSpacing;
