@@ -21,10 +21,11 @@ namespace Galvetix.Welnotra.Presentation.Layout {
                 return;
             }
             
-            // The size is limited by the height, with each pair of children taking one full size,
-            // and by two thirds of the width. With many children or large spacing this can fall to
-            // zero or below.
-            var minSize = Math.Min(heightP / (count / 2f) - spacing * count, widthP * .66f - spacing);
+            // The size is limited by the height, which holds (count + 1) / 2 sizes (each child
+            // starts half a size below the one before) plus the spacing between children, and by
+            // two thirds of the width. With many children or large spacing this can fall to zero
+            // or below.
+            var minSize = Math.Min((heightP - spacing * (count - 1)) / ((count + 1) / 2f), widthP * .66f - spacing);
             var offset = minSize / 2f;
 
             for (var i = 0; i < rectChildren.Count; i++) {
