@@ -156,10 +156,15 @@ namespace Galvetix.Welnotra.Presentation.MidiExtensions
                 {
                     await Task.Delay(20);
                 }
-                else
+                else if (r == BMIDI.RESULT.OK)
                 {
                     Debug.Log("BMIDI " + Name + " connected");
                     return true;
+                }
+                else
+                {
+                    Debug.LogWarning($"BMIDI {Name} failed to connect: {r}");
+                    return false;
                 }
             }
 
