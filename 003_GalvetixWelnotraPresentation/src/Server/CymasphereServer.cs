@@ -679,10 +679,9 @@ namespace Galvetix.Welnotra.Presentation.Server
             
             yield return WaitForCompletion(req);
 
-            // Unauthorized is 500 here, and it is checked only when result is Success.
-            // UnityWebRequest usually reports a 500 reply as ProtocolError, so this branch runs
-            // only when the request comes back with Success and the code 500.
-            if (req.result == UnityWebRequest.Result.Success && req.responseCode == Unauthorized && !secondAttempt &&
+            // Unauthorized is 500 here. UnityWebRequest usually reports a 500 reply as ProtocolError,
+            // so the code is checked whatever the result is.
+            if (req.responseCode == Unauthorized && !secondAttempt &&
                 _cachedLoginData is not null)
             {
                 // The first request is disposed here because only the retried request reaches

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Galvetix.Welnotra.App;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Galvetix.Welnotra.Presentation.Server;
@@ -43,6 +44,17 @@ namespace Welnotra.Tests.Backend
             Assert.Equal("secret1", DbUtils.AccountData.Password);
             Assert.Contains(Server.Received, r => r.Path == "auth/status");
             Assert.False(Cells.Db.Cells.Pro.Value);
+        }
+
+        [Fact]
+        public void AStaleTokenSignsInAgainWithTheCachedFormAndTheRequestGoesThrough()
+        {
+            SignIn("fay");
+            // The session the server no longer knows, as after it expired.
+            typeof(CymasphereServer).GetProperty("Token", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(Backend, "expired");
+            Await(Backend.PostNewName("Fay"));
+            Assert.Equal(2, Server.Received.Count(r => r.Path == "auth/login"));
+            Assert.Contains(Server.Received, r => r.Path == "user/name");
         }
 
         [Fact]
