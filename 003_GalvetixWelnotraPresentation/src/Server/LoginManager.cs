@@ -130,7 +130,8 @@ namespace Galvetix.Welnotra.Presentation.Server
                 .ThenOnMainThread(ShowRegisterSuccess)
                 .CatchOnMainThread(err =>
                 {
-                    ShowRegister();
+                    HideAll();
+                    register.SetActive(true);
                     ShowError(err);
                 });
         }
