@@ -110,7 +110,7 @@ namespace Galvetix.Welnotra.Presentation.Server
                 Color.Lerp(c, color, Time.deltaTime * 2).SetA(a);
 
             _offlineCheckTimer -= Time.deltaTime;
-            if (_offlineCheckTimer < 0f)
+            if (_offlineCheckTimer < 0f && !Syncing)
             {
                 _offlineCheckTimer = 60f;
                 HandleOffline();
