@@ -44,6 +44,8 @@ namespace Galvetix.Welnotra.Presentation.Setup
       if (Platform.IsEditor) return;
       if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
       {
+        Juce4Unity.ThreadManager.RunOnMainThread(() =>
+        {
         errorMessageWindow.OpenWindow();
         // Quit stays disabled while the report is being sent and is re-enabled right after
         // ReportError returns.
@@ -58,6 +60,7 @@ namespace Galvetix.Welnotra.Presentation.Setup
           CymasphereServer.Instance.ReportError(condition, stacktrace, type, allLogMessages);
         }
         quitCymasphereButton.interactable = true;
+        });
       }
     }
   }
