@@ -237,7 +237,7 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
 
         // Pulses until next "Note On"
         var pulses =
-          (int) Math.Round(ClockPulsesPerBeat * 2 * (SwingBeat % 2 == 0 ? SwingRatio : 1 - SwingRatio));
+          Math.Max(1, (int) Math.Round(ClockPulsesPerBeat * 2 * (SwingBeat % 2 == 0 ? SwingRatio : 1 - SwingRatio)));
 
         // On the first beat of every swing do a random amount from 0 to t-value
         if (_deviationReset) {

@@ -178,5 +178,34 @@ namespace Welnotra.Tests.Sound
             Assert.InRange(ticks, 3, 5);
             Assert.Equal(notes.Take(ticks), NoteOns(port).Select(m => (int)m[1]));
         }
+
+        [Fact]
+        public void WithDawSyncAStrongSwingOnTheShortestTupletStillTicksOnTheClock()
+        {
+            BeginWithNewPorts();
+            // Not "DAW": the metronome of the test before stays subscribed to its device's input.
+            var daw = Ports.AddInput("Clock");
+            var metronome = Persistent();
+            Device("Clock");
+            DbUtils.UpdatePDb(rep => rep.DAWSyncDevice = "Clock");
+            DbUtils.UpdateDb(rep =>
+            {
+                var sequencer = rep.ActivePalette.APSetting.Sequencer.Value;
+                (sequencer.Enabled, sequencer.DAWSync, sequencer.ContinuePlaying) = (true, true, false);
+                (sequencer.Subdivisions, sequencer.Tuplet, sequencer.Swing) = (11, Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Tuplet.Eleventh, 20);
+            });
+            Assert.Equal(1, metronome.ClockPulsesPerBeat);
+            var ticks = 0;
+            metronome.tick.AddListener(() => ticks++);
+
+            // One pulse a tick; at swing 20 the even beats round to no pulses at all.
+            var fed = System.Threading.Tasks.Task.Run(() =>
+            {
+                daw.Feed(0xFA);
+                for (var i = 0; i < 4; i++) daw.Feed(0xF8);
+            });
+            Assert.True(fed.Wait(5000), "The MIDI input hangs");
+            Assert.InRange(ticks, 2, 5);
+        }
     }
 }
