@@ -43,7 +43,9 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.UI {
             Vector3[] corners2 = new Vector3[4];
             rect.GetWorldCorners(corners2);
             t.position = corners2[0];
-            ((RectTransform)t).sizeDelta = rect.sizeDelta;
+            Vector3 worldSize = corners2[2] - corners2[0];
+            Vector3 scale = t.lossyScale;
+            ((RectTransform)t).sizeDelta = new Vector2(worldSize.x / scale.x, worldSize.y / scale.y);
         }
     }
 }
