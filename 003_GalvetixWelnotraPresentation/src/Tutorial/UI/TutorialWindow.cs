@@ -39,6 +39,7 @@ namespace Galvetix.Welnotra.Presentation.Tutorial.UI {
       startTutorialButton.onClick.AddListener(StartTutorial);
       // Keeps the toggle in step with the stored preference whenever that repository changes.
       App.Cells.PDb.Cells.Repository.Subscribe(OnPdbChanged);
+      OnPdbChanged();
 
       OnTutorialItemClicked(_tutorials[0]);
     }
