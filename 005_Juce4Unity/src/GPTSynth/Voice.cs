@@ -24,8 +24,7 @@ namespace Juce4Unity.GPTSynth {
         public double Amplitude => _envelope.Amplitude * _velocity;
 
         /// <summary>
-        /// The envelope's last value is kept, so retriggering a sounding note starts its attack
-        /// from the current level.
+        /// Retriggering a sounding note restarts its attack from zero.
         /// </summary>
         public void Trigger(in Instrument instrument, int midiNote, double velocity, double time) {
             _instrument = instrument;

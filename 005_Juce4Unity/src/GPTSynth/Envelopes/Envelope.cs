@@ -43,7 +43,7 @@ namespace Juce4Unity.GPTSynth.Envelopes {
                 // A zero attack skips this phase.
                 if (time < ADSR.attack) {
                     // Attack phase.
-                    _lastValue = Math.Clamp(_lastValue + (time / ADSR.attack), 0, 1);
+                    _lastValue = Math.Clamp(time / ADSR.attack, 0, 1);
                     return _lastValue;
                 }
 
