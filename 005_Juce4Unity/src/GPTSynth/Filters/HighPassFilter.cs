@@ -8,6 +8,7 @@ namespace Juce4Unity.GPTSynth.Filters {
     public class HighPassFilter : Filter {
         [SerializeField] private double cutoffFrequency = 200.0;
         private double _previous;
+        private double _previousInput;
 
         /// <summary>
         /// Processes a single audio sample through the filter.
@@ -20,8 +21,9 @@ namespace Juce4Unity.GPTSynth.Filters {
             var RC = 1.0 / (cutoffFrequency * 2 * Math.PI);
             var dt = 1.0 / sampleRate;
 
-            var filtered = dt / (RC + dt) * (_previous + input - _previous);
+            var filtered = RC / (RC + dt) * (_previous + input - _previousInput);
             _previous = filtered;
+            _previousInput = input;
             return filtered;
         }
     }
