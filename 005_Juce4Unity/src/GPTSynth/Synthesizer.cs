@@ -111,12 +111,13 @@ namespace Juce4Unity.GPTSynth {
 
                 sample += voice.GetSample(time, sampleRate);
 
-                // Index 0 is not counted in the divisor, so a lone voice in slot 0 is not scaled.
-                if (i > 0) velocityByVoice += voice.Amplitude;
+                // Every active voice, including slot 0, is counted in the divisor.
+                velocityByVoice += voice.Amplitude;
             }
 
-            // Average the sample value if there are any active voices.
-            if (velocityByVoice > 0) sample /= velocityByVoice;
+            // Scale the mix down only when the voices' summed amplitude exceeds full scale, so a
+            // lone voice keeps its envelope and velocity.
+            if (velocityByVoice > 1) sample /= velocityByVoice;
 
             return sample;
         }

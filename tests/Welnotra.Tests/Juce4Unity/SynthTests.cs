@@ -49,13 +49,27 @@ namespace Welnotra.Tests.Juce4Unity
 
             Input.SetKey(KeyCode.Z, true);
             EngineLoop.RunFrame();
-            Render(synthObject, 0.05f);
+            var attack = Render(synthObject, 0.01f);
+            // The 10 ms attack rises over its whole length.
+            Assert.True(Rms(attack.Take(120)) < Rms(attack.Skip(360)) / 2, "attack");
+            Render(synthObject, 0.04f);
             AssertSounds(Render(synthObject, 0.2f), MiddleC);
 
             Input.SetKey(KeyCode.Z, false);
             EngineLoop.RunFrame();
-            Render(synthObject, 0.1f);
+            var release = Render(synthObject, 0.04f);
+            // The 50 ms release fades the lone note.
+            Assert.True(Rms(release.Skip(1440)) < Rms(release.Take(480)) / 2, "release");
+            Render(synthObject, 0.06f);
             Assert.All(Render(synthObject, 0.02f), s => Assert.Equal(0f, s));
+
+            // A second note joining a held one keeps the mix within full scale.
+            Input.SetKey(KeyCode.Z, true);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.05f);
+            Input.SetKey(KeyCode.X, true);
+            EngineLoop.RunFrame();
+            Assert.All(Render(synthObject, 0.05f), s => Assert.InRange(s, -1f, 1f));
         }
 
         [Fact]
@@ -104,6 +118,8 @@ namespace Welnotra.Tests.Juce4Unity
             }
             return left.ToArray();
         }
+
+        private static double Rms(IEnumerable<float> samples) => Math.Sqrt(samples.Average(s => s * s));
 
         private static void AssertSounds(float[] samples, double hertz)
         {
