@@ -14,6 +14,8 @@ namespace Juce4Unity
 
         private Queue<(Action, Action)> _mainThreadActions = new Queue<(Action, Action)>();
 
+        private readonly object _mainThreadLock = new object();
+
         private static readonly Dictionary<object, Queue<(Action, Action)>> _lockQueue = new Dictionary<object, Queue<(Action, Action)>>();
         private static readonly Dictionary<object, bool> _lockQueueRunning = new Dictionary<object, bool>();
 
@@ -30,7 +32,7 @@ namespace Juce4Unity
             Queue<(Action, Action)> queue;
             // The queue is swapped out under the lock, so actions run without holding it and may
             // queue more work, which runs next frame.
-            lock (_mainThreadActions)
+            lock (_mainThreadLock)
             {
                 queue = _mainThreadActions;
                 _mainThreadActions = new Queue<(Action, Action)>();
@@ -39,8 +41,15 @@ namespace Juce4Unity
             while (queue.Count > 0)
             {
                 var (action, onComplete) = queue.Dequeue();
-                action();
-                onComplete?.Invoke();
+                try
+                {
+                    action();
+                    onComplete?.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
 
@@ -49,7 +58,7 @@ namespace Juce4Unity
         /// </summary>
         public static void RunOnMainThread( Action action, Action onComplete = null )
         {
-            lock( _instance._mainThreadActions )
+            lock( _instance._mainThreadLock )
             {
                 _instance._mainThreadActions.Enqueue((action, onComplete));
             }
@@ -61,16 +70,18 @@ namespace Juce4Unity
         /// </summary>
         public static void LockQueue(object lockObject, Action action, Action onComplete = null)
         {
+            Queue<(Action, Action)> queue;
             lock (_lockQueue)
             {
                 if (!_lockQueue.ContainsKey(lockObject))
                 {
                     _lockQueue.Add(lockObject, new Queue<(Action, Action)>());
                 }
+                queue = _lockQueue[lockObject];
             }
-            lock (_lockQueue[lockObject])
+            lock (queue)
             {
-                _lockQueue[lockObject].Enqueue((action, onComplete));
+                queue.Enqueue((action, onComplete));
             }
             lock (_lockQueueRunning)
             {
@@ -83,22 +94,33 @@ namespace Juce4Unity
             }
             while (true)
             {
-                lock (_lockQueue[lockObject])
+                lock (queue)
                 {
-                    if (_lockQueue[lockObject].Count == 0)
+                    if (queue.Count == 0)
                     {
+                        lock (_lockQueueRunning)
+                        {
+                            _lockQueueRunning[lockObject] = false;
+                        }
                         break;
                     }
-                    var (actionToRun, onCompleteToDo) = _lockQueue[lockObject].Dequeue();
+                    var (actionToRun, onCompleteToDo) = queue.Dequeue();
                     // Actions run while their queue's lock is held, so an action that calls
                     // LockQueue with the same key from another thread blocks until it finishes.
-                    actionToRun();
-                    onCompleteToDo?.Invoke();
+                    try
+                    {
+                        actionToRun();
+                        onCompleteToDo?.Invoke();
+                    }
+                    catch
+                    {
+                        lock (_lockQueueRunning)
+                        {
+                            _lockQueueRunning[lockObject] = false;
+                        }
+                        throw;
+                    }
                 }
-            }
-            lock (_lockQueueRunning)
-            {
-                _lockQueueRunning[lockObject] = false;
             }
         }
 
