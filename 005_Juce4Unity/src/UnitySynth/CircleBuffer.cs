@@ -3,16 +3,17 @@ using System;
 namespace Juce4Unity.UnitySynth
 {
     /// <summary>
-    /// Single-reader, single-writer ring buffer that busy-waits, with no locks; _writeLoop tells a
-    /// full buffer apart from an empty one when both indexes are equal.
+    /// Single-reader, single-writer ring buffer that busy-waits; index and _writeLoop updates are made
+    /// under a short lock. _writeLoop tells a full buffer apart from an empty one when both indexes are equal.
     /// </summary>
     public class CircleBuffer<T>
     {
         private T[] _buffer;
-        private int _readIndex;
-        private int _writeIndex;
+        private volatile int _readIndex;
+        private volatile int _writeIndex;
 
-        private bool _writeLoop;
+        private volatile bool _writeLoop;
+        private readonly object _sync = new object();
 
         public int Length => _buffer.Length;
 
@@ -36,11 +37,14 @@ namespace Juce4Unity.UnitySynth
         public void Write(T value)
         {
             WaitForReader();
-            _buffer[_writeIndex++] = value;
-            if (_writeIndex >= _buffer.Length)
+            lock (_sync)
             {
-                _writeLoop = true;
-                _writeIndex = 0;
+                _buffer[_writeIndex++] = value;
+                if (_writeIndex >= _buffer.Length)
+                {
+                    _writeLoop = true;
+                    _writeIndex = 0;
+                }
             }
         }
 
@@ -51,11 +55,15 @@ namespace Juce4Unity.UnitySynth
                 value = default;
                 return false;
             }
-            var result = _buffer[_readIndex++];
-            if (_readIndex >= _buffer.Length)
+            T result;
+            lock (_sync)
             {
-                _readIndex = 0;
-                _writeLoop = false;
+                result = _buffer[_readIndex++];
+                if (_readIndex >= _buffer.Length)
+                {
+                    _readIndex = 0;
+                    _writeLoop = false;
+                }
             }
             value = result;
             return true;
