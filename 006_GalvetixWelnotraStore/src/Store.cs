@@ -49,24 +49,29 @@ namespace Galvetix.Welnotra.Store
 
             Dispatching = true;
             
-            // Previous is recorded even when the action changes nothing, so GetPrevious afterwards
-            // returns the unchanged current state.
-            PreviousStates = States;
-            
-            var newState = States.Reduce(action);
-
-            // Listeners are notified only when the reduced collection differs from the current
-            // one.
-            if (!newState.Equals(States))
+            try
             {
-                States = newState;
-                // The cast is valid because T is constrained to this store's own subclass type.
-                StateChangedEvent?.Invoke((T)this);
-            }
+                // Previous is recorded even when the action changes nothing, so GetPrevious afterwards
+                // returns the unchanged current state.
+                PreviousStates = States;
             
-            // If Reduce or a handler throws, this line is skipped and Dispatching stays true,
-            // blocking every later dispatch.
-            Dispatching = false;
+                var newState = States.Reduce(action);
+
+                // Listeners are notified only when the reduced collection differs from the current
+                // one.
+                if (!newState.Equals(States))
+                {
+                    States = newState;
+                    // The cast is valid because T is constrained to this store's own subclass type.
+                    StateChangedEvent?.Invoke((T)this);
+                }
+            
+            }
+            finally
+            {
+                // Cleared even if Reduce or a handler throws, so later dispatches are not blocked.
+                Dispatching = false;
+            }
         }
 
         public virtual void DispatchTransaction(IEnumerable<IAction> actions)
@@ -80,16 +85,24 @@ namespace Galvetix.Welnotra.Store
             
             PreviousStates = States;
 
-            foreach (var action in actions)
+            try
             {
-                States = States.Reduce(action);
+                var newStates = States;
+                foreach (var action in actions)
+                {
+                    newStates = newStates.Reduce(action);
+                }
+                States = newStates;
+            
+                // Unlike Dispatch, this notifies even when no action changed anything, including for
+                // an empty action list.
+                StateChangedEvent?.Invoke((T)this);
+            }
+            finally
+            {
+                Dispatching = false;
             }
             
-            // Unlike Dispatch, this notifies even when no action changed anything, including for
-            // an empty action list.
-            StateChangedEvent?.Invoke((T)this);
-            
-            Dispatching = false;
         }
     }
 }

@@ -71,6 +71,9 @@ namespace Welnotra.Tests.Store
             var store = new TestStore();
 
             Assert.Throws<StateCollection.StateTypeModifiedException>(() => store.Dispatch(new BecomeName()));
+            // and the store goes on dispatching.
+            store.Dispatch(new Add(1));
+            Assert.Equal(1, store.Get<Counter>().Count);
         }
 
         [Fact]
