@@ -10,8 +10,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class Bass : IEquatable<Bass>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public bool Enabled { get; set; }
         public BassMode Mode { get; set; }
         public Degree Degree { get; set; }
@@ -35,7 +33,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
             other != null && Enabled == other.Enabled && Mode == other.Mode && Degree == other.Degree && Sustain == other.Sustain;
 
         public override bool Equals(object obj) => obj is Bass other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(Enabled, Mode, Degree, Sustain);
 
         public void Serialize(IStreamWriter writer)
         {

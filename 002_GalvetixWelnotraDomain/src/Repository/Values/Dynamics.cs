@@ -9,8 +9,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class Dynamics : IEquatable<Dynamics>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public bool SwellEnabled { get; set; }
         public int Velocity { get; set; }
         public int Deviation { get; set; }
@@ -40,7 +38,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
             Depth == other.Depth && Length == other.Length && Position == other.Position;
 
         public override bool Equals(object obj) => obj is Dynamics other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(SwellEnabled, Velocity, Deviation, Depth, Length, Position);
 
         public void Serialize(IStreamWriter writer)
         {

@@ -12,7 +12,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class EnharmonicSpelling : IEquatable<EnharmonicSpelling>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
         private readonly bool[] _enharmonic;
 
         public int Version => 1;
@@ -55,7 +54,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
 
         public bool Equals(EnharmonicSpelling other) => other != null && _enharmonic.SequenceEqual(other._enharmonic);
         public override bool Equals(object obj) => obj is EnharmonicSpelling other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => _enharmonic.Count(e => e);
 
         public void Serialize(IStreamWriter writer)
         {

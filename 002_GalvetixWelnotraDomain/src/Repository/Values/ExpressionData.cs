@@ -10,8 +10,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class ExpressionData : IEquatable<ExpressionData>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public SortOrder SortOrder { get; set; }
         public bool ResetOnFirstPlay { get; set; }
 
@@ -31,7 +29,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
             other != null && SortOrder == other.SortOrder && ResetOnFirstPlay == other.ResetOnFirstPlay;
 
         public override bool Equals(object obj) => obj is ExpressionData other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(SortOrder, ResetOnFirstPlay);
 
         public void Serialize(IStreamWriter writer)
         {

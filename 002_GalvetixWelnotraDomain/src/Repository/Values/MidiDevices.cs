@@ -10,7 +10,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class MidiDevices : IEquatable<MidiDevices>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
         private readonly List<string> _inputs;
         private readonly List<string> _outputs;
 
@@ -46,7 +45,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
             other != null && _inputs.SequenceEqual(other._inputs) && _outputs.SequenceEqual(other._outputs);
 
         public override bool Equals(object obj) => obj is MidiDevices other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(_inputs.Count, _outputs.Count);
 
         public void Serialize(IStreamWriter writer)
         {

@@ -9,8 +9,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class SmartChord : IEquatable<SmartChord>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public bool Enabled { get; set; }
         private readonly AvoidType _avoid;
 
@@ -38,7 +36,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
 
         public bool Equals(SmartChord other) => other != null && Enabled == other.Enabled && _avoid == other._avoid;
         public override bool Equals(object obj) => obj is SmartChord other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(Enabled, _avoid);
 
         public void Serialize(IStreamWriter writer)
         {

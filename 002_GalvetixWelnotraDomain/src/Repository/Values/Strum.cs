@@ -11,8 +11,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     {
         public const int MSPerStep = 10;
 
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public bool Enabled { get; set; }
         public int StrumSpeed { get; set; }
         public int StrumSpeedMS => ToMS(StrumSpeed);
@@ -36,7 +34,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
 
         public bool Equals(Strum other) => other != null && Enabled == other.Enabled && StrumSpeed == other.StrumSpeed;
         public override bool Equals(object obj) => obj is Strum other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(Enabled, StrumSpeed);
 
         public void Serialize(IStreamWriter writer)
         {

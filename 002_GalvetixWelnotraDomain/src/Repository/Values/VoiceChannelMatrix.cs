@@ -12,7 +12,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     {
         public const int Voices = VoiceCount.Max, Channels = 16;
 
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
         private readonly bool[] _cells;
 
         public bool this[int voice, int channel]
@@ -43,7 +42,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
 
         public bool Equals(VoiceChannelMatrix other) => other != null && _cells.SequenceEqual(other._cells);
         public override bool Equals(object obj) => obj is VoiceChannelMatrix other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => _cells.Count(c => c);
 
         public void Serialize(IStreamWriter writer)
         {

@@ -9,8 +9,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class VoiceLeadRange : IEquatable<VoiceLeadRange>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public Voice Lower { get; set; }
         public Voice Upper { get; set; }
 
@@ -28,7 +26,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
 
         public bool Equals(VoiceLeadRange other) => other != null && Lower.Equals(other.Lower) && Upper.Equals(other.Upper);
         public override bool Equals(object obj) => obj is VoiceLeadRange other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(Lower, Upper);
 
         public void Serialize(IStreamWriter writer)
         {

@@ -10,8 +10,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
     /// </summary>
     public class VoiceLeadSetting : IEquatable<VoiceLeadSetting>, ISerializable
     {
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
-
         public VoiceLeadMode Mode { get; set; }
         public VoiceLeadRange Range { get; }
         public bool ReverseDirection { get; set; }
@@ -37,7 +35,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values
             LowerIntervalLimits == other.LowerIntervalLimits;
 
         public override bool Equals(object obj) => obj is VoiceLeadSetting other && Equals(other);
-        public override int GetHashCode() => _hashcode;
+        public override int GetHashCode() => HashCode.Combine(Mode, ReverseDirection, LowerIntervalLimits);
 
         public void Serialize(IStreamWriter writer)
         {

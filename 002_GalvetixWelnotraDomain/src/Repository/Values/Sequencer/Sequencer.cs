@@ -31,11 +31,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
         private static readonly Descending _descending = new Descending();
         private static readonly DescendingAscending _descendingAscending = new DescendingAscending();
         private static readonly OrderedChaos _orderedChaos = new OrderedChaos();
-        /// <summary>
-        /// The hash is random per instance and ignores the fields, so equal sequencers hash
-        /// differently; a clone gets a new hash.
-        /// </summary>
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
 
         private int _bpm;
         private int _sequenceLength;
@@ -297,7 +292,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
         }
 
         public override int GetHashCode() {
-            return _hashcode;
+            return HashCode.Combine(Enabled, Direction, BPM, Subdivisions, Deviation, Tuplet, Swing, PPQN);
         }
 
         /// <summary>

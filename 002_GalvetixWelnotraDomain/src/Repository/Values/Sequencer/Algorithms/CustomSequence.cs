@@ -68,7 +68,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Algorithms
             if (obj.GetType() != GetType()) return false;
             return Equals((CustomSequence) obj);
         }
-        public override int GetHashCode() => Indexes.GetHashCode();
+        public override int GetHashCode() => Indexes.Count;
         
         public void Move(int a, int b)
         {

@@ -76,7 +76,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer.Algorithms
             return Equals((Shuffle) obj);
         }
 
-        public override int GetHashCode() => Indexes.GetHashCode();
+        public override int GetHashCode() => Length;
 
         public void ShuffleIndexes() => Indexes.Shuffle();
     }
