@@ -139,13 +139,12 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 				// step 2 change voice
 				if (iterationsWithoutSortOrExclusion >= distances.Count)
 				{
-					// Stays true for the rest of the loop, so from here on every iteration
-					// re-excludes and re-sorts and always takes row 0.
 					rolled = true;
 				}
 
 				if (rolled)
 				{
+					rolled = false;
 					iterationsWithoutSortOrExclusion = 0;
 
 					ExcludeUsedVoicesAndOutsideRange(distances, lead, range);
