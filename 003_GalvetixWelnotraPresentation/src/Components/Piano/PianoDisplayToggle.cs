@@ -24,6 +24,10 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
             Cells.PDb.Cells.BankEditMode.Subscribe(BankEditModeChanged, true);
         }
 
+        private void OnDestroy() {
+            Cells.PDb.Cells.BankEditMode.Unsubscribe(BankEditModeChanged);
+        }
+
         private void BankEditModeChanged() {
             button.gameObject.SetActive(Cells.PDb.Cells.BankEditMode.Value);
         }
