@@ -251,7 +251,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Cymatics
                     _bpmVibe = null;
                 }
 
-                var time = Metronome.Instance.SecondsSinceStart % timeBetweenBeats;
+                var time = timeBetweenBeats - Metronome.Instance.SecondsSinceStart % timeBetweenBeats;
                 // The pulse swings only the vibe image alpha, between 0.2 and 0.01.
                 var vibeBlack = _color.SetA(0.01f);
                 var vibeWhite = _color.SetA(0.2f);
