@@ -97,6 +97,11 @@ namespace Welnotra.Tests.App
             broken.Connect(IPAddress.Loopback, port);
             broken.GetStream().Write(Frame("{\"type\":"));
             Assert.True(SceneHelpers.Until(() => logged));
+            // and the broken client is let go: after its five opening frames its socket closes.
+            var breaking = broken.GetStream();
+            for (var i = 0; i < 5; i++)
+                Await(Task.Run(() => ReadFrame(breaking)));
+            Assert.Equal(0, Await(breaking.ReadAsync(new byte[1], 0, 1)));
             selecting.Write(Frame("{\"type\":1,\"id\":\"entry-2\"}"));
 
             var selection = Await(Task.Run(() => ReadFrame(watching)));
@@ -126,8 +131,7 @@ namespace Welnotra.Tests.App
         [Fact]
         public void DawPluginServerAnswersDiscovery()
         {
-            // Its port is a constant. Quitting closes the socket under a pending receive, whose
-            // callback then throws on a socket thread, so the server stays open to the end.
+            // Its port is a constant.
             using var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
             Add<DAWPluginServer>();
 

@@ -31,11 +31,6 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
         private static readonly Descending _descending = new Descending();
         private static readonly DescendingAscending _descendingAscending = new DescendingAscending();
         private static readonly OrderedChaos _orderedChaos = new OrderedChaos();
-        /// <summary>
-        /// The hash is random per instance and ignores the fields, so equal sequencers hash
-        /// differently; a clone gets a new hash.
-        /// </summary>
-        private readonly int _hashcode = Guid.NewGuid().GetHashCode();
 
         private int _bpm;
         private int _sequenceLength;
@@ -232,8 +227,8 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
                         reader.ReadInt(), reader.ReadBool(), reader.ReadSerializable<Algorithms.Shuffle>(),
                         reader.ReadSerializable<CustomSequence>());
                 case 9:
-                    // Version 9 streams carry a swing-enabled flag between tuplet and swing; it is
-                    // read to advance the stream and then dropped by V9.
+                    // Version 9 streams carry a swing-enabled flag between tuplet and swing; V9
+                    // uses straight swing when it is off.
                     return V9(reader.ReadBool(), reader.ReadEnum<SortOrder>(), reader.ReadInt(),
                         reader.ReadInt(), reader.ReadInt(), reader.ReadBool(), reader.ReadBool(), reader.ReadInt(), reader.ReadBool(),
                         reader.ReadBool(), reader.ReadInt(), reader.ReadEnum<Tuplet>(), reader.ReadBool(),
@@ -297,7 +292,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
         }
 
         public override int GetHashCode() {
-            return _hashcode;
+            return HashCode.Combine(Enabled, Direction, BPM, Subdivisions, Deviation, Tuplet, Swing, PPQN);
         }
 
         /// <summary>
@@ -319,7 +314,7 @@ namespace Galvetix.Welnotra.Domain.Repository.Values.Sequencer {
             bool continuePlaying, Algorithms.Shuffle shuffle,
             CustomSequence customSequence) {
             return new Sequencer(enabled, direction, bpm, subdivisions, deviation, loop, latch, sustain, includeBass, dawSync, 
-                ppqn, tuplet, swing, continuePlaying, shuffle, customSequence);
+                ppqn, tuplet, swingEnabled ? swing : SwingStraight, continuePlaying, shuffle, customSequence);
         }
 
         private static int DeserializeNotesPriorToV7(IStreamReader reader) {
