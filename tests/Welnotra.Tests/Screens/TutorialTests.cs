@@ -17,10 +17,10 @@ using Unity.Services.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.Screens.Scene;
 using static Welnotra.Tests.SceneHelpers;
 
-namespace Welnotra.Tests.Later
+namespace Welnotra.Tests.Screens
 {
     public class TutorialTests : DataFolderTest
     {

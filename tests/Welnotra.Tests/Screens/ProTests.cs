@@ -11,10 +11,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Welnotra.Server;
 using Xunit;
-using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.Screens.Scene;
 using static Welnotra.Tests.SceneHelpers;
 
-namespace Welnotra.Tests.Later
+namespace Welnotra.Tests.Screens
 {
     /// <summary>Upgrading to pro: the plans page, the backend's status, the trial. Nothing here opens the gate but a test's own call.</summary>
     public class ProTests : DataFolderTest

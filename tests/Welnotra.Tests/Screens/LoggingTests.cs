@@ -5,10 +5,10 @@ using Galvetix.Welnotra.Presentation.Components;
 using TMPro;
 using UnityEngine;
 using Xunit;
-using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.Screens.Scene;
 using static Welnotra.Tests.SceneHelpers;
 
-namespace Welnotra.Tests.Later
+namespace Welnotra.Tests.Screens
 {
     public class LoggingTests : DataFolderTest
     {

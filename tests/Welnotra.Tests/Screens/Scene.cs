@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Welnotra.Server;
 using static Welnotra.Tests.SceneHelpers;
 
-namespace Welnotra.Tests.Later
+namespace Welnotra.Tests.Screens
 {
     /// <summary>The objects that these scenes share, built as a scene file holds them.</summary>
     internal static class Scene

@@ -4,10 +4,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using static Welnotra.Tests.Later.Scene;
+using static Welnotra.Tests.Screens.Scene;
 using static Welnotra.Tests.SceneHelpers;
 
-namespace Welnotra.Tests.Later
+namespace Welnotra.Tests.Screens
 {
     public class DesktopTests : DataFolderTest
     {
