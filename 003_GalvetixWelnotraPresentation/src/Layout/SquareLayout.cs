@@ -35,11 +35,11 @@ namespace Galvetix.Welnotra.Presentation.Layout {
                 return;
             }
 
-            // Holds the rect width despite its name; bounds is the height share for each child.
-            var padding = rect.size.x;
+            // bounds is the height share for each child.
+            var width = rect.size.x;
             var bounds = rect.size.y / count;
 
-            var minSize = Math.Min(padding, bounds);
+            var minSize = Math.Min(width, bounds);
 
             var xOffsetHalf = rect.width * .5f - minSize * .5f;
             var xOffsetFull = rect.width - minSize;

@@ -3,7 +3,7 @@ using Galvetix.Welnotra.Domain.Repository.Interface;
 
 namespace Galvetix.Welnotra.Presentation.Setup
 {
-  using DbTheThreading = System.Threading;
+  using Threading = System.Threading;
 
   /// <summary>
   /// Debounced persistence: each change restarts a one-shot 2000 ms timer, so a burst of edits
@@ -13,14 +13,14 @@ namespace Galvetix.Welnotra.Presentation.Setup
   {
     private const int CommitDelayMs = 2000;
     
-    private static readonly DbTheThreading.Timer _accountTimer =
-      new DbTheThreading.Timer(CommitAccountTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+    private static readonly Threading.Timer _accountTimer =
+      new Threading.Timer(CommitAccountTimer, null, Threading.Timeout.Infinite, Threading.Timeout.Infinite);
     
-    private static readonly DbTheThreading.Timer _proDbTimer =
-      new DbTheThreading.Timer(CommitProDbTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+    private static readonly Threading.Timer _proDbTimer =
+      new Threading.Timer(CommitProDbTimer, null, Threading.Timeout.Infinite, Threading.Timeout.Infinite);
     
-    private static readonly DbTheThreading.Timer _pdbTimer =
-      new DbTheThreading.Timer(CommitPDbTimer, null, DbTheThreading.Timeout.Infinite, DbTheThreading.Timeout.Infinite);
+    private static readonly Threading.Timer _pdbTimer =
+      new Threading.Timer(CommitPDbTimer, null, Threading.Timeout.Infinite, Threading.Timeout.Infinite);
 
     public static void CleanUp()
     {
@@ -33,17 +33,17 @@ namespace Galvetix.Welnotra.Presentation.Setup
     {
       // Change reschedules the existing one-shot timer, so a pending commit is pushed back instead
       // of a second one being queued.
-      _accountTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+      _accountTimer.Change(CommitDelayMs, Threading.Timeout.Infinite);
     }
 
     public static void QueuePdbChange()
     {
-      _pdbTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+      _pdbTimer.Change(CommitDelayMs, Threading.Timeout.Infinite);
     }
 
     public static void QueueProDbChange()
     {
-      _proDbTimer.Change(CommitDelayMs, DbTheThreading.Timeout.Infinite);
+      _proDbTimer.Change(CommitDelayMs, Threading.Timeout.Infinite);
     }
 
     /// <summary>

@@ -174,9 +174,9 @@ public class Metronome : PersistentGameObjectSingleton<Metronome> {
   }
 
   /// <summary>
-  /// Multiplies by 1000, so the result is in milliseconds despite the name.
+  /// Multiplies by 1000, so the result is in milliseconds.
   /// </summary>
-  public float SecondsBetweenNotes() =>
+  public float MillisecondsBetweenNotes() =>
     (float) TicksBetweenBeats() / Stopwatch.Frequency * 1000;
 
   private long BeatsSinceStart() {

@@ -25,15 +25,15 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 			Voice[]         bass              = voicingTo.Bass.ToArray();
 			List<int>       fromMidi           = MidiWithoutBass(in voicingFrom);
 			List<int>       toMidi            = MidiWithoutBass(in voicingTo);
-			var             fromLow           = Last(fromMidi);
-			var             fromHigh          = fromMidi[0];
+			var             fromHigh          = Last(fromMidi);
+			var             fromLow           = fromMidi[0];
 			// The lead comes back sorted ascending, so index 0 is the lowest voice. The range
 			// checks below rely on that order.
 			List<int>       lead              = CalculateVoiceLead(in fixedVoices, in fromMidi, toMidi);
-			List<int>       rolledLead        = RollVoicesIfNeeded(in lead, mode, fromHigh, fromLow);
+			List<int>       rolledLead        = RollVoicesIfNeeded(in lead, mode, fromLow, fromHigh);
 			// When the rolled lead falls outside the range, this may replace it. The returned flag
 			// reports whether the direction was reversed.
-			var             derived           = ReverseIfNeeded(in range, reverseDirection, in lead, mode, ref rolledLead);
+			var             reversed          = ReverseIfNeeded(in range, reverseDirection, in lead, mode, ref rolledLead);
 
 			// Runs after the reversal so the range is enforced last, unless the low-interval pass
 			// below moves the voicing again.
@@ -42,12 +42,10 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 			bool  filteredLil = false;
 			if (voiceLead.LowerIntervalLimits)
 			{
-				var x = reverseDirection;
-				var y = mode;
 				List<int> bass2 = bass.Select(b => b.Midi).ToList();
 				// Bass notes are included so that intervals between the bass and the upper voices
 				// also count.
-				rolledLead = HandleLIL(x, y, in bass2,in rolledLead, out filteredLil);
+				rolledLead = HandleLIL(reverseDirection, mode, in bass2,in rolledLead, out filteredLil);
 			}
 
 			bool  insideRange = VoicingInRange(in rolledLead, in range);
@@ -59,7 +57,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 			FixSpelling(in voicingTo, leadVoices);
 
 			var v = new Voicing(leadVoices, voicingTo.Root, voicingTo.RootedChord);
-			return new VoicingGeneratorResult(true, v, derived, filteredLil, insideRange);
+			return new VoicingGeneratorResult(true, v, reversed, filteredLil, insideRange);
 		}
 
 		private static List<int> CalculateVoiceLead(in VoiceCount fixedVoices, in List<int> from, List<int> to)
@@ -218,17 +216,17 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 			for (var i = 0; i < lead.Count; i++)
 			{
 				var    voice        = lead[i];
-				Letter setTo        = lead[i].Letter;
+				Letter newLetter    = lead[i].Letter;
 				for (var j = 0; j < original.Count; j++)
 				{
-					Letter al = original[j].Letter;
-					if (Data.LetterMidiValue[al] != Data.LetterMidiValue[voice.Letter])
+					Letter originalLetter = original[j].Letter;
+					if (Data.LetterMidiValue[originalLetter] != Data.LetterMidiValue[voice.Letter])
 						continue;
 
-					setTo = al;
+					newLetter = originalLetter;
 					break;
 				}
-				lead[i].ChangeSpelling(setTo);
+				lead[i].ChangeSpelling(newLetter);
 			}
 		}
 
@@ -283,7 +281,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 
 		private static bool ReverseIfNeeded(in VoiceLeadRange range, bool reverse, in List<int> lead, VoiceLeadMode mode, ref List<int> rolledLead)
 		{
-			var derived = false;
+			var reversed = false;
 
 			if (!VoicingInRange(in rolledLead, in range))
 			{
@@ -293,7 +291,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 				}
 				else
 				{
-					derived = true;
+					reversed = true;
 
 					// Rolls one step against the requested direction, so the result stays within
 					// reach of the range.
@@ -309,7 +307,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 				}
 			}
 
-			return derived;
+			return reversed;
 		}
 
 		/// <summary>
@@ -354,15 +352,15 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 			bool goUp    = false;
 			do
 			{
-				int nl1 = newLead[0];
-				int nl2 = newLead[lead.Count - 1];
+				int low = newLead[0];
+				int high = newLead[lead.Count - 1];
 				// Also accepted when the voicing spans the whole range, because rolling cannot
 				// then fit it.
-				if (iter > 3 || (nl1 <= lower && nl2 >= upper) || (nl1 >= lower && nl2 <= upper))
+				if (iter > 3 || (low <= lower && high >= upper) || (low >= lower && high <= upper))
 				{
 					inRange = true;
 				}
-				else if (nl1 < lower || nl2 < upper)
+				else if (low < lower || high < upper)
 				{
 					newLead = RollUp(in newLead);
 					if (!goUp)
@@ -371,7 +369,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 					}
 					goUp = true;
 				}
-				else if (nl1 > lower || nl2 > upper)
+				else if (low > lower || high > upper)
 				{
 					newLead = RollDown(in newLead);
 					if (goUp)

@@ -60,14 +60,14 @@ namespace Galvetix.Welnotra.Presentation.Components.Bank
             // fling.
             if (scrollAmount > 0 && scrollRect.velocity.y == 0f) {
                 // Clamped at 0 because overscroll can push the position negative.
-                var score = Mathf.Max(0,scrollRect.verticalNormalizedPosition);
-                float snappedPosition = Mathf.Round(score * scrollAmount) / scrollAmount;
-                if (!Mathf.Approximately(score, snappedPosition))
+                var position = Mathf.Max(0,scrollRect.verticalNormalizedPosition);
+                float snappedPosition = Mathf.Round(position * scrollAmount) / scrollAmount;
+                if (!Mathf.Approximately(position, snappedPosition))
                 {
                     // Eases a tenth of the gap per frame at 1 second per 10 units of deltaTime
                     // rather than jumping, e.g. at 60 fps about a sixth of the remaining distance
                     // each frame.
-                    scrollRect.verticalNormalizedPosition = Mathf.Lerp(score, snappedPosition, Time.deltaTime * 10);
+                    scrollRect.verticalNormalizedPosition = Mathf.Lerp(position, snappedPosition, Time.deltaTime * 10);
                 }
             }
         }

@@ -46,11 +46,10 @@ namespace Galvetix.Welnotra.Presentation.Components.Palette {
         private void OnNewNameEdit(string result)
         {
             NewName = result;
-            // True when the name is non-empty, despite the variable name; an empty name blocks
-            // both saving a template and confirming.
-            var nullOrEmpty = NewName.Length > 0;
-            saveTemplateButton.interactable = nullOrEmpty;
-            manager.confirmButton.interactable = nullOrEmpty;
+            // An empty name blocks both saving a template and confirming.
+            var hasName = NewName.Length > 0;
+            saveTemplateButton.interactable = hasName;
+            manager.confirmButton.interactable = hasName;
         }
     }
 }

@@ -132,24 +132,24 @@ namespace Galvetix.Welnotra.Presentation.Components.Palette {
                 return;
             
             var isSubscribed = PDb.Cells.Subscriptions.Value.Contains(snapshot.SnapshotId);
-            var isReplicated = PDb.Cells.Uploaded.Value.Contains(snapshot.SnapshotId);
+            var isUploaded = PDb.Cells.Uploaded.Value.Contains(snapshot.SnapshotId);
             
             // Subscribed takes precedence over uploaded for the icon; either state locks the name
             // and description fields.
             if (isSubscribed) {
                 sharedImage.sprite = subscribedIcon;
-            } else if (isReplicated) {
+            } else if (isUploaded) {
                 sharedImage.sprite = uploadedIcon;
             } else {
                 sharedImage.sprite = null;
             }
             
-            sharedImage.gameObject.SetActive(isSubscribed || isReplicated);
-            nameEdit.interactable = !(isSubscribed || isReplicated);
-            descriptionEdit.interactable = !(isSubscribed || isReplicated);
+            sharedImage.gameObject.SetActive(isSubscribed || isUploaded);
+            nameEdit.interactable = !(isSubscribed || isUploaded);
+            descriptionEdit.interactable = !(isSubscribed || isUploaded);
             // Uploaded snapshots cannot be deleted here, while subscribed ones can, through
             // unsubscribing.
-            deleteButton.interactable = !isReplicated;
+            deleteButton.interactable = !isUploaded;
 
             UpdateNameField(snapshot.Palette.Name);
             UpdateDescriptionField(snapshot.Palette.Description);

@@ -135,7 +135,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
                 return;
 
 
-            var chord = audioState.LastPlayedCymatic.Parent.Cymatics.ToArray();
+            var bankCymatics = audioState.LastPlayedCymatic.Parent.Cymatics.ToArray();
 
             var voiceIdx = -1;
             foreach (var voice in audioState.Played) {
@@ -165,7 +165,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Piano {
                         var letterIndex = Data.LetterMidiValue[voice.Letter] - Data.LetterMidiValue[Cells.Db.Cells.Key.Value];
                         // Wraps the semitone distance from the key into 0 to 11. For example, key
                         // A (9) to C (0) gives -9, which wraps to 3.
-                        displayText = chord[
+                        displayText = bankCymatics[
                                 MathE.Wrap(letterIndex, 0, 11)]
                             .EnharmonicSolfege(Cells.Db.Cells.Key.Value).Name();
                         break;

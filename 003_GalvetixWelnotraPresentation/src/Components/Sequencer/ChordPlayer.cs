@@ -164,7 +164,7 @@ namespace Galvetix.Welnotra.Presentation.Components.Sequencer
         private void ReleaseAfter(int midi, int strike, int sustain)
         {
             if (sustain <= 0) return;
-            var ms = (int)(Metronome.Instance.SecondsBetweenNotes() * sustain / 100f);
+            var ms = (int)(Metronome.Instance.MillisecondsBetweenNotes() * sustain / 100f);
             Task.Delay(ms).ContinueWith(_ => Release(midi, strike));
         }
 

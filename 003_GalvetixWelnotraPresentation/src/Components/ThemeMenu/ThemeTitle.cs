@@ -17,14 +17,14 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
 
         void Start()
         {
-            // Bound to onValueChanged despite the handler's name, so every keystroke saves.
-            input.onValueChanged.AddListener(OnEndEdit);
+            // Bound to onValueChanged, so every keystroke saves.
+            input.onValueChanged.AddListener(OnTextChanged);
             Cells.Db.Cells.ActiveTheme.Subscribe(ActiveThemeChanged, true);
         }
         
         private void OnDestroy()
         {
-            input.onValueChanged.RemoveListener(OnEndEdit);
+            input.onValueChanged.RemoveListener(OnTextChanged);
             Cells.Db.Cells.ActiveTheme.Unsubscribe(ActiveThemeChanged);
         }
         
@@ -38,7 +38,7 @@ namespace Galvetix.Welnotra.Presentation.Components.ThemeMenu
             input.text = theme.Name;
         }
 
-        private void OnEndEdit(string text)
+        private void OnTextChanged(string text)
         {
             var value = Cells.Db.Cells.ActiveTheme.Value.Name;
             // Setting input.text from the database raises onValueChanged; this comparison keeps

@@ -71,8 +71,8 @@ namespace Galvetix.Welnotra.Presentation.Components.Dashboard.Abstract
                 var dbI = dashboardItem;
                 // Example: index 3, step 2, left gives 3 + 2 * -1 = 1, then Wrap keeps it inside
                 // Min to Max.
-                var scaleI = dbI.Index() + dbI.Step() * (int)direction;
-                dbI.Increment(MathE.Wrap(scaleI, dbI.Min(), dbI.Max()));
+                var index = dbI.Index() + dbI.Step() * (int)direction;
+                dbI.Increment(MathE.Wrap(index, dbI.Min(), dbI.Max()));
             }
         }
 

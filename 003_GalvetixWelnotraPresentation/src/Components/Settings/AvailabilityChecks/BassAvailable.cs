@@ -12,9 +12,9 @@ namespace Galvetix.Welnotra.Presentation.Components.Settings.AvailabilityChecks
         public override void ToggleFollowing(SettingEntry entry) => entry.Setting.Bass.ToggleFollow();
         public override void ToggleValue(SettingEntry entry)
         {
-            var soundEffect = entry.Setting.Bass;
+            var bass = entry.Setting.Bass;
             // Flips the enabled flag of the bass value.
-            soundEffect.SetEnabled(!soundEffect.Value.Enabled);
+            bass.SetEnabled(!bass.Value.Enabled);
         }
 
         protected override IFollowValue GetFollowValue(SettingEntry entry) => entry.Setting.Bass;
