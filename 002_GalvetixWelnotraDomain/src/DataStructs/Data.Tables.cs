@@ -2,7 +2,6 @@ using Galvetix.Welnotra.Utils.ReadOnly;
 using System.Collections.Generic;
 using System.Linq;
 
-using Anchor = Galvetix.Welnotra.Domain.Repository.Values.Immutable.ScaleIndex;
 using Galvetix.Welnotra.Domain.Repository.Values.Immutable;
 using Newtonsoft.Json.Linq;
 
@@ -68,46 +67,46 @@ namespace Galvetix.Welnotra.Domain.DataStructs
             // 5th steps, and Ninth adds step 8, the 2nd step an octave up. Every array starts with
             // 0 and rises, and FullScale lists steps 0 to 6 once each. Every ChordType here should
             // also have a name in ChordNames.
-            KnownChords = new Dictionary<ChordType, Anchor[]>()
+            KnownChords = new Dictionary<ChordType, ScaleIndex[]>()
             {
-                {ChordType.Monads                            , new Anchor[] { (byte)0 } },
-                {ChordType.Seconds                           , new Anchor[] { (byte)0, (byte)1 } },
-                {ChordType.Thirds                            , new Anchor[] { (byte)0, (byte)2 } },
-                {ChordType.Fourths                           , new Anchor[] { (byte)0, (byte)3 } },
-                {ChordType.Fifths                            , new Anchor[] { (byte)0, (byte)4 } },
-                {ChordType.Sixths                            , new Anchor[] { (byte)0, (byte)5 } },
-                {ChordType.Sevenths                          , new Anchor[] { (byte)0, (byte)6 } },
-                {ChordType.Octaves                           , new Anchor[] { (byte)0, (byte)7 } },
-                {ChordType.DyadNinth                         , new Anchor[] { (byte)0, (byte)8 } },
-                {ChordType.DyadTenth                         , new Anchor[] { (byte)0, (byte)9 } },
-                {ChordType.DyadEleventh                      , new Anchor[] { (byte)0, (byte)10 } },
-                {ChordType.DyadTwelfth                       , new Anchor[] { (byte)0, (byte)11 } },
-                {ChordType.DyadThirteenth                    , new Anchor[] { (byte)0, (byte)12 } },
-                {ChordType.Triad                             , new Anchor[] { (byte)0, (byte)2, (byte)4 } },
-                {ChordType.Sus2Voicing                       , new Anchor[] { (byte)0, (byte)1, (byte)4 } },
-                {ChordType.Sus4Voicing                       , new Anchor[] { (byte)0, (byte)3, (byte)4 } },
-                {ChordType.FiveAdd9Voicing                   , new Anchor[] { (byte)0, (byte)4, (byte)8 } },
-                {ChordType.Guidetones                        , new Anchor[] { (byte)0, (byte)2, (byte)6 } },
-                {ChordType.RootSecondSeventh                 , new Anchor[] { (byte)0, (byte)1, (byte)6 } },
-                {ChordType.RootSecondSixth                   , new Anchor[] { (byte)0, (byte)1, (byte)5 } },
-                {ChordType.RootSecondFourth                  , new Anchor[] { (byte)0, (byte)1, (byte)3 } },
-                {ChordType.RootSecondThird                   , new Anchor[] { (byte)0, (byte)1, (byte)2 } },
-                {ChordType.TriadsAdd9                        , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)8 } },
-                {ChordType.Seventh                           , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6 } },
-                {ChordType.RootFourthFifthSeventhNinth       , new Anchor[] { (byte)0, (byte)3, (byte)4, (byte)6, (byte)8 } },
-                {ChordType.RootFourthFifthSeventhThirteenth  , new Anchor[] { (byte)0, (byte)3, (byte)4, (byte)6, (byte)12 } },
-                {ChordType.Ninth                             , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)8 } },
-                {ChordType.Eleventh                          , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)10 } },
-                {ChordType.Thirteenth                        , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)12 } },
-                {ChordType.SixNine                           , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)5, (byte)8 } },
-                {ChordType.EleventhNinth                     , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)8, (byte)10 } },
-                {ChordType.ThirteenEleventhNinth             , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)8, (byte)10, (byte)12 } },
-                {ChordType.ThirteenEleventh                  , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)10, (byte)12 } },
-                {ChordType.ThirteenNinth                     , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)6, (byte)8, (byte)12 } },
-                {ChordType.Sixth                             , new Anchor[] { (byte)0, (byte)2, (byte)4, (byte)5 } },
-                {ChordType.SevenSus4V                        , new Anchor[] { (byte)0, (byte)3, (byte)4, (byte)6 } },
-                {ChordType.SevenSus2                         , new Anchor[] { (byte)0, (byte)1, (byte)4, (byte)6 } },
-                {ChordType.FullScale                         , new Anchor[] { (byte)0, (byte)1, (byte)2, (byte)3, (byte)4, (byte)5, (byte)6 } },
+                {ChordType.Monads                            , new ScaleIndex[] { 0 } },
+                {ChordType.Seconds                           , new ScaleIndex[] { 0, 1 } },
+                {ChordType.Thirds                            , new ScaleIndex[] { 0, 2 } },
+                {ChordType.Fourths                           , new ScaleIndex[] { 0, 3 } },
+                {ChordType.Fifths                            , new ScaleIndex[] { 0, 4 } },
+                {ChordType.Sixths                            , new ScaleIndex[] { 0, 5 } },
+                {ChordType.Sevenths                          , new ScaleIndex[] { 0, 6 } },
+                {ChordType.Octaves                           , new ScaleIndex[] { 0, 7 } },
+                {ChordType.DyadNinth                         , new ScaleIndex[] { 0, 8 } },
+                {ChordType.DyadTenth                         , new ScaleIndex[] { 0, 9 } },
+                {ChordType.DyadEleventh                      , new ScaleIndex[] { 0, 10 } },
+                {ChordType.DyadTwelfth                       , new ScaleIndex[] { 0, 11 } },
+                {ChordType.DyadThirteenth                    , new ScaleIndex[] { 0, 12 } },
+                {ChordType.Triad                             , new ScaleIndex[] { 0, 2, 4 } },
+                {ChordType.Sus2Voicing                       , new ScaleIndex[] { 0, 1, 4 } },
+                {ChordType.Sus4Voicing                       , new ScaleIndex[] { 0, 3, 4 } },
+                {ChordType.FiveAdd9Voicing                   , new ScaleIndex[] { 0, 4, 8 } },
+                {ChordType.Guidetones                        , new ScaleIndex[] { 0, 2, 6 } },
+                {ChordType.RootSecondSeventh                 , new ScaleIndex[] { 0, 1, 6 } },
+                {ChordType.RootSecondSixth                   , new ScaleIndex[] { 0, 1, 5 } },
+                {ChordType.RootSecondFourth                  , new ScaleIndex[] { 0, 1, 3 } },
+                {ChordType.RootSecondThird                   , new ScaleIndex[] { 0, 1, 2 } },
+                {ChordType.TriadsAdd9                        , new ScaleIndex[] { 0, 2, 4, 8 } },
+                {ChordType.Seventh                           , new ScaleIndex[] { 0, 2, 4, 6 } },
+                {ChordType.RootFourthFifthSeventhNinth       , new ScaleIndex[] { 0, 3, 4, 6, 8 } },
+                {ChordType.RootFourthFifthSeventhThirteenth  , new ScaleIndex[] { 0, 3, 4, 6, 12 } },
+                {ChordType.Ninth                             , new ScaleIndex[] { 0, 2, 4, 6, 8 } },
+                {ChordType.Eleventh                          , new ScaleIndex[] { 0, 2, 4, 6, 10 } },
+                {ChordType.Thirteenth                        , new ScaleIndex[] { 0, 2, 4, 6, 12 } },
+                {ChordType.SixNine                           , new ScaleIndex[] { 0, 2, 4, 5, 8 } },
+                {ChordType.EleventhNinth                     , new ScaleIndex[] { 0, 2, 4, 6, 8, 10 } },
+                {ChordType.ThirteenEleventhNinth             , new ScaleIndex[] { 0, 2, 4, 6, 8, 10, 12 } },
+                {ChordType.ThirteenEleventh                  , new ScaleIndex[] { 0, 2, 4, 6, 10, 12 } },
+                {ChordType.ThirteenNinth                     , new ScaleIndex[] { 0, 2, 4, 6, 8, 12 } },
+                {ChordType.Sixth                             , new ScaleIndex[] { 0, 2, 4, 5 } },
+                {ChordType.SevenSus4V                        , new ScaleIndex[] { 0, 3, 4, 6 } },
+                {ChordType.SevenSus2                         , new ScaleIndex[] { 0, 1, 4, 6 } },
+                {ChordType.FullScale                         , new ScaleIndex[] { 0, 1, 2, 3, 4, 5, 6 } },
             };
 
             // Gives the semitones above the tonic for each degree, from 0 to 11. Sharp and flat
