@@ -105,7 +105,7 @@ namespace Galvetix.Welnotra.App.Cells {
 			// The palette is read through its AccountOrPalette form to get its APSetting; key,
 			// theme, voice leading, sequencer, strum, dynamics and MIDI devices all come from this
 			// setting.
-			ActiveAPSetting = ActivePalette.Map(s => ((AccountOrPalette)s).APSetting);
+			ActiveAPSetting = ActivePalette.Map(s => s.APSetting);
 			ActiveTheme = ActiveAPSetting.Map(s => s.ActiveTheme);
 			// Key and Matrix unwrap .Value, so these cells carry the plain values. VoiceLead,
 			// Sequencer, Strum, Dynamics and MidiDevices keep the FollowValue wrapper.

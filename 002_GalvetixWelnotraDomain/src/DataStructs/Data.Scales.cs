@@ -114,9 +114,9 @@ namespace Galvetix.Welnotra.Domain.DataStructs
 
            // Octave counts add together, so a chain of interval shifts keeps a running total of
            // octaves above the starting letter.
-           var minUpper = shifted.OctavesCrossed + shiftedByInterval.OctavesCrossed;
+           var octavesCrossed = shifted.OctavesCrossed + shiftedByInterval.OctavesCrossed;
 
-           return new ShiftedLetter(shiftedByInterval.Letter, minUpper);
+           return new ShiftedLetter(shiftedByInterval.Letter, octavesCrossed);
         }
 
         public static Letter ToCommonEquivalent(this Letter letter)
@@ -878,13 +878,11 @@ namespace Galvetix.Welnotra.Domain.DataStructs
            // wraps any negative value to a large number, and Min then clamps it to the last entry,
            // so no out-of-range index gets through. Distinct drops indices that collapse to the
            // same slot after clamping.
-           var indices = chord.Value.Select(v => Math.Min((long)(uint)v, (long)(Scales[scale].Length - 1))).Distinct();
+           var indices = chord.Value.Select(v => Math.Min((uint)v, Scales[scale].Length - 1)).Distinct();
 
            // This is evaluated lazily. Each entry is built only when the result is enumerated, and
            // the avoidEnabled flag decides whether entries marked Avoid report as avoided.
-           var results = indices.Select(v => Scales[scale][v](avoidEnabled));
-
-           return results;
+           return indices.Select(v => Scales[scale][v](avoidEnabled));
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Galvetix.Welnotra.Utils.Serialization
 
         public Guid ReadGuid() => new Guid(_reader.ReadBytes(16));
 
-        public DateTime? ReadDateTime() => _reader.ReadBoolean() ? DateTime.FromBinary(_reader.ReadInt64()) : (DateTime?) null;
+        public DateTime? ReadDateTime() => _reader.ReadBoolean() ? DateTime.FromBinary(_reader.ReadInt64()) : null;
 
         public T ReadSerializable<T>()
         {

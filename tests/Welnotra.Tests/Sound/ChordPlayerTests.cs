@@ -59,7 +59,7 @@ namespace Welnotra.Tests.Sound
             CymaticActions.Instance.Play(chord);
             var offs = first.Length + second.Length;
             Assert.True(Until(() => NoteOffs(port).Length > offs));
-            Assert.Equal(Audio.Cells.State.Value.Played.Bass.Select(v => (int)v.Midi), NoteOffs(port).Skip(offs).Select(m => (int)m[1]));
+            Assert.Equal(Audio.Cells.State.Value.Played.Bass.Select(v => v.Midi), NoteOffs(port).Skip(offs).Select(m => (int)m[1]));
         }
 
         [Fact]

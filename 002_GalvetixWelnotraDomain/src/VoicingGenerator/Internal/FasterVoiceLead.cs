@@ -242,9 +242,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 		{
 			var fromByLetterOrder = VoicingByLetterOrder(from);
 
-			var result = VoicingByLetterOrder(to).Select(GenerateRow).ToList();
-
-			return result;
+			return VoicingByLetterOrder(to).Select(GenerateRow).ToList();
 
 			List<VoiceDistance> GenerateRow((Voice, int) tvm)
 			{

@@ -21,7 +21,7 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal
 
 			// The chord's first interval being zero means the root is sounded, so the first voice
 			// keeps the key's enharmonic spelling.
-			bool hasRootVoice = (int)(uint)setting.Chord.Value.Value[0] == 0;
+			bool hasRootVoice = (uint)setting.Chord.Value.Value[0] == 0;
 
 			var voicing = quality.Value.Select((interval, i) =>
 			{

@@ -30,11 +30,8 @@ namespace Galvetix.Welnotra.Domain.VoicingGenerator.Internal {
 
             var potentialLeads = EnsureDuplicatesHaveUniqueOctaves(PotentialLeads(from, to, mode)).ToList();
 
-            var lower = voiceLeadRange.Lower.Midi;
-            var upper = voiceLeadRange.Upper.Midi;
-
-            var min = lower;
-            var max = upper;
+            var min = voiceLeadRange.Lower.Midi;
+            var max = voiceLeadRange.Upper.Midi;
 
           
             // Only the lowest and highest lead voices are checked, which relies on leads being

@@ -73,7 +73,7 @@ namespace Galvetix.Welnotra.App.Stores.Audio.States {
             action is PlayAction playAction ? Play(playAction) :
             action is StopAction ? Stop(null) :
             action is ResetVoiceLeadAction ? HandleResetVoiceLead() :
-            action is StopAndResetVoiceLeadAction ? StopAndResetVoiceLead() : (IState) this;        
+            action is StopAndResetVoiceLeadAction ? StopAndResetVoiceLead() : this;        
 
         public override bool Equals(object obj) {
             if (obj == null) {

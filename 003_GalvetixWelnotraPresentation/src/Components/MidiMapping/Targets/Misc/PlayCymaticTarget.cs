@@ -62,9 +62,7 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Misc
             var cymaticId = GetCymaticId(mapping);
 
             // check if cymatic is playing            
-            var playing = audioState.Playing && audioState.LastPlayedCymatic.Id.Equals(cymaticId);
-
-            return playing;
+            return audioState.Playing && audioState.LastPlayedCymatic.Id.Equals(cymaticId);
         }
 
         /// <summary>
