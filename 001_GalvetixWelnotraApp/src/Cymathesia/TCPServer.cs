@@ -345,7 +345,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                 case 5:
                     string activateSongId = obj.GetValue("id")?.ToString();
                     if (!string.IsNullOrEmpty(activateSongId) &&
-                        DbUtils.ProRepository.Songs.Contains((Id)new SongId(activateSongId)))
+                        DbUtils.ProRepository.Songs.Contains(new SongId(activateSongId)))
                     {
                         SelectedCymaticDataId = "";
                         DbUtils.ProRepository.ActiveSongId = (SongId)activateSongId;

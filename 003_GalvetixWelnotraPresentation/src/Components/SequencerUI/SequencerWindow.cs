@@ -99,35 +99,35 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
 
             this.enabledSwitch.OnEvents.AddListener(this.OnEnabledChanged);
             this.enabledSwitch.OffEvents.AddListener(this.OnEnabledChanged);
-            ((UnityEvent<string>)this.bpmInput.onSubmit).AddListener(OnBPMInputChanged);
-            ((UnityEvent<float>)this.bpmSlider.mainSlider.onValueChanged).AddListener(OnBpmSliderChanged);
-            ((UnityEvent<float>)this.notesSlider.mainSlider.onValueChanged).AddListener(OnNotesChanged);
-            ((UnityEvent<float>)this.deviationSlider.mainSlider.onValueChanged).AddListener(OnDeviationChanged);
-            ((UnityEvent<float>)this.sustainSlider.mainSlider.onValueChanged).AddListener(OnSustainChanged);
-            ((UnityEvent<int>)this.directionDropdown.onValueChanged).AddListener(OnDirectionChanged);
-            ((UnityEvent)this.latchButton.onClick).AddListener(OnLatchClicked);
-            ((UnityEvent)this.loopButton.onClick).AddListener(OnLoopClicked);
-            ((UnityEvent)this.includeBassButton.onClick).AddListener(OnIncludeBassButton);
+            this.bpmInput.onSubmit.AddListener(OnBPMInputChanged);
+            this.bpmSlider.mainSlider.onValueChanged.AddListener(OnBpmSliderChanged);
+            this.notesSlider.mainSlider.onValueChanged.AddListener(OnNotesChanged);
+            this.deviationSlider.mainSlider.onValueChanged.AddListener(OnDeviationChanged);
+            this.sustainSlider.mainSlider.onValueChanged.AddListener(OnSustainChanged);
+            this.directionDropdown.onValueChanged.AddListener(OnDirectionChanged);
+            this.latchButton.onClick.AddListener(OnLatchClicked);
+            this.loopButton.onClick.AddListener(OnLoopClicked);
+            this.includeBassButton.onClick.AddListener(OnIncludeBassButton);
 
-            ((UnityEvent<bool>)this.dawSync.onValueChanged).AddListener(DawSyncToggled);
-            ((UnityEvent<int>)this.tupletDropdown.onValueChanged).AddListener(TupletDropdownChanged);
+            this.dawSync.onValueChanged.AddListener(DawSyncToggled);
+            this.tupletDropdown.onValueChanged.AddListener(TupletDropdownChanged);
 
-            ((UnityEvent)this.dawSyncSettingsButton.onClick).AddListener(OpenDAWSyncSettingsWindow);
-            ((UnityEvent)this.closeDawSyncSettingsWindowArea.onClick).AddListener(CloseDawSyncSettingsWindow);
-            ((UnityEvent<int>)this.dawSyncDeviceDropdown.onValueChanged).AddListener(this.DAWSyncDeviceDropdownChanged);
+            this.dawSyncSettingsButton.onClick.AddListener(OpenDAWSyncSettingsWindow);
+            this.closeDawSyncSettingsWindowArea.onClick.AddListener(CloseDawSyncSettingsWindow);
+            this.dawSyncDeviceDropdown.onValueChanged.AddListener(this.DAWSyncDeviceDropdownChanged);
 
-            ((UnityEvent<bool>)this.continuePlaying.onValueChanged).AddListener(this.ContinuePlayingChanged);
-            ((UnityEvent<string>)this.ppqn.onSubmit).AddListener(this.PPQNChanged);
+            this.continuePlaying.onValueChanged.AddListener(this.ContinuePlayingChanged);
+            this.ppqn.onSubmit.AddListener(this.PPQNChanged);
 
             // The swing slider reports rounded values, so Swing receives whole numbers. The preset
             // buttons below write fixed percentages, with 50 as the straight setting.
             this.swing.useRoundValue = true;
-            ((UnityEvent<float>)this.swing.mainSlider.onValueChanged).AddListener(this.SwingChanged);
-            ((UnityEvent)this.swingTriplet.onClick).AddListener(() => this.SwingSpecific(67));
-            ((UnityEvent)this.swingGolden.onClick).AddListener(() => this.SwingSpecific(63));
-            ((UnityEvent)this.swingQuint.onClick).AddListener(() => this.SwingSpecific(60));
-            ((UnityEvent)this.swingSept.onClick).AddListener(() => this.SwingSpecific(57));
-            ((UnityEvent)this.swingStraight.onClick).AddListener(() => this.SwingSpecific(50));
+            this.swing.mainSlider.onValueChanged.AddListener(this.SwingChanged);
+            this.swingTriplet.onClick.AddListener(() => this.SwingSpecific(67));
+            this.swingGolden.onClick.AddListener(() => this.SwingSpecific(63));
+            this.swingQuint.onClick.AddListener(() => this.SwingSpecific(60));
+            this.swingSept.onClick.AddListener(() => this.SwingSpecific(57));
+            this.swingStraight.onClick.AddListener(() => this.SwingSpecific(50));
         }
 
         /// <summary>
@@ -147,15 +147,15 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
 
             this.enabledSwitch.OnEvents.RemoveListener(this.OnEnabledChanged);
             this.enabledSwitch.OffEvents.RemoveListener(this.OnEnabledChanged);
-            ((UnityEvent<string>)this.bpmInput.onValueChanged).RemoveListener(OnBPMInputChanged);
-            ((UnityEvent<float>)this.bpmSlider.mainSlider.onValueChanged).RemoveListener(OnBpmSliderChanged);
-            ((UnityEvent<float>)this.notesSlider.mainSlider.onValueChanged).RemoveListener(OnNotesChanged);
-            ((UnityEvent<float>)this.deviationSlider.mainSlider.onValueChanged).RemoveListener(OnDeviationChanged);
-            ((UnityEvent<float>)this.sustainSlider.mainSlider.onValueChanged).RemoveListener(OnSustainChanged);
-            ((UnityEvent<int>)this.directionDropdown.onValueChanged).RemoveListener(OnDirectionChanged);
-            ((UnityEvent)this.latchButton.onClick).RemoveListener(OnLatchClicked);
-            ((UnityEvent)this.loopButton.onClick).RemoveListener(OnLoopClicked);
-            ((UnityEvent)this.includeBassButton.onClick).RemoveListener(OnIncludeBassButton);
+            this.bpmInput.onValueChanged.RemoveListener(OnBPMInputChanged);
+            this.bpmSlider.mainSlider.onValueChanged.RemoveListener(OnBpmSliderChanged);
+            this.notesSlider.mainSlider.onValueChanged.RemoveListener(OnNotesChanged);
+            this.deviationSlider.mainSlider.onValueChanged.RemoveListener(OnDeviationChanged);
+            this.sustainSlider.mainSlider.onValueChanged.RemoveListener(OnSustainChanged);
+            this.directionDropdown.onValueChanged.RemoveListener(OnDirectionChanged);
+            this.latchButton.onClick.RemoveListener(OnLatchClicked);
+            this.loopButton.onClick.RemoveListener(OnLoopClicked);
+            this.includeBassButton.onClick.RemoveListener(OnIncludeBassButton);
         }
 
         private void CloseDawSyncSettingsWindow() => this.dawSyncSettingsWindow.SetActive(false);
