@@ -114,7 +114,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
                     var requestMetadata = new
                     {
-                        type = 8,
+                        type = NetworkDataTypes.BPMBeatsPlaying,
                         bpm = _bpm,
                         beat = _currentPlayheadBeat,
                         playing = _playing
@@ -196,7 +196,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                         songData.Cymatics[i].Duration,
                         acColorHex,
                         actualCymatic == null ? "N/A" : prefix.Name(),
-                        c.Setting.VoiceCount.Value == 0
+                        c.Setting.VoiceCount.Value == VoiceCount.Any
                             ? chordOptions.Count
                             : c.Setting.VoiceCount.Value.Value,
                         (actualCymatic == null || cymaticWasBlank),
@@ -238,7 +238,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                 c.Setting.Bass.Value.Mode = BassMode.Normal;
             }
             VoiceCount prevVoiceCount = c.Setting.VoiceCount.Value;
-            c.Setting.VoiceCount.Value = 12;
+            c.Setting.VoiceCount.Value = VoiceCount.Max;
             AudioState result = audioState.Play(new PlayAction(Cells.Db.Cells.VoiceLead.Value.Value, 
                 Cells.Db.Cells.VoiceLeadMode.Value, c, key, Cells.Db.Cells.Sustain.Value));
             c.Setting.VoiceCount.Value = prevVoiceCount;
@@ -308,7 +308,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
             switch (type)
             {
-                case 0:
+                case NetworkDataTypes.SongData:
                     {
                         Song cymBridgeSong = DbUtils.ProRepository.ActiveSong;
                         SongData songData = JsonConvert.DeserializeObject<SongData>(jsonData);
@@ -323,11 +323,11 @@ namespace Galvetix.Welnotra.App.Cymathesia
                         }
                     }
                     break;
-                case 1:
+                case NetworkDataTypes.CymaticSelection:
                     SelectedCymaticDataId = obj.GetValue("id")!.ToString();
                     await SendCymaticSelection(excludeConnection: connection);
                     break;
-                case 3:
+                case NetworkDataTypes.AddSong:
                     Song newSong = Song.Default();
                     int i = 0;
                     do
@@ -342,7 +342,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                     await SendUpdatedSongData();
                     await SendSongList();
                     break;
-                case 5:
+                case NetworkDataTypes.ChangeSong:
                     string activateSongId = obj.GetValue("id")?.ToString();
                     if (!string.IsNullOrEmpty(activateSongId) &&
                         DbUtils.ProRepository.Songs.Contains(new SongId(activateSongId)))
@@ -357,11 +357,11 @@ namespace Galvetix.Welnotra.App.Cymathesia
                     }
 
                     break;
-                case 6:
+                case NetworkDataTypes.Recording:
                     Recording = obj.GetValue("recording")!.Value<bool>() ? connection : null;
                     await SendRecording(false, excludeConnection: connection);
                     break;
-                case 8:
+                case NetworkDataTypes.BPMBeatsPlaying:
                     _bpm = obj.GetValue("bpm")!.Value<int>();
                     _currentPlayheadBeat = obj.GetValue("beat")!.Value<double>();
                     _playing = obj.GetValue("playing")!.Value<bool>();
@@ -466,7 +466,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
         private async Task SendCymaticSelection(Connection onlyThisConnection = null, Connection excludeConnection = null)
         {
-            var json = new { type = 1, id = SelectedCymaticDataId };
+            var json = new { type = NetworkDataTypes.CymaticSelection, id = SelectedCymaticDataId };
             await SendData(JsonConvert.SerializeObject(json), onlyThisConnection, excludeConnection);
         }
         
@@ -514,7 +514,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
 
         private async Task SendRecording(bool recording, Connection onlyThisConnection = null, Connection excludeConnection = null)
         {
-            var json = new { type = 6, recording };
+            var json = new { type = NetworkDataTypes.Recording, recording };
             await SendData(JsonConvert.SerializeObject(json), onlyThisConnection, excludeConnection);
         }
 
@@ -526,7 +526,7 @@ namespace Galvetix.Welnotra.App.Cymathesia
                 Name = s.Name
             }).ToArray();
             
-            var json = new { type = 2, songs = songListData };
+            var json = new { type = NetworkDataTypes.SongListData, songs = songListData };
             await SendData(JsonConvert.SerializeObject(json), connection);
         }
 

@@ -80,8 +80,8 @@ namespace Galvetix.Welnotra.Presentation.Components.ChordQuality {
 
             foreach (var scaleText in intervalNames) scaleText.gameObject.SetActive(false);
 
-            // A zero scale leaves every label hidden and returns before the line is updated.
-            if (scale == (Scale)0) {
+            // A blank scale leaves every label hidden and returns before the line is updated.
+            if (scale == Scale.blank) {
                 return;
             }
 

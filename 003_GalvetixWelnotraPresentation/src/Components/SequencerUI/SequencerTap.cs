@@ -103,7 +103,7 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             // Uses 60 / mean gap. Taps 0.5 s apart give 120 BPM. The result is clamped to the
             // range 30 to 450.
             var newBPM = MathE.Clamp(
-                Mathf.RoundToInt(60f / _taps.Zip(_taps.Skip(1), (a, b) => b - a).Average()), 30, 450
+                Mathf.RoundToInt(60f / _taps.Zip(_taps.Skip(1), (a, b) => b - a).Average()), Domain.Repository.Values.Sequencer.Sequencer.MinBPM, Domain.Repository.Values.Sequencer.Sequencer.MaxBPM
             );
 
             DbUtils.UpdateDb(rep => rep.ActivePalette.APSetting.Sequencer.Value.BPM = newBPM);

@@ -123,11 +123,11 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             // buttons below write fixed percentages, with 50 as the straight setting.
             this.swing.useRoundValue = true;
             this.swing.mainSlider.onValueChanged.AddListener(this.SwingChanged);
-            this.swingTriplet.onClick.AddListener(() => this.SwingSpecific(67));
-            this.swingGolden.onClick.AddListener(() => this.SwingSpecific(63));
-            this.swingQuint.onClick.AddListener(() => this.SwingSpecific(60));
-            this.swingSept.onClick.AddListener(() => this.SwingSpecific(57));
-            this.swingStraight.onClick.AddListener(() => this.SwingSpecific(50));
+            this.swingTriplet.onClick.AddListener(() => this.SwingSpecific(Domain.Repository.Values.Sequencer.Sequencer.SwingTriplet));
+            this.swingGolden.onClick.AddListener(() => this.SwingSpecific(Domain.Repository.Values.Sequencer.Sequencer.SwingGoldenRatio));
+            this.swingQuint.onClick.AddListener(() => this.SwingSpecific(Domain.Repository.Values.Sequencer.Sequencer.SwingQuintuplet));
+            this.swingSept.onClick.AddListener(() => this.SwingSpecific(Domain.Repository.Values.Sequencer.Sequencer.SwingSeptuplet));
+            this.swingStraight.onClick.AddListener(() => this.SwingSpecific(Domain.Repository.Values.Sequencer.Sequencer.SwingStraight));
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             // Text that is not an integer is ignored. Parsed values are clamped to 30..450, the
             // same range the BPM slider gets. Example: 1000 becomes 450.
             if (int.TryParse(value, out int bpm))
-                this.UpdateSequencer(a => a.BPM = Mathf.Clamp(bpm, 30, 450));
+                this.UpdateSequencer(a => a.BPM = Mathf.Clamp(bpm, Domain.Repository.Values.Sequencer.Sequencer.MinBPM, Domain.Repository.Values.Sequencer.Sequencer.MaxBPM));
         }
 
         private void OnBpmSliderChanged(float value) =>
@@ -237,8 +237,8 @@ namespace Galvetix.Welnotra.Presentation.Components.SequencerUI
             this.enabledSwitch.UpdateUI();
             this.disabledCover.SetActive(!sequence.Enabled);
             this.bpmSlider.mainSlider.SetValueWithoutNotify(sequence.BPM);
-            this.bpmSlider.mainSlider.minValue = 30;
-            this.bpmSlider.mainSlider.maxValue = 450;
+            this.bpmSlider.mainSlider.minValue = Domain.Repository.Values.Sequencer.Sequencer.MinBPM;
+            this.bpmSlider.mainSlider.maxValue = Domain.Repository.Values.Sequencer.Sequencer.MaxBPM;
             this.bpmInput.SetTextWithoutNotify($"{sequence.BPM}");
             this.notesSlider.mainSlider.SetValueWithoutNotify(sequence.Subdivisions);
             this.deviationSlider.mainSlider.SetValueWithoutNotify(sequence.Deviation);

@@ -13,8 +13,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Dashboar
     /// </summary>
     public class OctaveTarget : ContinuousTarget
     {
-        public override int Min => -1;
-        public override int Max => 9;
+        public override int Min => Octave.Min;
+        public override int Max => Octave.Max;
         public override SettingName HandlesSetting => SettingName.Octave;
 
         protected override void HandleUpdatedValue(MidiMapping mapping, int remappedSliderValue)

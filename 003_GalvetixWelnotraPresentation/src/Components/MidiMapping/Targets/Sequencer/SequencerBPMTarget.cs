@@ -17,9 +17,9 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping.Targets.Sequence
         /// The controller's range is remapped to 30 to 450 BPM before HandleUpdatedValue receives
         /// it.
         /// </summary>
-        public override int Min => 30;
+        public override int Min => Domain.Repository.Values.Sequencer.Sequencer.MinBPM;
 
-        public override int Max => 450;
+        public override int Max => Domain.Repository.Values.Sequencer.Sequencer.MaxBPM;
 
         public override SettingName HandlesSetting => SettingName.SequencerBPM;
 
