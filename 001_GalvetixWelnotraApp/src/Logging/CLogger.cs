@@ -25,7 +25,14 @@ namespace Galvetix.Welnotra.App.Logging
                 );
         }
 
-        private ILogger Inner => _logger ?? (_logger = new LogGroup(toastLogger, new UnityLogger()));
+        private ILogger Inner
+        {
+            get
+            {
+                Start();
+                return _logger;
+            }
+        }
 
         public void Log(string s)
         {
