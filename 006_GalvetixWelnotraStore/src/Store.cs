@@ -65,7 +65,6 @@ namespace Galvetix.Welnotra.Store
                     // The cast is valid because T is constrained to this store's own subclass type.
                     StateChangedEvent?.Invoke((T)this);
                 }
-            
             }
             finally
             {
@@ -102,7 +101,6 @@ namespace Galvetix.Welnotra.Store
             {
                 Dispatching = false;
             }
-            
         }
     }
 }
