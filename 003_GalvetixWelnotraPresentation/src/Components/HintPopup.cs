@@ -57,8 +57,8 @@ namespace Galvetix.Welnotra.Presentation.Components
             {
                 DataStructs.SnapDir.Left => new Vector3(-size.x - offsetScaled, 0, 0),
                 DataStructs.SnapDir.Right => new Vector3(size.x + offsetScaled, 0, 0),
-                DataStructs.SnapDir.Down => new Vector3(0, size.y + offsetScaled, 0),
-                DataStructs.SnapDir.Up => new Vector3(0, -size.y - offsetScaled, 0),
+                DataStructs.SnapDir.Down => new Vector3(0, -size.y - offsetScaled, 0),
+                DataStructs.SnapDir.Up => new Vector3(0, size.y + offsetScaled, 0),
                 _ => Vector3.zero
             };
             var pos = position + offsetVector;

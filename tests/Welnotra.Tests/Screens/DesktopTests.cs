@@ -1,3 +1,5 @@
+using Galvetix.Welnotra.Domain.DataStructs;
+using Galvetix.Welnotra.Presentation.Components;
 using Galvetix.Welnotra.Presentation.Setup;
 using TMPro;
 using UnityEngine;
@@ -43,6 +45,21 @@ namespace Welnotra.Tests.Screens
             Add<FullScreenManager>(null);
             EngineLoop.RunFrame();
             Assert.Equal((1000, 600, false), (Screen.width, Screen.height, Screen.fullScreen));
+        }
+
+        [Fact]
+        public void AHintSnappedBelowItsElementShowsItsPopupBelowIt()
+        {
+            var canvas = new GameObject("Canvas", typeof(RectTransform));
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(1000, 1000);
+            var popup = Add<HintPopup>(canvas, "content", Add<TextMeshProUGUI>(null), "background", Add<Image>(null).transform);
+            var hint = Add<Hint>(canvas, "title", "Tempo", "description", "", "snapDir", SnapDir.Down);
+            EngineLoop.RunFrame();
+
+            hint.OnPointerEnter(new PointerEventData());
+            EngineLoop.RunFrame(0.6f);
+            EngineLoop.RunFrame();
+            Assert.True(popup.transform.position.y < hint.transform.position.y);
         }
 
         [Fact]
