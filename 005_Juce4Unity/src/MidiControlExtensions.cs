@@ -141,12 +141,11 @@ namespace Juce4Unity
         };
         
         /// <summary>
-        /// Both ends are excluded, so 0 and 127 report false even though the table names BankSelect
-        /// and PolyOn.
+        /// Every data byte from 0 (BankSelect) to 127 (PolyOn) is a controller.
         /// </summary>
         public static bool IsControl(this byte control)
         {
-            return control > 0 && control < 127;
+            return control <= 127;
         }
         
         /// <summary>

@@ -31,6 +31,21 @@ namespace Welnotra.Tests.Sound
             return Add<APLayerSelect>(null, "account", Icon(), "palette", Icon());
         }
 
+        /// <summary>The mapping panel, with the mapping at index selected as the mapping menu does.</summary>
+        private static MidiMappingSelected Panel(MidiInputHandler handler, int index)
+        {
+            TMP_Dropdown Dropdown() => Add<TMP_Dropdown>(null);
+            var selected = Add<MidiMappingSelected>(null, "listenButton", Add<Button>(null), "deviceNames", Dropdown(),
+                "commands", Dropdown(), "controlTypes", Dropdown(), "controlDirections", Dropdown(),
+                "controlMin", Add<TMP_InputField>(null), "controlMax", Add<TMP_InputField>(null), "layers", Add<ButtonGroup>(null),
+                "settingType", Dropdown(), "settingName", Dropdown(), "settingModes", Dropdown(),
+                "settingDataList", Add<SettingDataList>(null, "entries", Dropdown()));
+            selected.InputHandler = handler;
+            selected.MidiMappingIndex.Value = index;
+            EngineLoop.RunFrames(2);
+            return selected;
+        }
+
         [Fact]
         public void TheDeviceListShowsThePortsAndEnablingAPortStoresItInThePaletteAndUsesItUntilDisabled()
         {
@@ -89,17 +104,8 @@ namespace Welnotra.Tests.Sound
             Add<SequencerEnabledTarget>(null);
             Add<PlayCymaticTarget>(null);
             var handler = Add<MidiInputHandler>(null);
-            TMP_Dropdown Dropdown() => Add<TMP_Dropdown>(null);
-            var settingName = Dropdown();
-            var selected = Add<MidiMappingSelected>(null, "listenButton", Add<Button>(null), "deviceNames", Dropdown(),
-                "commands", Dropdown(), "controlTypes", Dropdown(), "controlDirections", Dropdown(),
-                "controlMin", Add<TMP_InputField>(null), "controlMax", Add<TMP_InputField>(null), "layers", Add<ButtonGroup>(null),
-                "settingType", Dropdown(), "settingName", settingName, "settingModes", Dropdown(),
-                "settingDataList", Add<SettingDataList>(null, "entries", Dropdown()));
-            // What the mapping menu does with its selection.
-            selected.InputHandler = handler;
-            selected.MidiMappingIndex.Value = index;
-            EngineLoop.RunFrames(2);
+            var selected = Panel(handler, index);
+            var settingName = Get<TMP_Dropdown>(selected, "settingName");
 
             selected.ToggleListening();
             pads.Feed(0x93, 48, 100);
@@ -120,6 +126,32 @@ namespace Welnotra.Tests.Sound
             selected.MidiMappingIndex.Value = index + 1;
             EngineLoop.RunFrames(2);
             Assert.Equal(SettingName.PlayCymatic.Name(), settingName.options[settingName.value].text);
+        }
+
+        [Fact]
+        public void ThePanelKeepsAStoredMappingThatItDoesNotOfferAndLearnsBankSelect()
+        {
+            BeginWithNewPorts();
+            var pads = Ports.AddInput("Pads");
+            Devices.Instance.SetInputEnabled(Device("Pads"), true);
+            // A note's release on a device that is unplugged now, on a press, so Select is not offered.
+            DbUtils.UpdateDb(rep => rep.Account.MidiMappings.Add(new MidiMapping(true, "Old", "Keys", MidiCommand.MidiNoteOff, 50,
+                ControlDirection.Trigger, Layer.Palette, MidiSettingType.ActiveLayer, SettingName.SequencerEnabled)));
+            var index = Db.Cells.MidiMappings.Value.Count - 1;
+            Add<SequencerEnabledTarget>(null);
+            var selected = Panel(Add<MidiInputHandler>(null), index);
+
+            var mapping = Db.Cells.MidiMappings.Value[index];
+            Assert.Equal(("Keys", MidiCommand.MidiNoteOff), (mapping.DeviceName, mapping.Command));
+            Assert.Equal(new[] { "Active Palette", "Specific Palette" },
+                Get<TMP_Dropdown>(selected, "settingType").options.Select(o => o.text));
+
+            // Controller 0, Bank Select, is learnt like any other.
+            selected.ToggleListening();
+            pads.Feed(0xB0, 0, 127);
+            EngineLoop.RunFrames(2);
+            mapping = Db.Cells.MidiMappings.Value[index];
+            Assert.Equal(("Pads", MidiCommand.MidiControlChange, (byte)0), (mapping.DeviceName, mapping.Command, mapping.ControlType));
         }
     }
 }

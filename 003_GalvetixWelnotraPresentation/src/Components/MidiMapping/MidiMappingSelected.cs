@@ -105,8 +105,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             }
 
             commands.options.Clear();
-            // NoteOff is left out of the choices. A stored NoteOff mapping will not find a
-            // matching entry when UpdateCommands selects by name.
+            // NoteOff is left out of the choices; UpdateCommands adds it while a stored NoteOff
+            // mapping is shown.
             commands.AddOptions(MidiCommandExtensions.Names.Where(kv => kv.Key != MidiCommand.MidiNoteOff)
                 .Select(kv => kv.Value).ToList());
             commands.RefreshShownValue();
@@ -320,6 +320,8 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
         #region Mapping Updates
 
         private void UpdateCommands(Domain.Repository.Values.MidiMapping.MidiMapping mapping) {
+            commands.options.RemoveAll(o => o.text == MidiCommand.MidiNoteOff.Name());
+            if (mapping.Command == MidiCommand.MidiNoteOff) commands.options.Add(new TMP_Dropdown.OptionData(mapping.Command.Name()));
             PresentationUtils.UpdateDropdownIndex(commands, mapping.Command.Name());
         }
 
@@ -397,9 +399,9 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
             deviceNames.options.Clear();
             deviceNames.AddOptions(
                 Devices.Instance.Devices().Where(Devices.Instance.IsInputConnected).Select(d => d.Name).ToList());
-            // With no connected inputs, the stored device name becomes the only option, so the
-            // mapping still shows its device and the write-back in Update does not overwrite it.
-            if (deviceNames.options.Count == 0) {
+            // A stored device that is not connected is added as an option, so the mapping still
+            // shows its device and the write-back in Update does not overwrite it.
+            if (deviceNames.options.All(o => o.text != mapping.DeviceName)) {
                 deviceNames.options.Add(new TMP_Dropdown.OptionData {
                     text = mapping.DeviceName
                 });
@@ -522,11 +524,12 @@ namespace Galvetix.Welnotra.Presentation.Components.MidiMapping {
                     break;
             }
 
-            // Select is offered only when the direction is On. Removing the option shifts the
-            // dropdown indices but leaves _settingTypeOptions unchanged, so from then on the
-            // indices of the two lists differ.
-            if (mapping.ControlDirection != ControlDirection.MomentarySwitch) {
-                settingType.options.Remove(settingType.options.Find(o => o.text == MidiSettingType.SelectLayer.Name()));
+            // Select is offered only when the direction is On. The option is removed from both
+            // lists, so their indices stay aligned.
+            var selectIndex = _settingTypeOptions.IndexOf(MidiSettingType.SelectLayer);
+            if (mapping.ControlDirection != ControlDirection.MomentarySwitch && selectIndex >= 0) {
+                settingType.options.RemoveAt(selectIndex);
+                _settingTypeOptions.RemoveAt(selectIndex);
             }
 
             // IndexOf returns -1 when the stored type is not listed for this layer.
