@@ -11,6 +11,11 @@ namespace Juce4Unity.GPTSynth {
         /// Each voice owns its envelope; the instrument supplies only the ADSR settings.
         /// </summary>
         private readonly IEnvelope _envelope = new Envelope();
+        /// <summary>
+        /// Each voice filters through its own copy of the instrument's filter, since a filter
+        /// keeps its state between samples.
+        /// </summary>
+        private Filters.Filter _filter;
         private readonly Random _r = new Random();
         private double _frequency;
         private Instrument _instrument;
@@ -27,6 +32,10 @@ namespace Juce4Unity.GPTSynth {
         /// Retriggering a sounding note restarts its attack from zero.
         /// </summary>
         public void Trigger(in Instrument instrument, int midiNote, double velocity, double time) {
+            if (_instrument != instrument) {
+                if (_filter != null) UnityEngine.Object.Destroy(_filter.gameObject);
+                _filter = instrument.filter == null ? null : UnityEngine.Object.Instantiate(instrument.filter);
+            }
             _instrument = instrument;
             MidiNote = midiNote;
             // Equal temperament with A4 at 440 Hz. Example: note 60 gives 440·2^(−9/12) ≈ 261.6
@@ -73,10 +82,8 @@ namespace Juce4Unity.GPTSynth {
             // Noise follows the envelope, so it fades with the note.
             var windSound = _r.NextDouble() * _instrument.windStrength * 0.001 * volume;
 
-            var noteSound = _instrument.filter == null ? totalSample : _instrument.filter.Process(totalSample, sampleRate);
+            var noteSound = _filter == null ? totalSample : _filter.Process(totalSample, sampleRate);
 
-            // The filter is shared by every voice using this instrument, so its state mixes across
-            // voices.
             return windSound + (_velocity * volume * noteSound);
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Juce4Unity.GPTSynth;
 using Juce4Unity.GPTSynth.Envelopes;
+using Juce4Unity.GPTSynth.Filters;
 using Juce4Unity.GPTSynth.Oscillators;
 using Juce4Unity.GPTSynth.Prefabs;
 using Juce4Unity.UnitySynth.Envelope;
@@ -10,6 +11,7 @@ using Juce4Unity.UnitySynth.Oscillators;
 using UnityEngine;
 using static Welnotra.Tests.SceneHelpers;
 using Xunit;
+using GptVoice = Juce4Unity.GPTSynth.Voice;
 using UnityInstrument = Juce4Unity.UnitySynth.SynthInstruments.Instrument;
 using UnityOscillator = Juce4Unity.UnitySynth.Oscillators.Oscillator;
 using UnitySynthesizer = Juce4Unity.UnitySynth.Synthesizer;
@@ -96,6 +98,40 @@ namespace Welnotra.Tests.Juce4Unity
             EngineLoop.RunFrame();
             Render(synthObject, 0.3f);
             Assert.All(Render(synthObject, 0.02f), s => Assert.Equal(0f, s));
+
+            // An oscillator's offset shifts its phase: the note still swings about zero.
+            instrument.oscillators[0].offset = 0.25;
+            Input.SetKey(KeyCode.Z, true);
+            EngineLoop.RunFrame();
+            Render(synthObject, 0.2f);
+            AssertSounds(Render(synthObject, 0.2f), MiddleC);
+        }
+
+        [Fact]
+        public void GptSynthVoicesOfOneFilteredInstrumentSoundAsEachAlone()
+        {
+            EngineLoop.Reset();
+            var instrumentObject = new GameObject("Instrument");
+            var osc = instrumentObject.AddComponent<SineWaveOscillator>();
+            osc.amplitude = 1f;
+            osc.length = 1f;
+            var adsr = instrumentObject.AddComponent<ADSR>();
+            adsr.attack = 0.01f;
+            adsr.sustain = 0.5f;
+            var instrument = instrumentObject.AddComponent<Instrument>();
+            instrument.adsr = adsr;
+            instrument.filter = instrumentObject.AddComponent<ButterworthFilter>();
+
+            double[] Play(params int[] notes)
+            {
+                var voices = notes.Select(note => { var v = new GptVoice(); v.Trigger(instrument, note, 0.5, 0); return v; }).ToArray();
+                return Enumerable.Range(0, 2400).Select(i => voices.Sum(v => v.GetSample(i / (double)SampleRate, SampleRate))).ToArray();
+            }
+
+            var together = Play(60, 67);
+            var c = Play(60);
+            var g = Play(67);
+            Assert.All(Enumerable.Range(0, together.Length), i => Assert.Equal(c[i] + g[i], together[i], 9));
         }
 
         private static GameObject Child(GameObject parent, string name)

@@ -66,8 +66,8 @@ namespace Juce4Unity.UnitySynth.SynthInstruments {
             // oscillators.
             var total = oscillators.Sum(o => o.strength);
 
-            // offset times Constants.TwoPI is added per oscillator as a constant.
-            foreach (var o in oscillators) val += o.Oscillate(phase) * o.strength / total + o.offset * Constants.TwoPI;
+            // offset times Constants.TwoPI shifts each oscillator's phase.
+            foreach (var o in oscillators) val += o.Oscillate(phase + o.offset * Constants.TwoPI) * o.strength / total;
             // Divides by count plus one, so a single oscillator peaks at half level.
             val /= oscillators.Length + 1;
 
