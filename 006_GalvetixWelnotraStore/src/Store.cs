@@ -40,6 +40,11 @@ namespace Galvetix.Welnotra.Store
             return PreviousStates.Get<TState>();
         }
 
+        /// <summary>
+        /// Lets a subclass that replaces States by other means tell the listeners.
+        /// </summary>
+        protected void RaiseStateChanged() => StateChangedEvent?.Invoke((T)this);
+
         public virtual void Dispatch(IAction action)
         {
             if (Dispatching)

@@ -56,16 +56,20 @@ namespace Galvetix.Welnotra.Store.History
         public bool Undo()
         {
             if (!History.UndoAvailable) return false;
-            // Undo and Redo replace States without raising StateChangedEvent or updating
-            // PreviousStates.
+            // Undo and Redo record the replaced States as previous and tell the listeners, as a
+            // dispatch does.
+            PreviousStates = States;
             States = History.Undo(States);
+            RaiseStateChanged();
             return true;
         }
         
         public bool Redo()
         {
             if (!History.RedoAvailable) return false;
+            PreviousStates = States;
             States = History.Redo(States);
+            RaiseStateChanged();
             return true;
         }
     }

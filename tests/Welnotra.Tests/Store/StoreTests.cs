@@ -94,18 +94,24 @@ namespace Welnotra.Tests.Store
         public void UndoAndRedoStepThroughTheHistory()
         {
             var store = new UndoStore();
+            var seen = new System.Collections.Generic.List<int>();
+            store.StateChangedEvent += s => seen.Add(s.Get<Counter>().Count);
             store.Dispatch(new Add(1));
             store.Dispatch(new Add(2));
             Assert.Equal(new[] {1, 0}, System.Linq.Enumerable.Select(store.GetUndoHistory<Counter>(), c => c.Count));
 
             Assert.True(store.Undo());
             Assert.Equal(1, store.Get<Counter>().Count);
+            // Listeners see the undo, and the undone state is the previous one.
+            Assert.Equal(new[] {1, 3, 1}, seen);
+            Assert.Equal(3, store.GetPrevious<Counter>().Count);
             Assert.True(store.Undo());
             Assert.Equal(0, store.Get<Counter>().Count);
             Assert.False(store.Undo());
 
             Assert.True(store.Redo());
             Assert.Equal(1, store.Get<Counter>().Count);
+            Assert.Equal(1, seen[^1]);
 
             // A new dispatch drops what could still be redone.
             store.Dispatch(new Add(5));
