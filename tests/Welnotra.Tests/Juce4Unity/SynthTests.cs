@@ -29,17 +29,7 @@ namespace Welnotra.Tests.Juce4Unity
             EngineLoop.Reset();
             var scene = new GameObject("Scene");
             scene.SetActive(false);
-            var instrumentObject = Child(scene, "Instrument");
-            var osc = instrumentObject.AddComponent<SineWaveOscillator>();
-            osc.amplitude = 1f;
-            osc.length = 1f;
-            var adsr = instrumentObject.AddComponent<ADSR>();
-            adsr.attack = 0.01f;
-            adsr.decay = 0.01f;
-            adsr.sustain = 0.5f;
-            adsr.release = 0.05f;
-            var instrument = instrumentObject.AddComponent<Instrument>();
-            instrument.adsr = adsr;
+            var instrument = GptSineInstrument(Child(scene, "Instrument"));
             var synthObject = Child(scene, "Synth");
             var ui = synthObject.AddComponent<SynthUI>();
             Set(ui, "synthesizer", synthObject.AddComponent<Synthesizer>());
@@ -111,16 +101,8 @@ namespace Welnotra.Tests.Juce4Unity
         public void GptSynthVoicesOfOneFilteredInstrumentSoundAsEachAlone()
         {
             EngineLoop.Reset();
-            var instrumentObject = new GameObject("Instrument");
-            var osc = instrumentObject.AddComponent<SineWaveOscillator>();
-            osc.amplitude = 1f;
-            osc.length = 1f;
-            var adsr = instrumentObject.AddComponent<ADSR>();
-            adsr.attack = 0.01f;
-            adsr.sustain = 0.5f;
-            var instrument = instrumentObject.AddComponent<Instrument>();
-            instrument.adsr = adsr;
-            instrument.filter = instrumentObject.AddComponent<ButterworthFilter>();
+            var instrument = GptSineInstrument(new GameObject("Instrument"));
+            instrument.filter = instrument.gameObject.AddComponent<ButterworthFilter>();
 
             double[] Play(params int[] notes)
             {
@@ -132,6 +114,22 @@ namespace Welnotra.Tests.Juce4Unity
             var c = Play(60);
             var g = Play(67);
             Assert.All(Enumerable.Range(0, together.Length), i => Assert.Equal(c[i] + g[i], together[i], 9));
+        }
+
+        // A GPT synth sine instrument on go: 10 ms attack and decay to half level, 50 ms release.
+        private static Instrument GptSineInstrument(GameObject go)
+        {
+            var osc = go.AddComponent<SineWaveOscillator>();
+            osc.amplitude = 1f;
+            osc.length = 1f;
+            var adsr = go.AddComponent<ADSR>();
+            adsr.attack = 0.01f;
+            adsr.decay = 0.01f;
+            adsr.sustain = 0.5f;
+            adsr.release = 0.05f;
+            var instrument = go.AddComponent<Instrument>();
+            instrument.adsr = adsr;
+            return instrument;
         }
 
         private static GameObject Child(GameObject parent, string name)
